@@ -4,13 +4,8 @@ using System.Windows.Forms;
 using System.Runtime.InteropServices;
 
 
-using IRMeterLibrary.Browse;
-using IRMeterLibrary.PaletteFile;
-using IRMeterLibrary.CameraFile.Falcon320;
 using IRMeterLibrary.IRObject;
 
-using IRMeterLibrary.CameraFile.IR160;
-using IRMeterLibrary.CameraFile.V60;
 
 
 namespace IRMeterLibrary

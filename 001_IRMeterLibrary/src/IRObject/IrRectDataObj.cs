@@ -115,6 +115,14 @@ namespace IRMeterLibrary.IRObject
         }
 
         /// <summary>
+        /// 反射溫度、濕度、修正值、環境溫度
+        /// </summary>
+        public float Reflec { get; set; }
+        public float Humid { get; set; }
+        public float Offset { get; set; }
+        public float Env { get; set; }
+
+        /// <summary>
         /// Restores the same defaults as construction: zeros and all flags shown.
         /// </summary>
         public void Clear()

@@ -1,6 +1,7 @@
 using System;
+using System.Runtime.InteropServices;
 
-namespace IRMeterLibrary.CameraFile.IR160
+namespace IRMeterLibrary
 {
     public static class IR160struct
     {
@@ -10,6 +11,7 @@ namespace IRMeterLibrary.CameraFile.IR160
         /// This is passed by value to native code, so the field order and widths must match the
         /// native struct exactly.
         /// </summary>
+        [StructLayout(LayoutKind.Sequential)]
         public struct _IR_Para_Setup
         {
             public Byte emiss;
@@ -48,6 +50,77 @@ namespace IRMeterLibrary.CameraFile.IR160
             public Int16 ptat_t;
             public Int16 Nuc_t;
             public Int16 Laser;
+
+            // Measurement parameters as the callers read and write them: emissivity 0..1, distance in
+            // metres, offset, ambient and reflected temperature in degrees Celsius, humidity 0..1.
+            public float Emiss;
+            public float Dist;
+            public float Offset;
+            public float Env;
+            public float Humid;
+            public float Reflec;
+        }
+
+        #endregion
+
+        #region  -------------------- 文件結構 --------------------
+
+        /// <summary>
+        /// File header; its offset is held in the last 4 bytes of the file, and TypeNum section
+        /// directory entries (Type_Data_t) follow it.
+        /// </summary>
+        [StructLayout(LayoutKind.Sequential, Pack = 1, CharSet = CharSet.Ansi)]
+        public struct File_Para_t
+        {
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 16)]
+            public byte[] Flag;             // model name, NUL padded
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
+            public string Serial_Num;
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 16)]
+            public string Save_Time;        // yyyyMMddHHmmss
+            public UInt16 IR_Width;
+            public UInt16 IR_Height;
+            public UInt16 Image_Width;
+            public UInt16 Image_Height;
+            public UInt16 SaveAs_JPEG_Width;
+            public UInt16 SaveAs_JPEG_Height;
+            public UInt16 Mix_IR_Zoom;
+            public UInt16 Mix_Visible_Zoom;
+            public Int32 TypeNum;
+        }
+
+        /// <summary>
+        /// Section directory entry: type 0 IR data, 1 sound, 3 notes, 4 visible JPEG, 6 user data,
+        /// 7 multimeter, 9 YUV visible image, 200 float temperatures.
+        /// </summary>
+        [StructLayout(LayoutKind.Sequential, Pack = 1)]
+        public struct Type_Data_t
+        {
+            public Int32 type;
+            public Int32 pointer;
+            public Int32 length;
+        }
+
+        /// <summary>
+        /// Header of the IR section; the 16-bit AD samples start 1792 bytes past it. Temperatures are
+        /// Max_Temp and Min_Temp are
+        /// stored as tenths of a degree with 100 added, Emiss as hundredths.
+        /// </summary>
+        [StructLayout(LayoutKind.Sequential, Pack = 1)]
+        public struct IR_Header_t
+        {
+            public Int16 Emiss;
+            public Int16 Max_Temp;
+            public Int16 Min_Temp;
+            public Int16 Temp_Range;
+            public Int16 Color;
+            public Int32 FPGA_Level;
+            public Int32 FPGA_Span;
+            public float Env;               // degrees Celsius
+            public float Humid;             // percent
+            public float Ref_Temp;          // degrees Celsius
+            public float Distance;          // metres
+            public float Offset;            // degrees
         }
 
        
