@@ -910,9 +910,9 @@ namespace IRMeterLibrary
         {
             if (listpoint != null)
             {
-                // An emissivity of 0 falls back to the header value.
+                // An emissivity of 0 falls back to the header value (stored as hundredths).
                 if (emiss == 0f)
-                    emiss = IR_head.Emiss;
+                    emiss = IR_head.Emiss / 100f;
                 int maxTemp = -900000;
                 int minTemp = 900000;
                 PointF maxTempPoint = new PointF();

@@ -12,7 +12,7 @@ namespace IRMeterLibrary.IRObject
         private float avgTemp;
         private PointF maxTempPoint;
         private PointF minTempPoint;
-        private int eess;
+        private float eess;
         private float dist;
         private bool showMax = true;
         private bool showMin = true;
@@ -99,7 +99,7 @@ namespace IRMeterLibrary.IRObject
         /// <summary>
         /// 輻射率
         /// </summary>
-        public int Eess
+        public float Eess
         {
             get { return eess; }
             set { eess = value; }
