@@ -1,0 +1,8 @@
+using System.Windows.Controls;
+
+namespace IRColorView
+{
+    public class IRColorView : UserControl
+    {
+    }
+}
