@@ -224,7 +224,7 @@ namespace ThermviewPro
                 // This extracts the .Hir images and cover.xml from the report into savePath. Pages
                 // are built only from the extracted files, so entries skipped during extraction
                 // never appear.
-                lstRp = Common.ReadImg(path, savePath);
+                lstRp = ReadImg(path, savePath);
 
 
                 DirectoryInfo fileInfo = new DirectoryInfo(savePath);
@@ -748,7 +748,7 @@ namespace ThermviewPro
 
             {
 
-                Common.ReadImg(path, savePath);
+                ReadImg(path, savePath);
 
             }
             #region 页面布局
@@ -2453,7 +2453,7 @@ namespace ThermviewPro
 
         /// <param name="savePath">临时文件存放路径</param>
 
-        public List<RPControl> ReadImg(string path, string savePath)
+        public static List<RPControl> ReadImg(string path, string savePath)
 
         {
 
@@ -2544,7 +2544,7 @@ namespace ThermviewPro
 
 
 
-        private void SaveImg(byte[] buff, string savePath, FileMode mode = FileMode.Create)
+        private static void SaveImg(byte[] buff, string savePath, FileMode mode = FileMode.Create)
 
         {
 
@@ -2578,7 +2578,7 @@ namespace ThermviewPro
 
         /// <returns></returns>
 
-        public object ByteToStruct(byte[] bytes, Type type)
+        public static object ByteToStruct(byte[] bytes, Type type)
 
         {
 

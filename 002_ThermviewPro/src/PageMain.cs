@@ -952,7 +952,7 @@ namespace ThermviewPro
                                         // ReadImg unpacks the report into cachePath and returns
                                         // the per-page settings. The .Hir files and cover.xml are
                                         // read from that folder afterwards.
-                                        cover = Common.ReadImg((selectedItem as ImageControl).Path, cachePath);
+                                        cover = MainWindow.ReadImg((selectedItem as ImageControl).Path, cachePath);
                                         DirectoryInfo root = new DirectoryInfo(cachePath);
                                         foreach (FileInfo f in root.GetFiles("*.Hir"))
                                         {

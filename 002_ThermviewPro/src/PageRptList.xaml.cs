@@ -591,10 +591,10 @@ namespace ThermviewPro
                 {
                     Directory.CreateDirectory(tempPath);
                 }
-                // Common.ReadImg unpacks the bundle into tempPath and returns the stored headers.
+                // MainWindow.ReadImg unpacks the bundle into tempPath and returns the stored headers.
                 // The .Hir files found in that folder are later paired with those headers by file
                 // name.
-                rpControllist = Common.ReadImg(path, tempPath);
+                rpControllist = MainWindow.ReadImg(path, tempPath);
                 DirectoryInfo folder = new DirectoryInfo(tempPath);
                 foreach (FileInfo file2 in folder.GetFiles("*.Hir"))
                 {
