@@ -1,0 +1,3 @@
+// Named in usings (PageImg.xaml.cs, QuitWindow.cs, SaveWindow.cs); they hold no types.
+namespace IRImageLib { }
+namespace WpfApplication1 { }
