@@ -116,7 +116,7 @@ uint32_t FPGA_open(const char *name)
     h->setup.Humid = h->head.Humid / 100.0f;
     h->setup.Reflec = h->head.Ref_Temp;
     for (uint32_t id = 1; id <= MAX_HANDLES; id++)
-        if (!handles[id]) { handles[id] = h; return id; }
+        if (__sync_bool_compare_and_swap(&handles[id], NULL, h)) return id;
     freeHandle(h);
     return 0;
 }

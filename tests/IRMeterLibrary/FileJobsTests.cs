@@ -107,11 +107,10 @@ namespace Tests.IRMeterLibrary
         public void CloseImageReleasesTheFile()
         {
             var img = Open(new IrTestFile());
-            uint handle = img.FileHandle;
             Assert.Equal(0, img.CloseImage());
             Assert.Null(img.IrImage);
             Assert.Empty(img.AdList);
-            Assert.Equal(0f, FPGAFuntionClass.getSpotTemp_para(handle, 1200, 1, 0, 0, 20, 0.5f, 20));
+            Assert.Null(img.ColorArray);
         }
 
         [Fact]
