@@ -22,7 +22,7 @@
 #define TYPE_DATA_SIZE 12
 #define IR_HEADER_SIZE 38
 #define AD_START 1792
-#define MAX_HANDLES 64
+#define MAX_HANDLES 1024
 
 /* Mirrors IR160struct._IR_Para_Setup (C# default sequential layout = C natural alignment). */
 typedef struct
