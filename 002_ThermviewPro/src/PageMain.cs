@@ -660,7 +660,8 @@ namespace ThermviewPro
         /// </summary>
         private void menuDelete_Click(object sender, RoutedEventArgs e)
         {
-            MenuItem item = sender as MenuItem;
+            // From the item containers' EventSetter the sender is the list item; the MenuItem is the source.
+            MenuItem item = e.OriginalSource as MenuItem ?? sender as MenuItem;
 
             bool isDelete = false;
             IRFold fold = this.lstFilePath.SelectedItem as IRFold;
@@ -884,7 +885,8 @@ namespace ThermviewPro
         /// </summary>
         private void menuFile_Click(object sender, RoutedEventArgs e)
         {
-            MenuItem item = sender as MenuItem;
+            // From the item containers' EventSetter the sender is the list item; the MenuItem is the source.
+            MenuItem item = e.OriginalSource as MenuItem ?? sender as MenuItem;
             IRFold fold = this.lstFilePath.SelectedItem as IRFold;
             object selectedItem = this.ImgListView.SelectedItem;
             switch (item.Name)
