@@ -33,7 +33,9 @@ namespace Tests.ThermviewPro
             xmlConfig config = new xmlConfig();
             Assert.True(File.Exists(Path.Combine(dir, "Tests", "Config.xml")));
 
-            // MainWindow.Window_Loaded
+            // MainWindow.Window_Loaded: every key read with .ToString(), then parsed
+            foreach (string key in new[] { "Language", "TempUnit", "LengthUnit", "BrushWidth", "BorderColor", "SelectColor", "UnSelColor", "MaxTempColor", "MinTempColor", "Lock", "ShowTemp", "ShowMaxTemp", "ShowMinTemp", "SavePath" })
+                Assert.NotNull(config.ReadConfig(key));
             foreach (string key in new[] { "BorderColor", "SelectColor", "UnSelColor", "MaxTempColor", "MinTempColor" })
                 System.Drawing.ColorTranslator.FromHtml(config.ReadConfig(key));
             foreach (string key in new[] { "ShowTemp", "ShowMaxTemp", "ShowMinTemp", "Lock" })
@@ -42,7 +44,6 @@ namespace Tests.ThermviewPro
             Assert.Contains(config.ReadConfig("TempUnit"), new[] { "°C", "°F", "K" });
             Assert.Contains(config.ReadConfig("LengthUnit"), new[] { "m", "ft" });
             Assert.Contains(config.ReadConfig("Language"), new[] { "en-US", "zh-CN", "zh-TW", "de-DE", "es-ES", "fr-FR", "it-IT", "pt-PT" });
-            Assert.NotNull(config.ReadConfig("SavePath"));
 
             // SetDialog.btnOK_Click, then the next start
             config.WriteConfig("TempUnit", "°F");
