@@ -436,7 +436,10 @@ namespace IRImageView
         /// </summary>
         private IRDrawBaseObj HitObj(Point p)
         {
-            return AllObj().Reverse().FirstOrDefault(o => Shown(o.Type) && o.isContainsPoint(p.X, p.Y));
+            // About 8 pixels of the box, but at least the pixel itself.
+            float scale = Math.Min(ClientSize.Width / (float)drawImage.Width, ClientSize.Height / (float)drawImage.Height) * irRect.Width / irImage.FilePara.IR_Width;
+            float near = Math.Max(0.5f, 8 / scale);
+            return AllObj().Reverse().FirstOrDefault(o => Shown(o.Type) && o.Contains(p.X, p.Y, near));
         }
 
         #endregion
@@ -602,6 +605,7 @@ namespace IRImageView
                     ImageAttributes attr = new ImageAttributes();
                     float alpha = mode == 0 ? 1f : Math.Max(0, Math.Min(100, 100 - irTransparency)) / 100f;
                     attr.SetColorMatrix(new ColorMatrix { Matrix33 = alpha });
+                    attr.SetWrapMode(WrapMode.TileFlipXY);  // no faded edges
                     g.InterpolationMode = InterpolationMode.NearestNeighbor;
                     g.PixelOffsetMode = PixelOffsetMode.Half;
                     g.DrawImage(ir, irRect, 0, 0, w, h, GraphicsUnit.Pixel, attr);

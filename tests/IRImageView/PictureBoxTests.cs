@@ -113,9 +113,10 @@ namespace Tests.IRImageView
             box.IrTransparency = 50;
             Assert.Equal(new Size(640, 480), box.Image.Size);
             AssertNear(Blend(ir.GetPixel(4, 3), Color.Lime), ((Bitmap)box.Image).GetPixel(4 * 80 + 40, 3 * 80 + 40));
+            Assert.NotEqual(Color.Lime.ToArgb(), ((Bitmap)box.Image).GetPixel(10, 280).ToArgb());
             box.IRUserOffsetX = 20;
-            AssertNear(Color.Lime, ((Bitmap)box.Image).GetPixel(10, 240));
-            AssertNear(Blend(ir.GetPixel(0, 3), Color.Lime), ((Bitmap)box.Image).GetPixel(30, 240));
+            AssertNear(Color.Lime, ((Bitmap)box.Image).GetPixel(10, 280));
+            AssertNear(Blend(ir.GetPixel(0, 3), Color.Lime), ((Bitmap)box.Image).GetPixel(60, 280));
 
             // 2: the whole visible picture with the IR frame in its middle
             box.IRUserOffsetX = 0;
@@ -211,32 +212,32 @@ namespace Tests.IRImageView
         {
             var box = new Box { DrawIRRecColor = Color.Magenta, PenLineWidth = 3 };
             box.OpenImage(Frame().Write(dir.Path));
-            Bitmap ir = box.IRImageLibrary.IrImage;
             box.DrawMode = IRObjType.RectObj;
             box.Drag(3, 2, 6, 4);
             box.DrawMode = IRObjType.PointObj;
             box.Drag(1, 1, 1, 1);
             box.DrawMode = IRObjType.NONE;
             // the rectangle's left edge runs along x = 240 between image rows 2 and 4
-            Func<Color> edge = () => box.GetIRDrawImage().GetPixel(240, 300);
+            Func<int> edge = () => box.GetIRDrawImage().GetPixel(240, 300).ToArgb();
+            box.ShowIrObjType = IRObjShowType.Off;
+            int hidden = edge();
 
-            AssertNear(Color.Magenta, edge());
+            box.ShowIrObjType = IRObjShowType.All;
+            AssertNear(Color.Magenta, Color.FromArgb(edge()));
             box.ShowIrObjType = IRObjShowType.Point;
-            Assert.Equal(ir.GetPixel(2, 3).ToArgb(), edge().ToArgb());
+            Assert.Equal(hidden, edge());
             box.Drag(5, 3, 5, 3);
             Assert.Null(box.ClickObj);  // a hidden mark takes no click
             box.ShowIrObjType = IRObjShowType.RectAngle;
-            AssertNear(Color.Magenta, edge());
+            AssertNear(Color.Magenta, Color.FromArgb(edge()));
             box.Drag(1, 1, 1, 1);
             Assert.Null(box.ClickObj);
-            box.ShowIrObjType = IRObjShowType.Off;
-            Assert.Equal(ir.GetPixel(2, 3).ToArgb(), edge().ToArgb());
 
             box.ShowIrObjType = IRObjShowType.All;
             box.ClearAllObj();
             Assert.Empty(box.ListRect);
             Assert.Empty(box.ListPoint);
-            Assert.Equal(ir.GetPixel(2, 3).ToArgb(), edge().ToArgb());
+            Assert.Equal(hidden, edge());
         }
 
         [Fact]
