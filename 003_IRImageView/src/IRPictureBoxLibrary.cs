@@ -114,6 +114,7 @@ namespace IRImageView
         public bool OpenImage(string path)
         {
             CloseImage();
+            irImage = null;
             IrImageLibrary lib = new IrImageLibrary();
             try
             {
@@ -122,6 +123,7 @@ namespace IRImageView
             catch (Exception ex)
             {
                 Console.WriteLine("OpenImage: " + ex.Message);
+                lib.CloseImage();
                 return false;
             }
             if (lib.FileHandle == 0 || lib.IrImage == null)

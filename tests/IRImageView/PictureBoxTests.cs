@@ -289,12 +289,14 @@ namespace Tests.IRImageView
         public void FileThatCannotBeOpenedGivesFalse()
         {
             var box = new Box();
+            Assert.True(box.OpenImage(Frame().Write(dir.Path)));
             string junk = Path.Combine(dir.Path, "junk.hir");
             File.WriteAllBytes(junk, new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10 });
             Assert.False(box.OpenImage(junk));
             Assert.False(box.OpenImage(Path.Combine(dir.Path, "missing.hir")));
             Assert.Null(box.Image);
-            Assert.True(box.OpenImage(Frame().Write(dir.Path)));
+            Assert.Null(box.IRImageLibrary);
+            Assert.Null(box.GetIRDrawImage());
         }
 
         [Fact]
