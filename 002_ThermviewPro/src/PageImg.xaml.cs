@@ -512,6 +512,7 @@ namespace ThermviewPro
 
             lblMax.Content = (Common.GetTemp(irPic.IRImageLibrary.RectMaxTemp)).ToString("F1")+ Common.TempUnit;
             lblMin.Content = (Common.GetTemp(irPic.IRImageLibrary.RectMinTemp)).ToString("F1")+ Common.TempUnit;
+            SetLabelColorSpan();
             switch (this.irPic.ImageShowType)
             {
                 case 0: btnIR.IsChecked = true;
