@@ -20,6 +20,7 @@ namespace IRColorView
 
         private IRPictureBoxLibrary irPic;
         private Irimage_data lib;
+        private bool adding;
 
         public IRColorView()
         {
@@ -34,10 +35,14 @@ namespace IRColorView
             Attach();
         }
 
+        // A band being added is not yet set (its limits are 0), so the library's report of it is
+        // not passed on: the page would take those limits into its boxes.
         public void AddEqualTemp(EqualTempObj obj)
         {
             Attach();
-            lib.AddEqualTemp(obj);
+            adding = true;
+            try { lib.AddEqualTemp(obj); }
+            finally { adding = false; }
         }
 
         public void UpataEqualTemp(int index, bool enable, float temp1, float temp2, Color color, EqualTempObj.EqualMode mode)
@@ -74,7 +79,8 @@ namespace IRColorView
 
         private void Lib_IrEqualTempUpdata(uint fileHandle, string fileName, EqualTempObj eobj)
         {
-            onIrEqualTempUpdata?.Invoke(fileHandle, fileName, eobj);
+            if (!adding)
+                onIrEqualTempUpdata?.Invoke(fileHandle, fileName, eobj);
             InvalidateVisual();
         }
 
