@@ -7,8 +7,9 @@ using System.Windows.Input;
 namespace ThermviewPro
 {
     /// <summary>
-    /// Numeric entry with its unit. Num is kept between MinNum and MaxNum, to two decimals; every
-    /// change of Num, typed (Enter or leaving the box) or set from code, raises numChange.
+    /// Numeric entry with its unit, to two decimals. A typed value (Enter or leaving the box) is
+    /// kept between MinNum and MaxNum; every change of Num, typed or set from code, raises
+    /// numChange.
     /// </summary>
     public class TextNum : UserControl
     {
@@ -17,7 +18,7 @@ namespace ThermviewPro
 
         private readonly TextBox txt = new TextBox();
         private readonly TextBlock lblUnit = new TextBlock();
-        private float num, minNum = float.MinValue, maxNum = float.MaxValue;
+        private float num;
 
         public TextNum()
         {
@@ -38,7 +39,9 @@ namespace ThermviewPro
             get { return num; }
             set
             {
-                float v = Math.Min(Math.Max((float)Math.Round(value, 2), minNum), maxNum);
+                // Two decimals also make a value stable when it goes out to another unit and
+                // comes back, so boxes fed back from what they set do not change again.
+                float v = (float)Math.Round(value, 2);
                 txt.Text = Format(v);
                 if (v != num)
                 {
@@ -48,9 +51,9 @@ namespace ThermviewPro
             }
         }
 
-        public float MinNum { get { return minNum; } set { minNum = value; Num = num; } }
+        public float MinNum { get; set; } = float.MinValue;
 
-        public float MaxNum { get { return maxNum; } set { maxNum = value; Num = num; } }
+        public float MaxNum { get; set; } = float.MaxValue;
 
         public string Unit { get { return lblUnit.Text; } set { lblUnit.Text = value; } }
 
@@ -58,7 +61,7 @@ namespace ThermviewPro
         {
             float v;
             if (TryParse(txt.Text, out v))
-                Num = v;
+                Num = Math.Min(Math.Max(v, MinNum), MaxNum);
             else
                 txt.Text = Format(num);
         }
