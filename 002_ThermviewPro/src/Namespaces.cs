@@ -1,3 +1,2 @@
-// Named in usings (PageImg.xaml.cs, QuitWindow.cs, SaveWindow.cs); they hold no types.
+// Named in usings (QuitWindow.cs, SaveWindow.cs); it holds no types.
 namespace IRImageLib { }
-namespace WpfApplication1 { }
