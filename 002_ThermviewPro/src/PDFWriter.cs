@@ -79,6 +79,9 @@ namespace ThermviewPro
                         }
                         if (txt != null)
                         {
+                            bool underline = false;
+                            foreach (System.Windows.TextDecoration td in txt.TextDecorations)
+                                underline |= td.Location == System.Windows.TextDecorationLocation.Underline;
                             pdfcover.ObjCollect.Add(new TextBoxObj
                             {
                                 X = System.Windows.Controls.Canvas.GetLeft(txt),
@@ -92,7 +95,7 @@ namespace ThermviewPro
                                 HorizontalAlignment = (int)txt.HorizontalContentAlignment,
                                 IsBold = txt.FontWeight == System.Windows.FontWeights.Bold,
                                 IsItalic = txt.FontStyle == System.Windows.FontStyles.Italic,
-                                IsUnderLine = txt.TextDecorations != null && txt.TextDecorations.Any(td => td.Location == System.Windows.TextDecorationLocation.Underline)
+                                IsUnderLine = underline
                             });
                         }
                     }

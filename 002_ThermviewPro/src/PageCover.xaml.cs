@@ -149,7 +149,7 @@ namespace ThermviewPro
                 tb.FontSize = size;
             tb.FontWeight = btnBold.IsChecked == true ? FontWeights.Bold : FontWeights.Normal;
             tb.FontStyle = btnItalic.IsChecked == true ? FontStyles.Italic : FontStyles.Normal;
-            tb.TextDecorations = btnUnderline.IsChecked == true ? TextDecorations.Underline : null;
+            tb.TextDecorations = btnUnderline.IsChecked == true ? TextDecorations.Underline : new TextDecorationCollection();
             if (cboAlign.SelectedIndex >= 0)
                 tb.HorizontalContentAlignment = (HorizontalAlignment)cboAlign.SelectedIndex;
         }
