@@ -660,7 +660,7 @@ namespace ThermviewPro
 
                                         page1.chk_Data.IsChecked = item.IsShowData;
 
-                                        page1.chk_Data.IsChecked = item.IsShowData;
+                                        page1.chk_INF.IsChecked = item.IsShowInfo;
 
                                         page1.chk_Comment.IsChecked = item.IsShowComment;
 

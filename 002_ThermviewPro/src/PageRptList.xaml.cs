@@ -10,6 +10,7 @@ namespace ThermviewPro
     using System.Diagnostics;
     using System.Drawing;
     using System.IO;
+    using System.Linq;
     using System.Reflection;
     using System.Runtime.InteropServices;
     using System.Text;
@@ -310,8 +311,10 @@ namespace ThermviewPro
                     string file = Path.GetFileName(Assembly.GetEntryAssembly().GetName().Name);
                     string tempPath = path + "\\Temp\\" + file;
                     string defaultPath = path + "\\" + file + "\\defaultTemplate";
-                    // This branch does not create tempPath before saving, unlike the bundle branch
-                    // further down. The save relies on that folder already existing.
+                    if (!Directory.Exists(tempPath))
+                    {
+                        Directory.CreateDirectory(tempPath);
+                    }
                     doc.Save(tempPath + "\\cover.xml");
 
 
@@ -817,7 +820,7 @@ namespace ThermviewPro
                                         page2.chk_IR.IsChecked = controlRp.IsShowIR;
                                         page2.chk_VL.IsChecked = controlRp.IsShowVL;
                                         page2.chk_Data.IsChecked = controlRp.IsShowData;
-                                        page2.chk_Data.IsChecked = controlRp.IsShowData;
+                                        page2.chk_INF.IsChecked = controlRp.IsShowInfo;
                                         page2.chk_Comment.IsChecked = controlRp.IsShowComment;
                                         page2.Delete += new PageRpt2.DeleteHandler(main.pagelist.pageRpt2_Delete);
                                         ImageControl model2 = new ImageControl();
