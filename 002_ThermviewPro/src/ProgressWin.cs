@@ -9,7 +9,7 @@ namespace ThermviewPro
     public partial class ProgressWin : Window
     {
         /// <summary>
-        /// Only an indeterminate bar; no progress value is ever set.
+        /// The owner sets testPro's Maximum and Value as work goes on (PageRptList.Progress) and closes it at the end.
         /// </summary>
         public ProgressWin()
         {
