@@ -1201,7 +1201,7 @@ namespace ThermviewPro
                                                                 page2.chk_IR.IsChecked = item1.IsShowIR;
                                                                 page2.chk_VL.IsChecked = item1.IsShowVL;
                                                                 page2.chk_Data.IsChecked = item1.IsShowData;
-                                                                page2.chk_Data.IsChecked = item1.IsShowData;
+                                                                page2.chk_INF.IsChecked = item1.IsShowInfo;
                                                                 page2.chk_Comment.IsChecked = item1.IsShowComment;
                                                                 page2.Delete += irWin.pagelist.pageRpt2_Delete;
 
