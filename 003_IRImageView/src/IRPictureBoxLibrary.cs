@@ -264,6 +264,8 @@ namespace IRImageView
             obj.Key = nextKey++;
             Measure(obj, eess / 100f, dist, offset / 10f, env, humid, reflec);
             list.Add(obj);
+            // The image page lists a file's marks as they come, as it lists drawn ones.
+            ondrawOverObj?.Invoke(this, obj);
         }
 
         /// <summary>

@@ -267,8 +267,12 @@ namespace Tests.IRImageView
             box.CloseImage();
 
             var again = new Box();
+            var told = new List<IRDrawBaseObj>();
+            again.ondrawOverObj += (s, o) => told.Add(o);
             Assert.True(again.OpenImage(path));
             var after = new IRDrawBaseObj[] { again.ListPoint[0], again.ListPoint[1], again.ListLine[0], again.ListRect[0], again.ListPointToPoint[0] };
+            // the image page fills its mark list from ondrawOverObj
+            Assert.Equal(after, told.ToArray());
             Assert.Equal(2, again.ListPoint.Count);
             for (int i = 0; i < before.Length; i++)
             {
