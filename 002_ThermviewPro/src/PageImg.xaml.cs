@@ -647,11 +647,11 @@ namespace ThermviewPro
             int[] reslut2 = new int[256];
             for (int i = 0; i < 256; i++)
             {
-                // Each AD value is mapped into palette index space through the library's current
-                // UserLevel and UserSpan. For example, if UserLevel is 1000 and UserSpan is 510,
-                // an AD value of 1255 gives index 127. Values outside the level window land below
-                // 0 or above 255 here.
-                int n = (int)((reslut[i] - irPic.IRImageLibrary.UserLevel) * 255.0 / irPic.IRImageLibrary.UserSpan);
+                // Each temperature is mapped into palette index space through the window the image
+                // is drawn with: UserLevel and UserSpan, or the file's level and span while those
+                // are 0. For example, if the level is 1000 and the span is 510, an AD value of 1255
+                // gives index 127.
+                int n = irPic.IRImageLibrary.TempToColorIndex(fArry[i]);
                 reslut2[i] = n;
             }
             int[,] arryColor = irPic.IRImageLibrary.ColorArray;
