@@ -1420,8 +1420,8 @@ namespace ThermviewPro
                 IsSaved = false;
             }
             // Fusion and PIP enable the transparency slider and the offset arrows. The slider is
-            // first synced to the library value.
-            slider.Value = irPic.IrTransparency;
+            // first synced to the library value (inverted, as slider_ValueChanged_1 sets it).
+            slider.Value = slider.Maximum - irPic.IrTransparency;
             slider.IsEnabled = true;
             StackMove.Visibility = System.Windows.Visibility.Visible;
         }
@@ -1433,7 +1433,7 @@ namespace ThermviewPro
                 irPic.ImageShowType = 2;
                 IsSaved = false;
             }
-            slider.Value = irPic.IrTransparency;
+            slider.Value = slider.Maximum - irPic.IrTransparency;
             slider.IsEnabled = true;
             StackMove.Visibility = System.Windows.Visibility.Visible;
         }
