@@ -970,6 +970,7 @@ namespace IRMeterLibrary
                     tempobj.MaxTempPoint = maxTempPoint;
                     tempobj.MinTempPoint = minTempPoint;
                     tempobj.Dist = dist;
+                    tempobj.Eess = emiss;
 
                 }
                 return tempobj;

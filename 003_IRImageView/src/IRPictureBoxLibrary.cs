@@ -287,8 +287,6 @@ namespace IRImageView
         /// </summary>
         private void Measure(IRDrawBaseObj obj, float emiss, float dist, float offset, float env, float humid, float reflec)
         {
-            if (emiss == 0f)
-                emiss = irImage.IRHeader.Emiss / 100f;
             // getRectTemp hands back one object it reuses, so its values are copied.
             IrRectDataObj r = irImage.getRectTemp(obj.getAllPoint(), emiss, dist, offset, env, humid / 100f, reflec);
             IrRectDataObj t = obj.Tempobj;
@@ -297,7 +295,7 @@ namespace IRImageView
             t.AvgTemp = r.AvgTemp;
             t.MaxTempPoint = r.MaxTempPoint;
             t.MinTempPoint = r.MinTempPoint;
-            t.Eess = emiss;
+            t.Eess = r.Eess;
             t.Dist = dist;
             t.Offset = offset;
             t.Env = env;
