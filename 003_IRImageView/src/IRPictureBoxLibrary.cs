@@ -539,10 +539,27 @@ namespace IRImageView
             base.OnMouseUp(e);
         }
 
+        /// <summary>
+        /// The arrow keys are the box's own (they move the selected mark), so a WinForms container,
+        /// such as the WPF page's host, does not take them to move the focus.
+        /// </summary>
+        protected override bool IsInputKey(Keys keyData)
+        {
+            return keyData == Keys.Left || keyData == Keys.Up || keyData == Keys.Right || keyData == Keys.Down || base.IsInputKey(keyData);
+        }
+
         protected override void OnKeyDown(KeyEventArgs e)
         {
             if (e.KeyCode == Keys.Delete && clickObj != null && !DoubleLock)
                 DeleteObj(clickObj);
+            else if (e.KeyCode == Keys.Left)
+                updataSelectObjPos(-1, 0);
+            else if (e.KeyCode == Keys.Up)
+                updataSelectObjPos(0, -1);
+            else if (e.KeyCode == Keys.Right)
+                updataSelectObjPos(1, 0);
+            else if (e.KeyCode == Keys.Down)
+                updataSelectObjPos(0, 1);
             base.OnKeyDown(e);
         }
 

@@ -32,6 +32,7 @@ namespace Tests.IRImageView
             OnMouseUp(At(Px(x1, y1)));
         }
         public void Press(Keys k) { OnKeyDown(new KeyEventArgs(k)); }
+        public bool IsInput(Keys k) { return IsInputKey(k); }
     }
 
     public class PictureBoxTests : IDisposable
@@ -205,6 +206,28 @@ namespace Tests.IRImageView
             Assert.Null(box.ClickObj);
             Assert.Equal("delete RectObj", events.Last());
             Assert.Single(box.ListPoint);
+        }
+
+        [Fact]
+        public void ArrowKeyIsTheBoxsOwnAndMovesTheSelectedMarkOnePixel()
+        {
+            var box = new Box();
+            box.OpenImage(Frame().Write(dir.Path));
+            var p = box.IRImageLibrary.IrParaSetupAll();
+            var moved = new List<IRDrawBaseObj>();
+            box.onDrawMoveObj += (s, o) => moved.Add(o);
+            box.DrawMode = IRObjType.PointObj;
+            box.Drag(3, 2, 3, 2);
+            IRPointObj point = box.ListPoint[0];
+            box.DrawMode = IRObjType.NONE;
+            box.Drag(3, 2, 3, 2);
+            Assert.Same(point, box.ClickObj);
+
+            Assert.True(box.IsInput(Keys.Right));
+            box.Press(Keys.Right);
+            Assert.Equal(Pixels(4, 2), point.getAllPoint());
+            AssertTemps(LibTemps(box.IRImageLibrary, Pixels(4, 2), p), point);
+            Assert.Equal(new IRDrawBaseObj[] { point }, moved);
         }
 
         [Fact]
