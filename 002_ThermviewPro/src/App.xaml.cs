@@ -15,6 +15,8 @@ namespace ThermviewPro
         {
             base.OnStartup(e);
             MainWindow window = new MainWindow();
+            // MainWindow's IRImageProcess field is created first and would otherwise be the MainWindow.
+            this.MainWindow = window;
             if (e.Args.Length > 0)
                 window.TempDuty = Path.GetFullPath(e.Args[0]);
             Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
