@@ -1445,7 +1445,13 @@ namespace ThermviewPro
 
         private void menurefresh_Click(object sender, RoutedEventArgs e)
         {
-
+            if (Common.CurrentFilePath != null)
+            {
+                Task.Factory.StartNew(() =>
+                {
+                    LoadImg(Common.CurrentFilePath);
+                });
+            }
         }
     }
 }
