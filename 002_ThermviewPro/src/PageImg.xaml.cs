@@ -649,8 +649,8 @@ namespace ThermviewPro
             {
                 // Each temperature is mapped into palette index space through the window the image
                 // is drawn with: UserLevel and UserSpan, or the file's level and span while those
-                // are 0. For example, if the level is 1000 and the span is 510, an AD value of 1255
-                // gives index 127.
+                // are 0. For example, if the level is 1000 and the span is 510, a temperature whose
+                // AD value (TempToAD) is 1255 gives index 127.
                 int n = irPic.IRImageLibrary.TempToColorIndex(fArry[i]);
                 reslut2[i] = n;
             }

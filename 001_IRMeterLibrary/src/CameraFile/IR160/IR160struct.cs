@@ -102,9 +102,8 @@ namespace IRMeterLibrary
         }
 
         /// <summary>
-        /// Header of the IR section; the 16-bit AD samples start 1792 bytes past it. Temperatures are
-        /// Max_Temp and Min_Temp are
-        /// stored as tenths of a degree with 100 added, Emiss as hundredths.
+        /// Header of the IR section; the 16-bit AD samples start 1792 bytes past it. Max_Temp and
+        /// Min_Temp are stored in tenths of a degree Celsius with 100 degrees added, Emiss in hundredths.
         /// </summary>
         [StructLayout(LayoutKind.Sequential, Pack = 1)]
         public struct IR_Header_t
