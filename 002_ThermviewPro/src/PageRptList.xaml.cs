@@ -38,6 +38,14 @@ namespace ThermviewPro
             InitializeComponent();
             listImg.ItemsSource = ImgList;
             lstFilePath.ItemsSource = lstImgList;
+            LoadCurrentFolder();
+        }
+
+        /// <summary>
+        /// Lists the images of the folder chosen in the file browser, in the background.
+        /// </summary>
+        private void LoadCurrentFolder()
+        {
             if (Common.CurrentFilePath != null)
             {
                 Task.Factory.StartNew(() =>
@@ -1445,13 +1453,7 @@ namespace ThermviewPro
 
         private void menurefresh_Click(object sender, RoutedEventArgs e)
         {
-            if (Common.CurrentFilePath != null)
-            {
-                Task.Factory.StartNew(() =>
-                {
-                    LoadImg(Common.CurrentFilePath);
-                });
-            }
+            LoadCurrentFolder();
         }
     }
 }
