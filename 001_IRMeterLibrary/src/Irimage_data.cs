@@ -93,7 +93,8 @@ namespace IRMeterLibrary
         /// <summary>
         /// Built lazily on first read. It converts each distinct AD value to a temperature, merges
         /// counts whose temperatures round to the same one-decimal string, and tracks the largest
-        /// count in maxTempcount. It stays empty until a render has filled listADN.
+        /// count in maxTempcount, counted afresh at each rebuild. It stays empty until a render
+        /// has filled listADN.
         /// </summary>
         public Dictionary<String, int> AdTempList
         {
@@ -101,6 +102,7 @@ namespace IRMeterLibrary
             {
                 if (adTempList.Count == 0)
                 {
+                    maxTempcount = 0;
                     Dictionary<float, int> adList1 = new Dictionary<float, int>();
                     foreach (var keypair1 in listADN)
                     {
@@ -236,12 +238,15 @@ namespace IRMeterLibrary
             adList.Clear();
             equalList.Clear();
             audioFile = null;
+            if (visibleImage != null) visibleImage.Dispose();
             visibleImage = null;
             userstr = "";
             userByres = null;
             colortype = -1;
             base.OpenImage(path);
 
+            if (fileHandle != 0)
+                FPGAFuntionClass.FPGA_close(fileHandle);
             fileHandle = FPGAFuntionClass.FPGA_open(path);
             userLevel = 0;
             userSpan = 0;
@@ -344,7 +349,16 @@ namespace IRMeterLibrary
                     case 8:
                         if (!InImage(type.pointer, type.length))
                             break;
-                        Bitmap tmp = this.DealVisibleLightImage(imagebytes, type.pointer, type.length);
+                        // The image is decoded and released; as for type 4, a decode error does not
+                        // stop the open.
+                        try
+                        {
+                            Bitmap tmp = this.DealVisibleLightImage(imagebytes, type.pointer, type.length);
+                            tmp.Dispose();
+                        }
+                        catch (Exception)
+                        {
+                        }
                         break;
                     case 9:
                         //yuv data
@@ -776,10 +790,11 @@ namespace IRMeterLibrary
 
                 }
                 lockBitmap.LockBits();
-                // Setting ColorType to 0 from inside a render re-enters RefreshBitmap while the
+                // Without a palette (CloseImage clears it) the render falls back to palette 0. It is
+                // set here directly, as setting ColorType would re-enter RefreshBitmap while the
                 // bitmap is locked.
                 if (selectcolortpye == null)
-                    ColorType = 0;
+                    selectcolortpye = Colordata.getColorData(colortype = 0);
 
                 int R_pixel = 0;    //Red
                 int G_pixel = 0;    //Green
@@ -1216,7 +1231,9 @@ namespace IRMeterLibrary
                     {
                         Console.WriteLine("接口保存文件错误：" + ex.Message);
                     }
-                    if (File.Exists(resfilename))
+                    // The companion copy is made only when the save succeeded and the name has an
+                    // extension dot (a name without one would be its own companion).
+                    if (iresult != 0 && File.Exists(resfilename) && resfilename.LastIndexOf(".") > resfilename.LastIndexOf("\\"))
                     {
                         //（4）再保存成功后，再将后缀为jpg的图片保存为后缀为hir的图片，与后缀为hir的图片合并（文件名要相同）
                         //将保存成功的文件修改为多媒体格式
@@ -1237,7 +1254,7 @@ namespace IRMeterLibrary
 
                         // After saving, a copy is written with the opposite extension (hir to jpg
                         // or jpg to hir) beside the file, replacing any existing copy. For other
-                        // extensions the name keeps no extension.
+                        // extensions the copy's name keeps no extension.
                         string filetype = resfilename.Substring(resfilename.LastIndexOf(".") + 1);
                         int index = resfilename.LastIndexOf("\\") + 1;
                         string path = resfilename.Substring(0, index);
@@ -1302,6 +1319,7 @@ namespace IRMeterLibrary
             if (fileHandle != 0)
             {
                 iRet = FPGAFuntionClass.FPGA_close(fileHandle);
+                fileHandle = 0;
                 if (irImage != null) irImage.Dispose();
                 if (visibleImage != null) visibleImage.Dispose();
                 irImage = null;
@@ -1326,9 +1344,7 @@ namespace IRMeterLibrary
         {
             MemoryStream ms = new MemoryStream();
             bmp.Save(ms, ImageFormat.Jpeg);
-            // GetBuffer returns the whole internal buffer, which can be longer than the written
-            // JPEG, and that full length is passed to the native save.
-            byte[] byteImage = ms.GetBuffer();
+            byte[] byteImage = ms.ToArray();
             ms.Close();
             return byteImage;
         }

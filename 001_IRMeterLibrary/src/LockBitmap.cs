@@ -90,8 +90,9 @@ namespace IRMeterLibrary
             }
             catch(Exception ex)
             {
-                // Rethrowing this way resets the stack trace. The lock flag stays true even if
-                // locking failed.
+                // Rethrowing this way resets the stack trace. A failed lock leaves the flag false,
+                // so a later call can lock again.
+                isLock = false;
                 throw ex;
             }
         }

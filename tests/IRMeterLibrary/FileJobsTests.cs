@@ -101,6 +101,11 @@ namespace Tests.IRMeterLibrary
             Assert.Equal(0.6f, marks.RectListData[0].Right);
             Assert.Equal(new ushort[] { 3, 4 }, marks.LineListData.ConvertAll(l => l.ID));
             Assert.Equal(2, marks.IRBaseData.UserColor);
+
+            // a name without an extension is saved as it is, with no companion copy
+            string plain = Path.Combine(dir.Path, "plain");
+            Assert.NotEqual(0, img.SaveAs(plain, null, null, 0));
+            Assert.Equal(new byte[] { 0xFF, 0xD8 }, File.ReadAllBytes(plain).Take(2));
         }
 
         [Fact]
@@ -111,6 +116,16 @@ namespace Tests.IRMeterLibrary
             Assert.Null(img.IrImage);
             Assert.Empty(img.AdList);
             Assert.Null(img.ColorArray);
+            Assert.Equal(0u, img.FileHandle);
+
+            // a new window renders through palette 0; a second close leaves another image's handle alone
+            img.SetLevel_Span(35f, 39f);
+            Assert.NotNull(img.IrImage);
+            Assert.Equal(0, img.ColorType);
+            var other = Open(new IrTestFile(), "other.hir");
+            float t = other.getPointTemp(3, 3);
+            Assert.Equal(-1, img.CloseImage());
+            Assert.Equal(t, other.getPointTemp(3, 3));
         }
 
         [Fact]

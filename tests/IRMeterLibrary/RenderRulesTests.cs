@@ -95,6 +95,11 @@ namespace Tests.IRMeterLibrary
             img.SetLevel_Span(35f, 39f);
             Assert.Equal(f.AD.Length, img.ColorStatistics.Sum());
             Assert.Equal(f.AD.Length, img.AdTempList.Values.Sum());
+
+            // another file on the same object counts its own peak: every AD differs there
+            img.OpenImage(new IrTestFile().Write(dir.Path, "distinct.hir"));
+            Assert.Equal(f.AD.Length, img.AdTempList.Values.Sum());
+            Assert.Equal(1, img.MaxTempCount);
         }
     }
 }
