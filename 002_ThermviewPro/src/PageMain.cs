@@ -77,9 +77,9 @@ namespace ThermviewPro
                the renaming of files or directories. */
             watcher.NotifyFilter = NotifyFilters.LastAccess | NotifyFilters.LastWrite
                | NotifyFilters.FileName | NotifyFilters.DirectoryName;
-            // Only *.Hir names raise events, so added or removed .jpg and .rephir files do not
-            // trigger a reload.
-            watcher.Filter = "*.Hir";
+            // Every name raises events; OnChanged reloads only for .Hir and .rephir files, so a
+            // deleted report leaves the list too.
+            watcher.Filter = "*.*";
 
             // Add event handlers.
             watcher.Changed += new FileSystemEventHandler(OnChanged);
@@ -134,10 +134,10 @@ namespace ThermviewPro
                 LastUpdateTime = now;
             }
 
-            // Reloads the folder stored in Common.CurrentFilePath, not the folder in the event
-            // path. This works because the watcher is only ever pointed at the currently selected
-            // folder.
-            LoadImg(Common.CurrentFilePath);
+            // Reloads the selected folder, not the folder in the event path, on the UI thread
+            // through the same cancel, wait and restart sequence as Refresh, so it never runs
+            // beside another load.
+            this.Dispatcher.Invoke(new Action(() => menurefresh_Click(null, null)));
           
 
         }
@@ -149,7 +149,9 @@ namespace ThermviewPro
         /// <param name="path">要读取影像的文件夹路径</param>
         public void LoadImg(string path)
         {
-      
+            // The load keeps the token it started with, so cancelling it still reaches it after
+            // a later load has put a fresh token in the field.
+            CancellationToken token = this.token;
             try
             {
 
@@ -393,14 +395,14 @@ namespace ThermviewPro
         }
 
         /// <summary>
-        /// Returns the dialog's SelectedPath whether or not the user confirmed. The folder is also
-        /// remembered as the starting point for the next dialog.
+        /// Returns the dialog's SelectedPath when the user confirmed, and "" when the dialog was
+        /// cancelled. A confirmed folder is also remembered as the starting point for the next dialog.
         /// </summary>
         private string SelectPath()
         {
             System.Windows.Forms.FolderBrowserDialog ofd = new System.Windows.Forms.FolderBrowserDialog();
             if (Common.LastTimeFilePath != null) ofd.SelectedPath = Common.LastTimeFilePath;
-            ofd.ShowDialog();
+            if (ofd.ShowDialog() != System.Windows.Forms.DialogResult.OK) return "";
             if (ofd.SelectedPath != null) Common.LastTimeFilePath = ofd.SelectedPath;
             return ofd.SelectedPath;
         }
@@ -684,6 +686,8 @@ namespace ThermviewPro
                     break;
                 case "menuDelete":
                     {
+                        // With no folder selected there is nothing to remove.
+                        if (fold == null) break;
                         // Removal goes ahead only when the folder has an active row (Type 0). A
                         // folder with no such row stays in the list.
                         string sql = string.Format("select * from Path where Path = '{0}' and Type = 0", SqlEscape(fold.Path));
