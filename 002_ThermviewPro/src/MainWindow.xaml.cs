@@ -603,6 +603,10 @@ namespace ThermviewPro
                 // progress 2 of lstRp.Count.
                 int count = 1;
 
+                // The worker keeps the page list it was started for, so a report opened meanwhile
+                // does not receive this report's pages.
+                PageRptList rptList = pagelist;
+
                 // Images are opened on a worker thread. Every WPF object is created through
                 // Dispatcher.Invoke, because pages and list entries must be built on the UI
                 // thread.
@@ -614,7 +618,7 @@ namespace ThermviewPro
 
                     {
 
-                        pagelist.pro.Show();
+                        rptList.pro.Show();
 
                     }));
 
@@ -664,7 +668,7 @@ namespace ThermviewPro
 
                                         page1.chk_Comment.IsChecked = item.IsShowComment;
 
-                                        page1.Delete += pagelist.pageRpt2_Delete;
+                                        page1.Delete += rptList.pageRpt2_Delete;
 
                                         ImageControl img2 = new ImageControl();
 
@@ -672,11 +676,11 @@ namespace ThermviewPro
 
                                         img2.Path = img;
 
-                                        pagelist.PageContentList.Add(img2, page1);
+                                        rptList.PageContentList.Add(img2, page1);
 
-                                        pagelist.lstImgList.Add(img2);
+                                        rptList.lstImgList.Add(img2);
 
-                                        pagelist.Progress(++count, lstRp.Count);
+                                        rptList.Progress(++count, lstRp.Count);
 
                                     }));
 
@@ -697,7 +701,7 @@ namespace ThermviewPro
 
                     // This final call forces the progress to its end even when some headers had no
                     // matching file or failed to open.
-                    pagelist.Progress(lstRp.Count, lstRp.Count);
+                    rptList.Progress(lstRp.Count, lstRp.Count);
                     #endregion
                 });
                 #endregion
@@ -2397,6 +2401,8 @@ namespace ThermviewPro
             cm.Placement = System.Windows.Controls.Primitives.PlacementMode.Bottom;
 
             // Closing the menu unchecks the help radio button, so it acts like a push button.
+            // The handler is removed first so repeated clicks keep only one subscription.
+            cm.Closed -= new RoutedEventHandler(cm_Closed);
             cm.Closed += new RoutedEventHandler(cm_Closed);
             cm.IsOpen = true;
         }
@@ -2459,9 +2465,9 @@ namespace ThermviewPro
 
             List<RPControl> lstRp = new List<RPControl>();
 
-            FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read);
+            using FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read);
 
-            BinaryReader br = new BinaryReader(fs, Encoding.Unicode);
+            using BinaryReader br = new BinaryReader(fs, Encoding.Unicode);
 
             Int32 length = (Int32)br.BaseStream.Length;
 

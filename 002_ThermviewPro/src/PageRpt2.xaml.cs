@@ -188,11 +188,9 @@ namespace ThermviewPro
                 var dt = d;
                 listViewData.Name = "D" + dt.Index.ToString();
                 listViewData.Index = dt.Key;
-                // Unlike the other lists, these values are not converted with Common.GetTemp and
-                // always carry a °C suffix, whatever Common.TempUnit is.
-                listViewData.AvgTemp = dt.Tempobj.AvgTemp.ToString("0.0") + "°C";
-                listViewData.MaxTemp = dt.Tempobj.MaxTemp.ToString("0.0") + "°C";
-                listViewData.MinTemp = dt.Tempobj.MinTemp.ToString("0.0") + "°C";
+                listViewData.AvgTemp = Common.GetTemp(dt.Tempobj.AvgTemp).ToString("0.0") + Common.TempUnit;
+                listViewData.MaxTemp = Common.GetTemp(dt.Tempobj.MaxTemp).ToString("0.0") + Common.TempUnit;
+                listViewData.MinTemp = Common.GetTemp(dt.Tempobj.MinTemp).ToString("0.0") + Common.TempUnit;
                 listViewData.RefTemp = Common.GetTemp(dt.Tempobj.Reflec);
                 listViewData.RefTempUnit = Common.TempUnit;
                 listViewData.Show_RefTemp = listViewData.RefTemp.ToString("0.0") + listViewData.RefTempUnit;
@@ -355,11 +353,11 @@ namespace ThermviewPro
                 // The ImgT box has no effect when checked or unchecked.
                 case "chk_ImgT":
                     break;
-                // The ItemT image has no Name, so RPT_Unchecked cannot find it and leaves it in
-                // place. It also shares the top of 320 with the other stacked sections, and
+                // The ItemT image shares the top of 320 with the other stacked sections, and
                 // DynamicLayout does not move it.
                 case "chk_ItemT":
                     System.Windows.Controls.Image img3 = new System.Windows.Controls.Image();
+                    img3.Name = "PART_ItemT";
                     BitmapImage bitmap = new BitmapImage(new Uri(@"pack://application:,,,/Resource/ItemT.png"));
                     img3.Source = bitmap;
 
@@ -570,6 +568,17 @@ namespace ThermviewPro
                 case "chk_ImgT":
                     break;
                 case "chk_ItemT":
+
+                    IEnumerator<DesignerComponent> enumerator6 = designer.GetEnumerator();
+
+                    while (enumerator6.MoveNext())
+                    {
+                        if ((enumerator6.Current.Content as FrameworkElement).Name == "PART_ItemT")
+                        {
+                            this.designer.Remove(enumerator6.Current);
+                            break;
+                        }
+                    }
                     break;
                 default:
                     break;

@@ -478,8 +478,8 @@ namespace ThermviewPro
                                 PageRpt2 p = null;
                                 // An image that was added but never selected has no page yet. A
                                 // temporary PageRpt2 is built just to read its default settings,
-                                // and it is not stored in PageContentList. If OpenImage fails, p
-                                // stays null and the following reads throw.
+                                // and it is not stored in PageContentList. If OpenImage fails,
+                                // the image is left out of the bundle.
                                 if (PageContentList.ContainsKey(lstImgList[j]))
                                 {
                                     p = PageContentList[lstImgList[j]] as PageRpt2;
@@ -497,6 +497,8 @@ namespace ThermviewPro
                                         irPic.CloseImage();
                                     }
                                 }
+                                if (p == null)
+                                    return;
                                 model.IsShowIR = (bool)p.chk_IR.IsChecked;
                                 model.IsShowVL = (bool)p.chk_VL.IsChecked;
                                 model.IsShowInfo = (bool)p.chk_INF.IsChecked;
@@ -946,8 +948,8 @@ namespace ThermviewPro
         public void InsertImg(string path, RPControl file, string savePath, FileMode mode = FileMode.Append)
         {
             //打开数据据源
-            FileStream infoSource = new FileStream(path, FileMode.Open, FileAccess.Read);
-            System.IO.BinaryReader reader = new System.IO.BinaryReader(infoSource, Encoding.Default);
+            using FileStream infoSource = new FileStream(path, FileMode.Open, FileAccess.Read);
+            using System.IO.BinaryReader reader = new System.IO.BinaryReader(infoSource, Encoding.Default);
          
             file.Length = (Int32)reader.BaseStream.Length;
             file.Name = Path.GetFileName(path);
@@ -956,8 +958,8 @@ namespace ThermviewPro
             // FileMode.Create truncates the target, so the cover entry must be written this way
             // first and every later image written with FileMode.Append. Swapping the order would
             // leave only the last entry in the bundle.
-            FileStream copyTarget = new FileStream(savePath, mode);
-            System.IO.BinaryWriter write = new System.IO.BinaryWriter(copyTarget,Encoding.Unicode);
+            using FileStream copyTarget = new FileStream(savePath, mode);
+            using System.IO.BinaryWriter write = new System.IO.BinaryWriter(copyTarget,Encoding.Unicode);
             write.Write(m_bt, 0, m_bt.Length);
             m_bt = new byte[reader.BaseStream.Length];
             reader.Read(m_bt, 0, m_bt.Length);
@@ -1340,6 +1342,7 @@ namespace ThermviewPro
                         Bitmap bitSaveIR = (Bitmap)irPicSaveIR.GetIRDrawImage().Clone();
                         string fileSaveIR = pathSaveIR + "\\" + fileNameSaveIR + "_IR.jpg";
                         bitSaveIR.Save(fileSaveIR);
+                        bitSaveIR.Dispose();
                         irPicSaveIR.CloseImage();
                         string msgSaveIR = this.FindResource("msgSaveOK") as string;
                         MessageBox.Show(msgSaveIR + "\r\n" + fileSaveIR);
@@ -1362,13 +1365,14 @@ namespace ThermviewPro
                             Bitmap bitSaveVis = (Bitmap)irPicSaveVis.VisibleImage.Clone();
                             string fileSaveVis = pathSaveVis + "\\" + fileNameSaveVis + "_DIG.jpg";
                             bitSaveVis.Save(fileSaveVis);
+                            bitSaveVis.Dispose();
                             irPicSaveVis.CloseImage();
                             string msgSaveDIG = this.FindResource("msgSaveOK") as string;
                             MessageBox.Show(msgSaveDIG + "\r\n" + fileSaveVis);
                         }
                         else
                         {
-
+                            irPicSaveVis.CloseImage();
                             string msgSaveDIG = this.FindResource("msgNoExist") as string;
                             MessageBox.Show(msgSaveDIG);
 
@@ -1435,6 +1439,7 @@ namespace ThermviewPro
                             TxtHelper.dt2txt(t1, fileName1, false);
                             Dispatcher.BeginInvoke((Action)(() =>
                             {
+                                irPicSaveData.CloseImage();
                                 pro.Close();
                                 string msg = this.FindResource("msgSaveOK") as string;
                                 MessageBox.Show(msg + "\r\n" + fileName1);
