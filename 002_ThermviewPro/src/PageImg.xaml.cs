@@ -123,10 +123,10 @@ namespace ThermviewPro
             maxAnalysis1.Num = Common.GetTemp(irPic.IRImageLibrary.RectMaxTemp);
             
             minAnalysis1.MinNum = Common.GetTemp(irPic.IRImageLibrary.RectMinTemp);
-            // The upper isotherm bound starts 0.05 above the image minimum, so the two bounds can
-            // never be equal.
+            // The upper isotherm bound starts 0.05 above the image minimum and the lower one ends
+            // 0.05 below the image maximum, so the two bounds can never be equal.
             maxAnalysis1.MinNum = Common.GetTemp(irPic.IRImageLibrary.RectMinTemp + 0.05f);
-            minAnalysis1.MaxNum = Common.GetTemp(irPic.IRImageLibrary.RectMaxTemp);
+            minAnalysis1.MaxNum = Common.GetTemp(irPic.IRImageLibrary.RectMaxTemp - 0.05f);
             maxAnalysis1.MaxNum = Common.GetTemp(irPic.IRImageLibrary.RectMaxTemp);
 
             minAnalysis1.numChange += new TextNum.NumChange(minAnalysis1_NumChange);
@@ -255,8 +255,16 @@ namespace ThermviewPro
             lbl2.Content = irPic.IRImageLibrary.FilePara.Serial_Num.Replace('\0', ' ').TrimEnd('\0');
 
             lbl3.Content = irPic.IRImageLibrary.FilePara.IR_Width.ToString() + "*" + irPic.IRImageLibrary.FilePara.IR_Height.ToString();
-            DateTime dirInfo = DateTime.ParseExact(irPic.IRImageLibrary.FilePara.Save_Time, "yyyyMMddHHmmss", CultureInfo.CurrentCulture);
-            lbl5.Content = dirInfo.ToString().Trim();
+            // As on load, a Save_Time that does not parse as yyyyMMddHHmmss shows as "---".
+            try
+            {
+                DateTime dirInfo = DateTime.ParseExact(irPic.IRImageLibrary.FilePara.Save_Time, "yyyyMMddHHmmss", CultureInfo.CurrentCulture);
+                lbl5.Content = dirInfo.ToString().Trim();
+            }
+            catch
+            {
+                lbl5.Content = "---";
+            }
             // The isotherm box handlers are detached while the boxes are refreshed, so setting Num
             // here does not trigger EquAnalysisUpdata. They are reattached at the end.
             minAnalysis1.numChange -= new TextNum.NumChange(minAnalysis1_NumChange);
@@ -268,7 +276,7 @@ namespace ThermviewPro
 
             minAnalysis1.MinNum = Common.GetTemp(irPic.IRImageLibrary.RectMinTemp);
             maxAnalysis1.MinNum = Common.GetTemp(irPic.IRImageLibrary.RectMinTemp+0.05f);
-            minAnalysis1.MaxNum = Common.GetTemp(irPic.IRImageLibrary.RectMaxTemp);
+            minAnalysis1.MaxNum = Common.GetTemp(irPic.IRImageLibrary.RectMaxTemp - 0.05f);
             maxAnalysis1.MaxNum = Common.GetTemp(irPic.IRImageLibrary.RectMaxTemp);
             minAnalysis1.numChange += new TextNum.NumChange(minAnalysis1_NumChange);
             maxAnalysis1.numChange += new TextNum.NumChange(maxAnalysis1_NumChange);
@@ -313,10 +321,12 @@ namespace ThermviewPro
                 int h = irImage.IrImage.Height;
                 // The pixel export runs on a worker thread. The width and height, the library
                 // reference, the path and the filter index are read beforehand, and progress
-                // updates and closing the window are posted back to the UI thread through the
-                // Dispatcher.
+                // updates and closing the window (with the error shown if the export fails) are
+                // posted back to the UI thread through the Dispatcher.
                 Task.Factory.StartNew(()=>
                 {
+                    try
+                    {
                         System.Data.DataTable dt = new System.Data.DataTable("");
                         for (int i = 0; i < w; i++)
                             dt.Columns.Add(new System.Data.DataColumn());
@@ -357,6 +367,15 @@ namespace ThermviewPro
                             pro.Close();
 
                         }));
+                    }
+                    catch (Exception ex)
+                    {
+                        this.Dispatcher.BeginInvoke(new Action(() =>
+                        {
+                            pro.Close();
+                            System.Windows.MessageBox.Show(ex.Message);
+                        }));
+                    }
                 });
             }
         }
@@ -394,7 +413,9 @@ namespace ThermviewPro
                     Graphics gp = Graphics.FromImage(saveImage);
                     gp.DrawImage(b, new System.Drawing.Rectangle(0, 0, newWidth, newHeight), new System.Drawing.Rectangle(0, (irPic.Height - newHeight) / 2, newWidth, newHeight), GraphicsUnit.Pixel);
                     gp.Dispose();
+                    b.Dispose();
                     System.Windows.Forms.Clipboard.SetImage(saveImage);
+                    saveImage.Dispose();
                 }
                 else
                 {
@@ -406,7 +427,9 @@ namespace ThermviewPro
                     Graphics gp = Graphics.FromImage(saveImage);
                     gp.DrawImage(b, new System.Drawing.Rectangle(0, 0, newWidth, newHeight), new System.Drawing.Rectangle((irPic.Width - newWidth) / 2, 0, newWidth, newHeight), GraphicsUnit.Pixel);
                     gp.Dispose();
+                    b.Dispose();
                     System.Windows.Forms.Clipboard.SetImage(saveImage);
+                    saveImage.Dispose();
                 }
 
             }
@@ -449,7 +472,9 @@ namespace ThermviewPro
                         Graphics gp = Graphics.FromImage(saveImage);
                         gp.DrawImage(b, new System.Drawing.Rectangle(0, 0, newWidth, newHeight), new System.Drawing.Rectangle(0, (irPic.Height - newHeight) / 2, newWidth, newHeight), GraphicsUnit.Pixel);
                         gp.Dispose();
-                        saveImage.Save(sf.FileName);
+                        b.Dispose();
+                        saveImage.Save(sf.FileName, ImageFormat.Jpeg);
+                        saveImage.Dispose();
                     }
                     else
                     {
@@ -461,7 +486,9 @@ namespace ThermviewPro
                         Graphics gp = Graphics.FromImage(saveImage);
                         gp.DrawImage(b, new System.Drawing.Rectangle(0, 0, newWidth, newHeight), new System.Drawing.Rectangle((irPic.Width - newWidth) / 2, 0, newWidth, newHeight), GraphicsUnit.Pixel);
                         gp.Dispose();
-                        saveImage.Save(sf.FileName);
+                        b.Dispose();
+                        saveImage.Save(sf.FileName, ImageFormat.Jpeg);
+                        saveImage.Dispose();
                     }
 
                 }
@@ -1695,13 +1722,14 @@ namespace ThermviewPro
             try
             {
                 irPic.SaveImage();
+                IsSaved = true;
             }
             catch (Exception ex)
             {
                 logging log = new logging();
                 log.WriterLine(ex.Message, true);
+                System.Windows.MessageBox.Show(ex.Message);
             }
-            IsSaved = true;
         }
 
         private void cbo_Analysis1_SelectionChanged_1(object sender, SelectionChangedEventArgs e)
@@ -1779,7 +1807,7 @@ namespace ThermviewPro
         }
         void maxAnalysis1_NumChange()
         {
-            minAnalysis1.MaxNum = Common.GetTemp(Common.SetTemp(maxAnalysis1.Num));
+            minAnalysis1.MaxNum = Common.GetTemp(Common.SetTemp(maxAnalysis1.Num) - 0.05f);
             if (chk_Analysis1.IsChecked == true)
             {
                 EquAnalysisUpdata();
