@@ -131,10 +131,11 @@ namespace ThermviewPro
         /// </summary>
         public void CreatExcel(MainWindow mainWindow,string SavePath)
         {
+            FileStream fileStream = null;
             try
             {
                 // FileMode.Create replaces any existing file at this path.
-                FileStream fileStream = new FileStream(SavePath, FileMode.Create);
+                fileStream = new FileStream(SavePath, FileMode.Create);
 
                 workbook = new XSSFWorkbook();
                 POIXMLProperties xmlProps = ((XSSFWorkbook)workbook).GetProperties();
@@ -288,9 +289,9 @@ namespace ThermviewPro
                                 progressDelegate(1, mainWindow.pagelist.lstImgList.Count);
                             }
                         }));
-                // Counts sheets for progress reporting. Image pages start at index 1 because index
-                // 0 is the cover.
-                int pageNum = 1;//1--封面；1以上--其他
+                // Counts finished sheets for progress reporting, cover included. The cover is sheet
+                // 1, so the first image page (index 1 in lstImgList) is sheet 2.
+                int pageNum = 2;//1--封面；1以上--其他
                 for (int i = 1; i < mainWindow.pagelist.lstImgList.Count; i++)
                 {
                     // Each image sheet starts its layout from row 0. Every Insert method advances
@@ -402,8 +403,8 @@ namespace ThermviewPro
 
                     //大点的文件耗时较长
                     Thread.Sleep(10);
-                    // Matches i, so the progress count for this sheet equals its position in
-                    // lstImgList.
+                    // Stays at i + 1, so the progress count for this sheet is the number of sheets
+                    // finished so far, cover included.
                     pageNum++;
                 }
 
@@ -427,6 +428,11 @@ namespace ThermviewPro
                     progressDelegate(mainWindow.pagelist.lstImgList.Count, mainWindow.pagelist.lstImgList.Count);
                 }
                 System.Windows.MessageBox.Show(ex.Message);
+            }
+            finally
+            {
+                if (fileStream != null)
+                    fileStream.Close();
             }
         }
 
@@ -1034,10 +1040,12 @@ namespace ThermviewPro
             // Copying into a new bitmap before saving gives a plain bitmap that the GDI JPEG
             // encoder can always write. The bytes are then stored as JPEG, which matches the
             // picture type passed to AddPicture.
-            System.Drawing.Bitmap outBmp = new System.Drawing.Bitmap(bmp, newWidth, newHeight);
-            System.IO.MemoryStream memStream = new System.IO.MemoryStream();
-            outBmp.Save(memStream, System.Drawing.Imaging.ImageFormat.Jpeg);
-            matByt = memStream.GetBuffer();
+            using (System.Drawing.Bitmap outBmp = new System.Drawing.Bitmap(bmp, newWidth, newHeight))
+            using (System.IO.MemoryStream memStream = new System.IO.MemoryStream())
+            {
+                outBmp.Save(memStream, System.Drawing.Imaging.ImageFormat.Jpeg);
+                matByt = memStream.ToArray();
+            }
             return matByt;
         }
     }

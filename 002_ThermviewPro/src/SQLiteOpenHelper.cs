@@ -96,6 +96,9 @@ namespace ThermviewPro
                     string sql1 = "CREATE TABLE if not exists Version (ID INTEGER PRIMARY KEY AUTOINCREMENT,Version INT NOT NULL)";
                     System.Data.SQLite.SQLiteCommand command1 = new System.Data.SQLite.SQLiteCommand(sql1, con);
                     command1.ExecuteNonQuery();
+                    command.Dispose();
+                    command1.Dispose();
+                    con.Close();
                     //写入数据
                     string sql2 = string.Format("Insert into Version (Version) values ({0})", newVersion);
                     DBUtility.DbHelperSQLite.ExecuteSql(sql2); 
