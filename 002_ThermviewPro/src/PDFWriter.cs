@@ -145,7 +145,7 @@ namespace ThermviewPro
                         if (pg.chk_Data.IsChecked == true)
                             DrawTable();
                         if (progressDelegate != null)
-                            progressDelegate(i, count);
+                            progressDelegate(i + 1, count);
                         irbox.CloseImage();
                     }));
                     Thread.Sleep(10);
