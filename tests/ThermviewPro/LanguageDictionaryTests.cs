@@ -20,9 +20,9 @@ namespace Tests.ThermviewPro
         private static string ProgramDir()
         {
             DirectoryInfo d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (!Directory.Exists(Path.Combine(d.FullName, "002_ThermviewPro")))
+            while (!File.Exists(Path.Combine(d.FullName, "ThermviewPro", "ThermviewPro.csproj")))
                 d = d.Parent;
-            return Path.Combine(d.FullName, "002_ThermviewPro");
+            return Path.Combine(d.FullName, "ThermviewPro");
         }
 
         private static IEnumerable<string> Keys(string xamlFile)
