@@ -1,2 +1,0 @@
-// Named in usings (QuitWindow.cs, SaveWindow.cs); it holds no types.
-namespace IRImageLib { }
