@@ -85,8 +85,7 @@ namespace ThermviewPro
                     Directory.CreateDirectory(path);
 
                     System.Data.SQLite.SQLiteConnection.CreateFile(this.strFileName);
-                    System.Data.SQLite.SQLiteConnection con = null;
-                    con = new System.Data.SQLite.SQLiteConnection(string.Format("Data Source={0};Version=3;", this.strFileName));
+                    System.Data.SQLite.SQLiteConnection con = new System.Data.SQLite.SQLiteConnection(string.Format("Data Source={0};Version=3;", this.strFileName));
                     con.Open();
                     //创建表
                     string sql = "CREATE TABLE Path (ID INTEGER PRIMARY KEY AUTOINCREMENT,Name Text NOT NULL,Path Text NOT NULL,Type Int NOT NULL,Time DATETIME)";

@@ -167,7 +167,7 @@ namespace Tests.IRMeterLibrary
             Assert.Equal(20f, img.getPointTemp(0, 0), 2);
 
             // old files without fusion zoom: known sensor sizes get substitutes, others stay invalid
-            var big = new IrTestFile { Width = 160, Height = 120, MixIRZoom = 0, MixVisibleZoom = 65535 };
+            var big = new IrTestFile { Width = 160, Height = 120, MixIRZoom = 0, MixVisibleZoom = ushort.MaxValue };
             big.AD = new ushort[160 * 120];
             for (int i = 0; i < big.AD.Length; i++) big.AD[i] = (ushort)(1000 + i % 300);
             img = Open(big, "old.hir");

@@ -55,11 +55,11 @@ namespace Tests.IRMeterLibrary
             Assert.Equal(midExpected, img.RectMidTemp, 2);
 
             // lower emissivity with a cold surround raises the object temperature (fourth-power law)
-            float ad = img.PointToAD(3, 3);
+            int ad = img.PointToAD(3, 3);
             float apparent = img.getPointTemp(3, 3);
-            double k = Math.Pow((Math.Pow(apparent + 273.15, 4) - 0.2 * Math.Pow(0 + 273.15, 4)) / 0.8, 0.25) - 273.15;
-            Assert.Equal(k, img.getSpotTemp_para(3, 3, 0.8f, 0, 0, 20, 0.5f, 0), 2);
-            Assert.True(img.getSpotTemp_para((int)ad, 1, 100, 0, 10, 0.9f, 20) > apparent + 1, "cold humid air between hides some of the heat");
+            double expected = Math.Pow((Math.Pow(apparent + 273.15, 4) - 0.2 * Math.Pow(0 + 273.15, 4)) / 0.8, 0.25) - 273.15;
+            Assert.Equal(expected, img.getSpotTemp_para(3, 3, 0.8f, 0, 0, 20, 0.5f, 0), 2);
+            Assert.True(img.getSpotTemp_para(ad, 1, 100, 0, 10, 0.9f, 20) > apparent + 1, "cold humid air between hides some of the heat");
 
             var pts = new List<PointF> { new PointF(1, 0), new PointF(2, 0), new PointF(3, 0), new PointF(99, 99) };
             var r = img.getRectTemp(pts, 1, 0, 0, 20, 0.5f, 20);
