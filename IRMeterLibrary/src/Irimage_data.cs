@@ -103,19 +103,19 @@ namespace IRMeterLibrary
                 if (adTempList.Count == 0)
                 {
                     maxTempcount = 0;
-                    Dictionary<float, int> adList1 = new Dictionary<float, int>();
-                    foreach (var keypair1 in listADN)
+                    Dictionary<float, int> tempCounts = new Dictionary<float, int>();
+                    foreach (var adCount in listADN)
                     {
-                        float temp = getSpotTemp(keypair1.Key);
-                        if (!adList1.ContainsKey(temp))
-                            adList1.Add(temp, keypair1.Value);
+                        float temp = getSpotTemp(adCount.Key);
+                        if (!tempCounts.ContainsKey(temp))
+                            tempCounts.Add(temp, adCount.Value);
                         else
-                            adList1[temp] += keypair1.Value;
+                            tempCounts[temp] += adCount.Value;
                     }
-                    foreach (var keypair in adList1)
+                    foreach (var keypair in tempCounts)
                     {
-                        float ad = keypair.Key;
-                        String key_val = ad.ToString("F1");
+                        float temperature = keypair.Key;
+                        String key_val = temperature.ToString("F1");
                         if (!adTempList.ContainsKey(key_val))
                         {
                             adTempList.Add(key_val, keypair.Value);
@@ -263,22 +263,20 @@ namespace IRMeterLibrary
                 IR160struct.Type_Data_t type = (IR160struct.Type_Data_t)BytesToStruct(imagebytes,
                                 typeof(IR160struct.Type_Data_t), nowdatanum);//Type Data
                 nowdatanum += Marshal.SizeOf(type);
-                int begin;
                 switch (type.type)
                 {
                     case 0://IR Data
                         if (!InImage(type.pointer, Marshal.SizeOf(typeof(IR160struct.IR_Header_t))))
                             break;
                         IR_head = (IR160struct.IR_Header_t)BytesToStruct(imagebytes, typeof(IR160struct.IR_Header_t), type.pointer);//IR HEAD
-                        begin = IR_head.Emiss;
                         // Header temperatures are stored as tenths of a degree with an offset of
-                        // 100, so a stored 1250 becomes 125/10... that is, 1250/10 - 100 = 25.0.
+                        // 100, so a stored 1250 becomes 1250/10 - 100 = 25.0.
                         levelSpanMaxTemp = IR_head.Max_Temp / 10f - 100;
                         levelSpanMinTemp = IR_head.Min_Temp / 10f - 100;
                         // The raw 16-bit AD samples start 1792 bytes past the section pointer.
                         // AdToBmp reads them from irStartIndex two bytes at a time.
                         irStartIndex = type.pointer + 1792;
-                        switch ((Int16)IR_head.Temp_Range)
+                        switch (IR_head.Temp_Range)
                         {
 
                             case 0x00:
@@ -521,14 +519,14 @@ namespace IRMeterLibrary
         /// <param name="mode"></param>
         public void UpataEqualTemp(int index, bool enable, float temp1, float temp2, Color color, EqualTempObj.EqualMode mode)
         {
-            EqualTempObj tmp = GetEqualTempObj(index);
-            if (tmp != null)
+            EqualTempObj equalTempObj = GetEqualTempObj(index);
+            if (equalTempObj != null)
             {
-                tmp.Enable = enable;
-                tmp.Color = color;
-                tmp.Mode = mode;
-                tmp.Temp1 = temp1;
-                tmp.Temp2 = temp2;
+                equalTempObj.Enable = enable;
+                equalTempObj.Color = color;
+                equalTempObj.Mode = mode;
+                equalTempObj.Temp1 = temp1;
+                equalTempObj.Temp2 = temp2;
                 UpataEqualTemp();
 
             }
@@ -554,11 +552,11 @@ namespace IRMeterLibrary
         /// <returns></returns>
         public EqualTempObj GetEqualTempObj(int index)
         {
-            EqualTempObj tmp = null;
+            EqualTempObj equalTempObj = null;
             // An index at or beyond Count returns null. A negative index is not checked here.
             if (equalList.Count > index)
-                tmp = equalList[index];
-            return tmp;
+                equalTempObj = equalList[index];
+            return equalTempObj;
         }
 
         public int EqualTempObjCount
@@ -615,8 +613,7 @@ namespace IRMeterLibrary
                 int minAD = TempToAD(minTemp);
                 // The window is given to the renderer as a level (the AD value at minTemp) and a
                 // span (the AD distance up to maxTemp).
-                int span_tmp = maxAD - minAD;
-                SetLevel_Span(minAD, span_tmp);
+                SetLevel_Span(minAD, maxAD - minAD);
 
                 if (IrLevelSpanEvent != null)
                     IrLevelSpanEvent(fileHandle, filename, maxTemp, minTemp);
@@ -757,12 +754,12 @@ namespace IRMeterLibrary
             // The scale here is 255/span, while AdToBmp uses 256/span with rounding, so an index
             // from this method can differ by one from the rendered pixel colour. A span of 0 makes
             // the division produce Infinity or NaN before the cast.
-            int tmp = (int)((TempToAD(temp) - level) * 255.0 / span); ;
-            if (tmp >= ColorStatistics.Length)
-                tmp = ColorStatistics.Length - 1;
-            else if (tmp < 0)
-                tmp = 0;
-            return tmp;
+            int colorIndex = (int)((TempToAD(temp) - level) * 255.0 / span); ;
+            if (colorIndex >= ColorStatistics.Length)
+                colorIndex = ColorStatistics.Length - 1;
+            else if (colorIndex < 0)
+                colorIndex = 0;
+            return colorIndex;
 
         }
         #endregion
@@ -811,9 +808,9 @@ namespace IRMeterLibrary
                 // later renders with a different window do not count pixels twice.
                 if (listADN.Count == 0)
                     cal_ADN = true;
-                for (int height = 0; height < headdata.IR_Height; height++)
+                for (int y = 0; y < headdata.IR_Height; y++)
                 {
-                    for (int width = 0; width < headdata.IR_Width; width++)
+                    for (int x = 0; x < headdata.IR_Width; x++)
                     {
                         UInt16 AD;
                         // The first render reads samples from the file bytes and caches them in
@@ -828,19 +825,19 @@ namespace IRMeterLibrary
                             else
                                 break;
                             adList.Add(AD);
-                            if (AD != 65535)
+                            if (AD != UInt16.MaxValue)
                             {
                                 if (AD > rectMaxAD)
                                 {
                                     rectMaxAD = AD;
-                                    rectMaxtempPoint.X = width;
-                                    rectMaxtempPoint.Y = height;
+                                    rectMaxtempPoint.X = x;
+                                    rectMaxtempPoint.Y = y;
                                 }
                                 if (AD < rectMinAD)
                                 {
                                     rectMinAD = AD;
-                                    rectMintempPoint.X = width;
-                                    rectMintempPoint.Y = height;
+                                    rectMintempPoint.X = x;
+                                    rectMintempPoint.Y = y;
                                 }
                             }
                         }
@@ -865,9 +862,9 @@ namespace IRMeterLibrary
                         if (colorIndex < 0)
                             colorIndex = 0;
                         //获取R G B
-                        R_pixel = (int)selectcolortpye[colorIndex, 0];
-                        G_pixel = (int)selectcolortpye[colorIndex, 1];
-                        B_pixel = (int)selectcolortpye[colorIndex, 2];
+                        R_pixel = selectcolortpye[colorIndex, 0];
+                        G_pixel = selectcolortpye[colorIndex, 1];
+                        B_pixel = selectcolortpye[colorIndex, 2];
                         if (isColorStatistics)
                             cloorStatistics(colorIndex);
                         Color color = Color.FromArgb(R_pixel, G_pixel, B_pixel);
@@ -898,7 +895,7 @@ namespace IRMeterLibrary
                             }
                         }
 
-                        lockBitmap.SetPixel(width, height, color);
+                        lockBitmap.SetPixel(x, y, color);
 
                         imageIndex++;
 
@@ -928,8 +925,8 @@ namespace IRMeterLibrary
                 // An emissivity of 0 falls back to the header value (stored as hundredths).
                 if (emiss == 0f)
                     emiss = IR_head.Emiss / 100f;
-                int maxTemp = -900000;
-                int minTemp = 900000;
+                int maxAD = -900000;
+                int minAD = 900000;
                 PointF maxTempPoint = new PointF();
                 PointF minTempPoint = new PointF();
                 long allAD = 0;
@@ -955,14 +952,14 @@ namespace IRMeterLibrary
                     int AD = 0;
                     if (adList.Count > index)
                         AD = adList[index];
-                    if (AD > maxTemp)
+                    if (AD > maxAD)
                     {
-                        maxTemp = AD;
+                        maxAD = AD;
                         maxTempPoint = point;
                     }
-                    if (AD < minTemp)
+                    if (AD < minAD)
                     {
-                        minTemp = AD;
+                        minAD = AD;
                         minTempPoint = point;
                     }
                     allAD += AD;
@@ -976,12 +973,12 @@ namespace IRMeterLibrary
                 // filled in.
                 if (fileHandle != 0)
                 {
-                    float Temp1 = getSpotTemp_para(maxTemp, emiss, dist, offset, env, humid, reflec);
-                    float Temp2 = getSpotTemp_para(minTemp, emiss, dist, offset, env, humid, reflec);
-                    float Temp_avg = getSpotTemp_para(avgAD, emiss, dist, offset, env, humid, reflec);
-                    tempobj.MaxTemp = Temp1;
-                    tempobj.MinTemp = Temp2;
-                    tempobj.AvgTemp = Temp_avg;
+                    float maxTemp = getSpotTemp_para(maxAD, emiss, dist, offset, env, humid, reflec);
+                    float minTemp = getSpotTemp_para(minAD, emiss, dist, offset, env, humid, reflec);
+                    float avgTemp = getSpotTemp_para(avgAD, emiss, dist, offset, env, humid, reflec);
+                    tempobj.MaxTemp = maxTemp;
+                    tempobj.MinTemp = minTemp;
+                    tempobj.AvgTemp = avgTemp;
                     tempobj.MaxTempPoint = maxTempPoint;
                     tempobj.MinTempPoint = minTempPoint;
                     tempobj.Dist = dist;
@@ -1021,14 +1018,14 @@ namespace IRMeterLibrary
                 return selectcolortpye;
             }
         }
-        private void cloorStatistics(int num)
+        private void cloorStatistics(int colorIndex)
         {
-            int temp = colorStatistics[num] + 1;
-            colorStatistics[num] = temp;
+            int count = colorStatistics[colorIndex] + 1;
+            colorStatistics[colorIndex] = count;
 
-            if (temp > colorStatisticsMaxNumber)
+            if (count > colorStatisticsMaxNumber)
             {
-                colorStatisticsMaxNumber = temp;
+                colorStatisticsMaxNumber = count;
             }
 
         }
@@ -1143,7 +1140,7 @@ namespace IRMeterLibrary
                 // 640x480 image with a 160x120 sensor keeps 640x480.
                 if (imagetype == 0 || imagetype == 3)
                 {
-                    if (headdata.SaveAs_JPEG_Width != 0 && headdata.SaveAs_JPEG_Height != 0 && headdata.SaveAs_JPEG_Width != 65535 && headdata.SaveAs_JPEG_Height != 65535)
+                    if (headdata.SaveAs_JPEG_Width != 0 && headdata.SaveAs_JPEG_Height != 0 && headdata.SaveAs_JPEG_Width != UInt16.MaxValue && headdata.SaveAs_JPEG_Height != UInt16.MaxValue)
                     {
                         currentWidth = headdata.SaveAs_JPEG_Width;
                         currentHeight = headdata.SaveAs_JPEG_Height;
@@ -1199,11 +1196,9 @@ namespace IRMeterLibrary
                 byte[] bytes = Bitmap2Bytes(bmp);
                 if (bytes.Length != 0)
                 {
-                    bool exist = false;
                     string resfilename = _fileName;
                     if (File.Exists(_fileName))
                     {
-                        exist = true;
                         //（2）去除只读属性
                         try
                         {
@@ -1267,18 +1262,18 @@ namespace IRMeterLibrary
                         {
                             name = name + ".hir";
                         }
-                        string filename2 = path + name;
+                        string companionFileName = path + name;
                         try
                         {
-                            if (File.Exists(filename2))
+                            if (File.Exists(companionFileName))
                             {
                                 //2.1、去除只读属性
                                 try
                                 {
-                                    FileAttributes attributes = File.GetAttributes(filename2);
+                                    FileAttributes attributes = File.GetAttributes(companionFileName);
                                     if ((attributes & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
                                     {
-                                        File.SetAttributes(filename2, FileAttributes.Normal);
+                                        File.SetAttributes(companionFileName, FileAttributes.Normal);
                                     }
 
                                 }
@@ -1288,10 +1283,10 @@ namespace IRMeterLibrary
                                 }
 
 
-                                File.Delete(filename2);
+                                File.Delete(companionFileName);
                             }
 
-                            File.Copy(resfilename, filename2);
+                            File.Copy(resfilename, companionFileName);
                         }
 
                         catch (Exception ex)
