@@ -31,13 +31,12 @@ namespace IRMeterLibrary
             fs.Close();
             fs.Dispose();
             //读最后的4位 读取存储的结构体的实际长度
-            int _filelen = imagebytes.Length;
+            int fileLength = imagebytes.Length;
             // The last 4 bytes hold the offset of the header record; a file shorter than 4 bytes
             // throws IndexOutOfRangeException here.
-            byte[] lenbytes = new byte[4] { imagebytes[_filelen - 4], imagebytes[_filelen - 3], imagebytes[_filelen - 2], imagebytes[_filelen - 1] };
+            byte[] lenbytes = new byte[4] { imagebytes[fileLength - 4], imagebytes[fileLength - 3], imagebytes[fileLength - 2], imagebytes[fileLength - 1] };
             //获取长度
-            int length = System.BitConverter.ToInt32(lenbytes, 0);
-            nowdatanum = length;
+            nowdatanum = System.BitConverter.ToInt32(lenbytes, 0);
             // The header is read at the stored offset, so the offset plus the struct size must fit
             // inside the file or Marshal.Copy throws.
             headdata = (IR160struct.File_Para_t)this.BytesToStruct(imagebytes, typeof(IR160struct.File_Para_t), nowdatanum);
@@ -120,8 +119,7 @@ namespace IRMeterLibrary
             // The stream is left open because GDI+ needs the source stream for as long as the
             // Bitmap is alive.
             MemoryStream stream = new MemoryStream(viewimagedata);
-            Bitmap venviewbit = new Bitmap(stream);//解析的可见光图片
-            return venviewbit;
+            return new Bitmap(stream);//解析的可见光图片
         }
         protected byte[] CustomData(byte[] imagbyte, int startnum, int length)
         {
