@@ -31,24 +31,21 @@ namespace IRMeterLibrary
         public static float CentigradeToFahrenheit(float temp)
         {
             // 32 + C*1.8 is computed in double, then narrowed. For example, 100 gives 212.
-            float res = (float)(32 + temp * 1.8);
-            return res;
+            return (float)(32 + temp * 1.8);
         }
         /// <summary>
         /// 摄氏度转开尔文
         /// </summary>
         public static float CentigradeToKelvin(float temp)
         {
-            float res = (float)(temp + 273.15);
-            return res;
+            return (float)(temp + 273.15);
         }
         /// <summary>
         /// 开尔文转摄氏度
         /// </summary>
         public static float KelvinToCentigrade(float temp)
         {
-            float res = (float)(temp - 273.15);
-            return res;
+            return (float)(temp - 273.15);
         }
         /// <summary>
         /// 华氏度转摄氏度
@@ -56,8 +53,7 @@ namespace IRMeterLibrary
         public static float FahrenheitToCentigrade(float temp)
         {
             // This is the inverse of the formula above. For example, 212 gives 100.
-            float res = (float)((temp - 32) / 1.8);
-            return res;
+            return (float)((temp - 32) / 1.8);
         }
 
     }
