@@ -38,8 +38,7 @@ namespace IRMeterLibrary
         {
             List<byte> _UserBytes = new List<byte>();
             int _UserBasicsize = IR_UserData_tools.StructSize(userbasic.GetType());
-            byte[] tmpbyte = BitConverter.GetBytes(_UserBasicsize);
-            _UserBytes.AddRange(tmpbyte);
+            _UserBytes.AddRange(BitConverter.GetBytes(_UserBasicsize));
             int _count = 0;
             IR_User_Struct _ir_User_point = new IR_User_Struct();
             IR_User_Struct _ir_User_line = new IR_User_Struct();
