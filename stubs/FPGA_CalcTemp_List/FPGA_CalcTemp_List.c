@@ -99,12 +99,12 @@ uint32_t FPGA_open(const char *name)
     long samples = (long)h->width * h->height;
     if (h->irPointer < 0 || samples == 0 || !fits(h, h->irPointer, AD_START + samples * 2)) { freeHandle(h); return 0; }
     memcpy(&h->head, h->file + h->irPointer, IR_HEADER_SIZE);
-    h->minAD = 65535;
+    h->minAD = UINT16_MAX;
     h->maxAD = 0;
     for (long i = 0; i < samples; i++)
     {
         int ad = rd16(h->file + h->irPointer + AD_START + i * 2);
-        if (ad == 65535) continue;
+        if (ad == UINT16_MAX) continue;
         if (ad < h->minAD) h->minAD = ad;
         if (ad > h->maxAD) h->maxAD = ad;
     }
@@ -195,7 +195,7 @@ uint16_t getAD(uint32_t id, float temp)
     double tau = transmission(s->Dist, s->Humid, s->Env);
     double w = tau * (e * radiance(temp - s->Offset) + (1 - e) * radiance(s->Reflec)) + (1 - tau) * radiance(s->Env);
     double ad = floor(apparentToAD(h, pow(w, 0.25) - 273.15) + 0.5);
-    return ad < 0 ? 0 : (ad > 65535 ? 65535 : (uint16_t)ad);
+    return ad < 0 ? 0 : (ad > UINT16_MAX ? UINT16_MAX : (uint16_t)ad);
 }
 
 typedef struct { uint8_t *data; long len, cap; } Buffer;
