@@ -754,7 +754,7 @@ namespace IRMeterLibrary
             // The scale here is 255/span, while AdToBmp uses 256/span with rounding, so an index
             // from this method can differ by one from the rendered pixel colour. A span of 0 makes
             // the division produce Infinity or NaN before the cast.
-            int colorIndex = (int)((TempToAD(temp) - level) * 255.0 / span); ;
+            int colorIndex = (int)((TempToAD(temp) - level) * 255.0 / span);
             if (colorIndex >= ColorStatistics.Length)
                 colorIndex = ColorStatistics.Length - 1;
             else if (colorIndex < 0)
