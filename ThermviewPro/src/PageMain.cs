@@ -114,8 +114,8 @@ namespace ThermviewPro
                 return;
             }
 
-            string ex = Path.GetExtension(e.FullPath).ToLower();
-            switch (ex)
+            string fileExtension = Path.GetExtension(e.FullPath).ToLower();
+            switch (fileExtension)
             {
                 case ".hir":
                     break;
@@ -170,28 +170,27 @@ namespace ThermviewPro
                     if (token.IsCancellationRequested) return;
                     try
                     {
-                        string imgPath = fileList[i].Path;
-                        string ex = Path.GetExtension(fileList[i].Path).ToLower();
-                        switch (ex)
+                        string fileExtension = Path.GetExtension(fileList[i].Path).ToLower();
+                        switch (fileExtension)
                         {
                             case ".jpg":
                                 // OpenImage runs before the copy. If the .jpg cannot be read as an
                                 // image, the exception skips this file, so no .Hir copy is made.
                                 irImage.OpenImage(fileList[i].Path);
-                                string currentPath = Path.GetDirectoryName(fileList[i].Path);
+                                string hirPath = Path.GetDirectoryName(fileList[i].Path);
                                 string fileName = Path.GetFileNameWithoutExtension(fileList[i].Path) + ".Hir";
 
-                                currentPath = currentPath + "\\" + fileName;
+                                hirPath = hirPath + "\\" + fileName;
 
                                 // Copies only when no .Hir of the same name exists. When the copy
                                 // already exists, this .jpg adds nothing to the list, and the .Hir
                                 // is picked up as its own entry. Example: "a.jpg" next to "a.Hir"
                                 // yields one thumbnail, "a.Hir".
-                                if (!File.Exists(currentPath))
+                                if (!File.Exists(hirPath))
                                 {
-                                    File.Copy(fileList[i].Path, currentPath);
-                                    fileList[i].Path = currentPath;
-                                    fileList[i].Uri = new Uri(currentPath);
+                                    File.Copy(fileList[i].Path, hirPath);
+                                    fileList[i].Path = hirPath;
+                                    fileList[i].Uri = new Uri(hirPath);
                                     fileListCheck.Add(fileList[i]);
                                 }
                                 break;
@@ -238,17 +237,16 @@ namespace ThermviewPro
 
                         // The lambda runs synchronously through Invoke, so x still holds this
                         // iteration's value when it is read here.
-                        string ex = Path.GetExtension(fileListCheck[x - 1].Path).ToLower();
-                        switch (ex)
+                        string fileExtension = Path.GetExtension(fileListCheck[x - 1].Path).ToLower();
+                        switch (fileExtension)
                         {
                             case ".hir":
                                 try
                                 {
                                     ctrl.Ico = Common.makeSmallImage(fileListCheck[x - 1].Path, 200, 200);
                                 }
-                                catch (Exception ex1)
+                                catch
                                 {
-                                    String msg = ex1.Message;
                                     // A .Hir whose thumbnail cannot be built still appears, using
                                     // the generic photo icon.
                                     ctrl.Ico = new BitmapImage(new Uri("Resource\\Photo.png", UriKind.Relative));
@@ -271,7 +269,7 @@ namespace ThermviewPro
 
                         // Only .Hir files go into ImageManage.FileList. Reports are shown in the
                         // view but cannot be opened as images.
-                        if (ex == ".hir")
+                        if (fileExtension == ".hir")
                         {
                             IRImageFile fileItem = new IRImageFile();
                             fileItem.Path = fileListCheck[x - 1].Path;
@@ -356,7 +354,7 @@ namespace ThermviewPro
 
                     // 添加时检测个是否已经存在
 
-                    bool flag = false;
+                    bool exists = false;
                     // The duplicate check is an exact, case-sensitive string comparison on the
                     // path. A folder that differs only in letter case or a trailing separator
                     // counts as new.
@@ -364,13 +362,13 @@ namespace ThermviewPro
                     {
                         if (ImageManage.LstFoldList[i].Path == item.Path)
                         {
-                            flag = true;
+                            exists = true;
                             break;
                         }
 
                     }
 
-                    if (!flag)
+                    if (!exists)
                     {
                         ImageManage.LstFoldList.Add(item);
                         this.lstFilePath.Items.Add(item);
@@ -380,7 +378,7 @@ namespace ThermviewPro
 
                         // Type 0 marks a listed folder. Removing a folder sets Type 1 instead of
                         // deleting the row.
-                        string sql = string.Format("insert into Path (Name,Path,Type) values ('{0}','{1}',{2})", SqlEscape(item.Name), SqlEscape(item.Path = path), 0);
+                        string sql = string.Format("insert into Path (Name,Path,Type) values ('{0}','{1}',{2})", SqlEscape(item.Name), SqlEscape(item.Path), 0);
                         DbHelperSQLite.ExecuteSql(sql);
                     }
 
@@ -443,7 +441,6 @@ namespace ThermviewPro
                 // Cancel only sets the flag. LoadImg stops at its next check of the token, and the
                 // sleep gives it a moment to get there.
                 tokenSource.Cancel();
-                DateTime now = DateTime.Now;
                 Thread.Sleep(100);
                 tokenSource = new CancellationTokenSource();
                 token = tokenSource.Token;
@@ -517,12 +514,12 @@ namespace ThermviewPro
               
                     irWin = parent as MainWindow;
 
-                    CreatWindow win1 = new CreatWindow();
-                    win1.Owner = irWin;
-                    win1.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                    CreatWindow createWin = new CreatWindow();
+                    createWin.Owner = irWin;
+                    createWin.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                     // ShowDialog returns bool?. The cast treats a closed dialog with a null result
                     // as an error, not as No.
-                    isNext = (bool)win1.ShowDialog();
+                    isNext = (bool)createWin.ShowDialog();
 
                
             }
@@ -618,17 +615,17 @@ namespace ThermviewPro
                 ListView list = sender as ListView;
                 if (list.SelectedItem != null)
                 {
-                    object obj = list.SelectedItem;
+                    object selectedItem = list.SelectedItem;
                     // Dispatch is by file name extension: .Hir opens the image viewer, and .rephir
                     // goes through the same path as the "Open" menu entry.
-                    string ex = System.IO.Path.GetExtension((obj as ImageControl).FileName).ToLower();
+                    string fileExtension = System.IO.Path.GetExtension((selectedItem as ImageControl).FileName).ToLower();
 
-                    switch (ex)
+                    switch (fileExtension)
                     {
                         case ".hir":
                             // The ImageControl itself is passed as the sender, and ImageEvent
                             // subscribers receive it as their argument.
-                            img1_MouseDoubleClick(obj, null);
+                            img1_MouseDoubleClick(selectedItem, null);
                             break;
 
                         case ".rephir":
@@ -743,7 +740,6 @@ namespace ThermviewPro
                             else
                             {
                                 tokenSource.Cancel();
-                                DateTime now = DateTime.Now;
                                 Thread.Sleep(100);
                                 tokenSource = new CancellationTokenSource();
                                 token = tokenSource.Token;
@@ -826,28 +822,27 @@ namespace ThermviewPro
 
                 irWin = parent as MainWindow;
 
-                DelWindow win1 = new DelWindow();
-                win1.Owner = irWin;
-                win1.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                DelWindow delWin = new DelWindow();
+                delWin.Owner = irWin;
+                delWin.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                 // More than one item shows a count. A single item shows its file name.
                 if (this.ImgListView.SelectedItems.Count > 1)
                 {
-                    win1.TipText = this.ImgListView.SelectedItems.Count + " " + this.FindResource("MsgDel3").ToString();
+                    delWin.TipText = this.ImgListView.SelectedItems.Count + " " + this.FindResource("MsgDel3").ToString();
 
                 }
                 else
                 {
-                    win1.TipText = Path.GetFileName((ImgListView.SelectedItem as ImageControl).Path) + " " + this.FindResource("MsgDel2").ToString();
+                    delWin.TipText = Path.GetFileName((ImgListView.SelectedItem as ImageControl).Path) + " " + this.FindResource("MsgDel2").ToString();
                 }
 
-                bool isNext = (bool)win1.ShowDialog();
+                bool isNext = (bool)delWin.ShowDialog();
 
                 if (isNext)
                 {
                     foreach (var item in imgControl)
                     {
                         string path = item.Path;
-                        string extension = Path.GetExtension(path);
 
                         // Example: for "C:\d\a.Hir" this is "C:\d\a.jpg".
                         string jpgPath = Path.GetDirectoryName(path) + "\\" + Path.GetFileNameWithoutExtension(path) + ".jpg";
@@ -917,7 +912,7 @@ namespace ThermviewPro
                                     string productName = Path.GetFileName(System.Reflection.Assembly.GetEntryAssembly().GetName().Name);
                                     string cachePath = cachePathFolder + @"\Temp\" + productName + "\\"+guid;
 
-                                    List<RPControl> cover = null;
+                                    List<RPControl> entries = null;
                                     MessageBoxResult result;
                                     // 如果是第一次创建报告就直接生成。
                                     if (Common.IsFirstCreatReport)
@@ -948,7 +943,7 @@ namespace ThermviewPro
                                         irWin.btnReport.IsChecked = true;
                                         irWin.IndexPage = PageTypeEnum.Report;
 
-                                        List<string> imgControl = new List<string>();
+                                        List<string> hirPaths = new List<string>();
 
                                         if (!Directory.Exists(cachePath))
                                         {
@@ -958,11 +953,11 @@ namespace ThermviewPro
                                         // ReadImg unpacks the report into cachePath and returns
                                         // the per-page settings. The .Hir files and cover.xml are
                                         // read from that folder afterwards.
-                                        cover = MainWindow.ReadImg((selectedItem as ImageControl).Path, cachePath);
+                                        entries = MainWindow.ReadImg((selectedItem as ImageControl).Path, cachePath);
                                         DirectoryInfo root = new DirectoryInfo(cachePath);
                                         foreach (FileInfo f in root.GetFiles("*.Hir"))
                                         {
-                                            imgControl.Add(f.FullName);
+                                            hirPaths.Add(f.FullName);
                                         }
 
                                         if (irWin.pagelist != null)
@@ -973,9 +968,9 @@ namespace ThermviewPro
 
                                         irWin.pagelist = new PageRptList();
 
-                                        PageCover page1 = new PageCover();
+                                        PageCover coverPage = new PageCover();
 
-                                        page1.designer.Clear();
+                                        coverPage.designer.Clear();
                                         XmlDocument xmldoc = new XmlDocument();
                                         // A null resolver stops the loader from fetching external
                                         // DTDs or entities referenced by cover.xml.
@@ -983,39 +978,39 @@ namespace ThermviewPro
 
                                         xmldoc.Load(cachePath + "\\cover.xml");
 
-                                        XmlNode node1 = xmldoc.SelectSingleNode("/root");
+                                        XmlNode rootNode = xmldoc.SelectSingleNode("/root");
 
-                                        XmlNodeList xNodelist1 = node1.ChildNodes;
+                                        XmlNodeList rootChildren = rootNode.ChildNodes;
                                         // Each child of /root wraps one element, and its first
                                         // child names the kind: TextBox or Image. Other kinds are
-                                        // ignored. A wrapper with no children makes node2 null and
+                                        // ignored. A wrapper with no children makes elementNode null and
                                         // aborts the open.
-                                        foreach (XmlNode element in xNodelist1)
+                                        foreach (XmlNode element in rootChildren)
                                         {
-                                            XmlNode node2 = element.ChildNodes[0];
-                                            switch (node2.Name)
+                                            XmlNode elementNode = element.ChildNodes[0];
+                                            switch (elementNode.Name)
                                             {
                                                 case "TextBox":
                                                     {
                                                         // Top, Left, the font attributes and Text must all
                                                         // be present. A missing one throws here. Only
                                                         // TextDecorations is optional.
-                                                        string Top = node2.Attributes.GetNamedItem("Top").InnerText;
-                                                        string Left = node2.Attributes.GetNamedItem("Left").InnerText;
+                                                        string Top = elementNode.Attributes.GetNamedItem("Top").InnerText;
+                                                        string Left = elementNode.Attributes.GetNamedItem("Left").InnerText;
 
-                                                        string Width = node2.Attributes.GetNamedItem("Width").InnerText;
-                                                        string Height = node2.Attributes.GetNamedItem("Height").InnerText;
-                                                        string FontName = node2.Attributes.GetNamedItem("FontName").InnerText;
-                                                        string FontSize = node2.Attributes.GetNamedItem("FontSize").InnerText;
-                                                        string FontWeight = node2.Attributes.GetNamedItem("FontWeight").InnerText;
-                                                        string FontStyle = node2.Attributes.GetNamedItem("FontStyle").InnerText;
-                                                        string Align = node2.Attributes.GetNamedItem("Align").InnerText;
-                                                        string Text = node2.Attributes.GetNamedItem("Text").InnerText;
+                                                        string Width = elementNode.Attributes.GetNamedItem("Width").InnerText;
+                                                        string Height = elementNode.Attributes.GetNamedItem("Height").InnerText;
+                                                        string FontName = elementNode.Attributes.GetNamedItem("FontName").InnerText;
+                                                        string FontSize = elementNode.Attributes.GetNamedItem("FontSize").InnerText;
+                                                        string FontWeight = elementNode.Attributes.GetNamedItem("FontWeight").InnerText;
+                                                        string FontStyle = elementNode.Attributes.GetNamedItem("FontStyle").InnerText;
+                                                        string Align = elementNode.Attributes.GetNamedItem("Align").InnerText;
+                                                        string Text = elementNode.Attributes.GetNamedItem("Text").InnerText;
 
                                                         string TextDecorations = "";
                                                         try
                                                         {
-                                                            TextDecorations = node2.Attributes.GetNamedItem("TextDecorations").InnerText;
+                                                            TextDecorations = elementNode.Attributes.GetNamedItem("TextDecorations").InnerText;
                                                         }
                                                         catch 
                                                         {
@@ -1024,12 +1019,12 @@ namespace ThermviewPro
 
                                                      
 
-                                                        TextBox text = new TextBox();
+                                                        TextBox textBox = new TextBox();
 
                                                         switch (TextDecorations)
                                                         {
                                                             case "Underline":
-                                                                text.TextDecorations = System.Windows.TextDecorations.Underline;
+                                                                textBox.TextDecorations = System.Windows.TextDecorations.Underline;
                                                                 break;
                                                             default:
                                                                 break;
@@ -1041,42 +1036,42 @@ namespace ThermviewPro
                                                             // "120.5", so a fractional or missing width falls
                                                             // back to 100 and a height to 50. Top, Left and
                                                             // FontSize have no fallback.
-                                                            text.Width = Convert.ToInt32(Width);
+                                                            textBox.Width = Convert.ToInt32(Width);
                                                         }
                                                         catch
                                                         {
-                                                            text.Width = 100;
+                                                            textBox.Width = 100;
                                                         }
                                                         try
                                                         {
-                                                            text.Height = Convert.ToInt32(Height);
+                                                            textBox.Height = Convert.ToInt32(Height);
                                                         }
                                                         catch
                                                         {
-                                                            text.Height = 50;
+                                                            textBox.Height = 50;
                                                         }
 
                                                         // FindResource throws when the key is missing,
                                                         // unlike the "as string" lookups, which yield null.
-                                                        text.Style = FindResource("ReportTextBoxStyle") as Style;
-                                                        text.TextWrapping = TextWrapping.Wrap;
-                                                        text.SetValue(Canvas.TopProperty, Convert.ToDouble(Top));
-                                                        text.SetValue(Canvas.LeftProperty, Convert.ToDouble(Left));
-                                                        text.FontFamily = new FontFamily(FontName);
-                                                        text.FontSize = Convert.ToDouble(FontSize);
+                                                        textBox.Style = FindResource("ReportTextBoxStyle") as Style;
+                                                        textBox.TextWrapping = TextWrapping.Wrap;
+                                                        textBox.SetValue(Canvas.TopProperty, Convert.ToDouble(Top));
+                                                        textBox.SetValue(Canvas.LeftProperty, Convert.ToDouble(Left));
+                                                        textBox.FontFamily = new FontFamily(FontName);
+                                                        textBox.FontSize = Convert.ToDouble(FontSize);
                                                         switch (FontWeight)
                                                         {
                                                             case "Bold":
-                                                                text.FontWeight = FontWeights.Bold;
+                                                                textBox.FontWeight = FontWeights.Bold;
                                                                 break;
                                                             default:
-                                                                text.FontWeight = FontWeights.Normal;
+                                                                textBox.FontWeight = FontWeights.Normal;
                                                                 break;
                                                         }
                                                         switch (FontStyle)
                                                         {
                                                             case "Italic":
-                                                                text.FontStyle = FontStyles.Italic;
+                                                                textBox.FontStyle = FontStyles.Italic;
                                                                 break;
                                                             default:
                                                                 break;
@@ -1084,35 +1079,34 @@ namespace ThermviewPro
                                                         switch (Align)
                                                         {
                                                             case "Center":
-                                                                text.HorizontalContentAlignment = HorizontalAlignment.Center; break;
+                                                                textBox.HorizontalContentAlignment = HorizontalAlignment.Center; break;
                                                             case "Right":
-                                                                text.HorizontalContentAlignment = HorizontalAlignment.Right; break;
+                                                                textBox.HorizontalContentAlignment = HorizontalAlignment.Right; break;
                                                             default:
-                                                                text.HorizontalContentAlignment = HorizontalAlignment.Left; break;
+                                                                textBox.HorizontalContentAlignment = HorizontalAlignment.Left; break;
                                                         }
                                                         // The handlers belong to the new cover page, so
                                                         // selecting and editing elements works there as on a
                                                         // newly designed cover.
-                                                        text.PreviewMouseLeftButtonDown += page1.text_PreviewMouseLeftButtonDown;
-                                                        text.Text = Text;
-                                                        WPFDesigner.DesignerComponent d1 = new WPFDesigner.DesignerComponent(text);
-                                                        d1.CanMove = true; d1.CanHResize = true; d1.CanVResize = true;
-                                                        page1.designer.Add(d1);
+                                                        textBox.PreviewMouseLeftButtonDown += coverPage.text_PreviewMouseLeftButtonDown;
+                                                        textBox.Text = Text;
+                                                        WPFDesigner.DesignerComponent component = new WPFDesigner.DesignerComponent(textBox);
+                                                        component.CanMove = true; component.CanHResize = true; component.CanVResize = true;
+                                                        coverPage.designer.Add(component);
                                                     }
                                                     break;
                                                 case "Image":
                                                     {
-                                                        string Top = node2.Attributes.GetNamedItem("Top").InnerText;
-                                                        string Left = node2.Attributes.GetNamedItem("Left").InnerText;
-                                                        string Logowidth = node2.Attributes.GetNamedItem("Width").InnerText;
-                                                        string Logoheight = node2.Attributes.GetNamedItem("Height").InnerText;
-                                                        string Logo = node2.InnerText;
+                                                        string Top = elementNode.Attributes.GetNamedItem("Top").InnerText;
+                                                        string Left = elementNode.Attributes.GetNamedItem("Left").InnerText;
+                                                        string Logowidth = elementNode.Attributes.GetNamedItem("Width").InnerText;
+                                                        string Logoheight = elementNode.Attributes.GetNamedItem("Height").InnerText;
+                                                        string Logo = elementNode.InnerText;
                                                         // The image element's text content holds the logo as
                                                         // Base64. Invalid Base64 throws and stops the open.
                                                         byte[] imageData = Convert.FromBase64String(Logo);
                                                         System.Windows.Controls.Image img = new System.Windows.Controls.Image();
-                                                        BitmapImage bmi2 = Common.ByteArrayToBitmapImage(imageData);
-                                                        img.Source = bmi2;
+                                                        img.Source = Common.ByteArrayToBitmapImage(imageData);
                                                         img.Focusable = true;
                                                         try{
                                                             img.Width = Convert.ToDouble(Logowidth);
@@ -1126,10 +1120,10 @@ namespace ThermviewPro
                                                         }
                                                         img.SetValue(Canvas.TopProperty, Convert.ToDouble(Top));
                                                         img.SetValue(Canvas.LeftProperty, Convert.ToDouble(Left));
-                                                        img.MouseLeftButtonDown += page1.img_MouseLeftButtonDown;
-                                                        WPFDesigner.DesignerComponent d2 = new WPFDesigner.DesignerComponent(img);
-                                                        d2.CanMove = true; d2.CanHResize = true; d2.CanVResize = true;
-                                                        page1.designer.Add(d2);
+                                                        img.MouseLeftButtonDown += coverPage.img_MouseLeftButtonDown;
+                                                        WPFDesigner.DesignerComponent component = new WPFDesigner.DesignerComponent(img);
+                                                        component.CanMove = true; component.CanHResize = true; component.CanVResize = true;
+                                                        coverPage.designer.Add(component);
                                                     }
                                                     break;
                                                 default:
@@ -1138,13 +1132,13 @@ namespace ThermviewPro
                                         }
 
                                         string lblCover = this.FindResource("lblCover") as string;
-                                        ImageControl img11 = new ImageControl();
-                                        img11.FileName = lblCover;
+                                        ImageControl coverItem = new ImageControl();
+                                        coverItem.FileName = lblCover;
                                         // The cover is always the first entry. That is why
                                         // selection index 0 is chosen and why the page counter
                                         // below starts at 1.
-                                        irWin.pagelist.PageContentList.Add(img11, page1);
-                                        irWin.pagelist.lstImgList.Add(img11);
+                                        irWin.pagelist.PageContentList.Add(coverItem, coverPage);
+                                        irWin.pagelist.lstImgList.Add(coverItem);
                                         irWin.pagelist.lstFilePath.SelectedIndex = 0;
                                         irWin.TestPanel.Content = irWin.pagelist;
                                         try
@@ -1177,22 +1171,21 @@ namespace ThermviewPro
                                             }));
 
 
-                                            // Pages follow the order of the cover list. Each entry
+                                            // Pages follow the order of entries. Each entry
                                             // is matched to an extracted .Hir by exact file name.
                                             // Entries with no matching file, or whose file fails
                                             // to open, are left out without a message.
-                                            foreach (var item1 in cover)
+                                            foreach (var entry in entries)
                                             {
-                                                foreach (var item2 in imgControl)
+                                                foreach (var hirPath in hirPaths)
                                                 {
 
-                                                    if (item1.Name == Path.GetFileName(item2))
+                                                    if (entry.Name == Path.GetFileName(hirPath))
                                                     {
                                                         IRImageView.IRPictureBoxLibrary irPic = new IRPictureBoxLibrary();
                                                         irPic.Width = 400;
                                                         irPic.Height = 400;
-                                                        bool flag = irPic.OpenImage(item2);
-                                                        if (flag)
+                                                        if (irPic.OpenImage(hirPath))
                                                         {
                                                             this.Dispatcher.Invoke(new Action(() =>
                                                             {
@@ -1200,26 +1193,26 @@ namespace ThermviewPro
                                                                 // thread and is handed to the page on the UI thread.
                                                                 // CloseImage runs only after that synchronous Invoke
                                                                 // returns.
-                                                                PageRpt2 page2 = new PageRpt2(item2, irPic);
-                                                                page2.Comment = item1.Comment;
-                                                                page2.chk_IR.IsChecked = item1.IsShowIR;
-                                                                page2.chk_VL.IsChecked = item1.IsShowVL;
-                                                                page2.chk_Data.IsChecked = item1.IsShowData;
-                                                                page2.chk_INF.IsChecked = item1.IsShowInfo;
-                                                                page2.chk_Comment.IsChecked = item1.IsShowComment;
-                                                                page2.Delete += irWin.pagelist.pageRpt2_Delete;
+                                                                PageRpt2 imagePage = new PageRpt2(hirPath, irPic);
+                                                                imagePage.Comment = entry.Comment;
+                                                                imagePage.chk_IR.IsChecked = entry.IsShowIR;
+                                                                imagePage.chk_VL.IsChecked = entry.IsShowVL;
+                                                                imagePage.chk_Data.IsChecked = entry.IsShowData;
+                                                                imagePage.chk_INF.IsChecked = entry.IsShowInfo;
+                                                                imagePage.chk_Comment.IsChecked = entry.IsShowComment;
+                                                                imagePage.Delete += irWin.pagelist.pageRpt2_Delete;
 
-                                                                ImageControl img1 = new ImageControl();
-                                                                img1.FileName = item1.Name;
-                                                                img1.Path = item2;
-                                                                irWin.pagelist.PageContentList.Add(img1, page2);
-                                                                irWin.pagelist.lstImgList.Add(img1);
+                                                                ImageControl pageItem = new ImageControl();
+                                                                pageItem.FileName = entry.Name;
+                                                                pageItem.Path = hirPath;
+                                                                irWin.pagelist.PageContentList.Add(pageItem, imagePage);
+                                                                irWin.pagelist.lstImgList.Add(pageItem);
                                                                 i++;
                                                                 // i already counts the cover, so the first image
-                                                                // page reports 2. Progress may go past cover.Count;
+                                                                // page reports 2. Progress may go past entries.Count;
                                                                 // the final call below resets it to exactly Count of
                                                                 // Count.
-                                                                irWin.pagelist.Progress(i, cover.Count);
+                                                                irWin.pagelist.Progress(i, entries.Count);
                                                             }));
 
                                                             irPic.CloseImage();
@@ -1229,7 +1222,7 @@ namespace ThermviewPro
                                                 }
                                             }
 
-                                            irWin.pagelist.Progress(cover.Count, cover.Count);
+                                            irWin.pagelist.Progress(entries.Count, entries.Count);
                                         });
 
 
@@ -1291,7 +1284,6 @@ namespace ThermviewPro
                 else
                 {
                     tokenSource.Cancel();
-                    DateTime now = DateTime.Now;
                     Thread.Sleep(100);
                     tokenSource = new CancellationTokenSource();
                     token = tokenSource.Token;
