@@ -145,8 +145,8 @@ namespace ThermviewPro
                 // defaults.
                 coreProps.Creator = "";
 
-                var ds = xmlProps.ExtendedProperties.props.AddNewProperties();
-                ds.Application = "";
+                var extendedProps = xmlProps.ExtendedProperties.props.AddNewProperties();
+                extendedProps.Application = "";
 
                 #region 样式
                 leftStyle = workbook.CreateCellStyle();
@@ -155,9 +155,9 @@ namespace ThermviewPro
                 //垂直对齐
                 leftStyle.VerticalAlignment = VerticalAlignment.Center;
                 //字体
-                var font = workbook.CreateFont();
-                font.FontHeightInPoints = 10;
-                leftStyle.SetFont(font);
+                var leftFont = workbook.CreateFont();
+                leftFont.FontHeightInPoints = 10;
+                leftStyle.SetFont(leftFont);
                 
                 #region 样式
                 centerStyle = workbook.CreateCellStyle();
@@ -171,9 +171,9 @@ namespace ThermviewPro
                 centerStyle.BorderRight = BorderStyle.Thin;
                 centerStyle.BorderTop = BorderStyle.Thin;
                 //字体
-                var font4 = workbook.CreateFont();
-                font4.FontHeightInPoints = 10;
-                centerStyle.SetFont(font4);
+                var centerFont = workbook.CreateFont();
+                centerFont.FontHeightInPoints = 10;
+                centerStyle.SetFont(centerFont);
                 #endregion
 
                 #region 样式
@@ -191,9 +191,9 @@ namespace ThermviewPro
                 centerGrey.FillForegroundColor = IndexedColors.Grey25Percent.Index;
                 centerGrey.FillPattern = FillPattern.SolidForeground;
                 //字体
-                var font6 = workbook.CreateFont();
-                font6.FontHeightInPoints = 10;
-                centerGrey.SetFont(font6);
+                var greyFont = workbook.CreateFont();
+                greyFont.FontHeightInPoints = 10;
+                centerGrey.SetFont(greyFont);
                 #endregion
                 #endregion
 
@@ -209,14 +209,14 @@ namespace ThermviewPro
                             PDFCover pdfcover = new PDFCover();
                             foreach (WPFDesigner.DesignerComponent dc in pc.designer)
                             {
-                                object o = dc.Content;
-                                Type t = o.GetType();
+                                object content = dc.Content;
+                                Type contentType = content.GetType();
                                 // Only exact Image and TextBox types are exported. Any other
                                 // designer content is ignored on the cover.
-                                if (t == typeof(System.Windows.Controls.Image))
+                                if (contentType == typeof(System.Windows.Controls.Image))
                                 {
                                     ImageObj imgobj = new ImageObj();
-                                    System.Windows.Controls.Image img = o as System.Windows.Controls.Image;
+                                    System.Windows.Controls.Image img = content as System.Windows.Controls.Image;
                                     // Canvas.Left and Canvas.Top are the element's position on the
                                     // cover. These become the x and y used for cell placement.
                                     imgobj.X = (double)img.GetValue(System.Windows.Controls.Canvas.LeftProperty);
@@ -228,10 +228,10 @@ namespace ThermviewPro
                                     imgobj.Image = (System.Drawing.Bitmap)Common.ImageSourceToImage(img.Source);
                                     pdfcover.ObjCollect.Add(imgobj);
                                 }
-                                if (t == typeof(System.Windows.Controls.TextBox))
+                                if (contentType == typeof(System.Windows.Controls.TextBox))
                                 {
                                     TextBoxObj tbox = new TextBoxObj();
-                                    System.Windows.Controls.TextBox txt = o as System.Windows.Controls.TextBox;
+                                    System.Windows.Controls.TextBox txt = content as System.Windows.Controls.TextBox;
                                     tbox.X = System.Windows.Controls.Canvas.GetLeft(txt);
                                     tbox.Y = System.Windows.Controls.Canvas.GetTop(txt);
                                     tbox.Width = txt.ActualWidth;
@@ -251,8 +251,7 @@ namespace ThermviewPro
                                     // strikethrough and baseline decorations are dropped.
                                     foreach (System.Windows.TextDecoration td in txt.TextDecorations)
                                     {
-                                        System.Windows.TextDecorationLocation Location = td.Location;
-                                        switch (Location)
+                                        switch (td.Location)
                                         {
                                             case System.Windows.TextDecorationLocation.Underline:
                                                 tbox.IsUnderLine = true;
@@ -318,7 +317,7 @@ namespace ThermviewPro
                             irbox.ImageShowType=0;
                             // Pages the user has opened are taken with their checkbox choices.
                             // Otherwise a new PageRpt2 is built with default choices.
-                            if (mainWindow.pagelist.PageContentList.ContainsKey(mainWindow.pagelist.lstImgList[i]) == true)
+                            if (mainWindow.pagelist.PageContentList.ContainsKey(mainWindow.pagelist.lstImgList[i]))
                             {
                                 pg = mainWindow.pagelist.PageContentList[mainWindow.pagelist.lstImgList[i]] as PageRpt2;
                             }
@@ -347,16 +346,13 @@ namespace ThermviewPro
                             IRow row2 = sheet.CreateRow(RowCount++);
                             row2.HeightInPoints = RowHeight;
 
-                            int pageRowCount = 0;
                             bool showIR = false, showVis = false;
                             if (pg.chk_IR.IsChecked == true)
                             {
-                                pageRowCount = 1;
                                 showIR = true;
                             }
                             if (pg.chk_VL.IsChecked == true)
                             {
-                                pageRowCount = 1;
                                 showVis = true;
                             }
 
@@ -365,31 +361,28 @@ namespace ThermviewPro
                             InsertImage(showIR, showVis);
                             if (pg.chk_INF.IsChecked == true)
                             {
-                                pageRowCount = 3;
                                 InsertTableInfo(path);
                             }
                             if (pg.chk_Comment.IsChecked == true)
                             {
-                                pageRowCount = 4;
-                                string temp = "";
+                                string commentText = "";
                                 // Each element named PART_COMMENT writes its own comment row. The
                                 // text passed on includes all comment text gathered so far on this
                                 // page.
                                 foreach (WPFDesigner.DesignerComponent dc in pg.designer)
                                 {
-                                    object o = dc.Content;
-                                    if ((o as System.Windows.FrameworkElement).Name == ("PART_COMMENT"))
+                                    object content = dc.Content;
+                                    if ((content as System.Windows.FrameworkElement).Name == "PART_COMMENT")
                                     {
-                                        CommentControl cmm = o as CommentControl;
-                                        temp += cmm.txtComment.Text.Trim();
+                                        CommentControl commentControl = content as CommentControl;
+                                        commentText += commentControl.txtComment.Text.Trim();
                                         
-                                        InsertComment(temp);
+                                        InsertComment(commentText);
                                     }
                                 }
                             }
                             if (pg.chk_Data.IsChecked == true)
                             {
-                                pageRowCount = 5;
                                 InsertTableObject();
                             }
                             if (progressDelegate != null)
@@ -439,8 +432,8 @@ namespace ThermviewPro
         public void InsertImage(bool showIR, bool showVis)
         {
             int emuTo100 = 14300;
-            var IRbitmap = irbox.GetIRDrawImage();
-            var vislibitmap = irbox.VisibleImage;
+            var irBitmap = irbox.GetIRDrawImage();
+            var visBitmap = irbox.VisibleImage;
             IRow rowpic = null;
             // The picture row is 200 points high, with columns 0 to 5 merged for the infrared
             // picture and 6 to 11 for the visible picture.
@@ -448,19 +441,17 @@ namespace ThermviewPro
             {
                 rowpic = sheet.CreateRow(RowCount);
                 rowpic.HeightInPoints = 200;
-                CellRangeAddress regionpic = new CellRangeAddress(RowCount, RowCount, 0, 5);
-                sheet.AddMergedRegion(regionpic);
-                CellRangeAddress regionpic2 = new CellRangeAddress(RowCount, RowCount, 6, 11);
-                sheet.AddMergedRegion(regionpic2);
+                sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 0, 5));
+                sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 6, 11));
             }
             if (showIR)
             {
-                byte[] bytes = ImageToByte(IRbitmap);
+                byte[] bytes = ImageToByte(irBitmap);
                 int pictureIdx = workbook.AddPicture(bytes, PictureType.JPEG);
                 var patriarch = sheet.CreateDrawingPatriarch();
                 // The infrared picture is inset by 9 * 14300 EMU from the left and top of column 0
                 // of the picture row.
-                var anchor = patriarch.CreateAnchor((int)(9 * emuTo100), (int)(9 * emuTo100), 0, 0, 0, RowCount, 5, RowCount + 1);
+                var anchor = patriarch.CreateAnchor(9 * emuTo100, 9 * emuTo100, 0, 0, 0, RowCount, 5, RowCount + 1);
                 // MoveDontResize keeps the infrared picture at its size if columns are resized,
                 // while the visible picture below moves and resizes with its cells.
                 anchor.AnchorType = AnchorType.MoveDontResize;
@@ -469,7 +460,7 @@ namespace ThermviewPro
                 // Scales the picture so it keeps the bitmap's aspect ratio inside a 560:401 box. A
                 // 640x480 image gives 1.333 / 1.397, about 0.955, so the width shrinks a little
                 // and the height stays at one picture row.
-                double rate = (IRbitmap.Width * 1d / IRbitmap.Height) / (560d / 401d);
+                double rate = (irBitmap.Width * 1d / irBitmap.Height) / (560d / 401d);
                 pic.Resize(rate, 1);
             }
             if (showVis)
@@ -478,7 +469,7 @@ namespace ThermviewPro
                 // A file without a visible picture leaves that half of the row empty.
                 if (irbox.VisibleImage != null)
                 {
-                    byteVis = ImageToByte(vislibitmap);
+                    byteVis = ImageToByte(visBitmap);
                 }
                 int pictureIdxVis = 0;
                 //增加图片
@@ -486,13 +477,13 @@ namespace ThermviewPro
                 {
                     pictureIdxVis = workbook.AddPicture(byteVis, PictureType.JPEG);
                     var patriarchVis = sheet.CreateDrawingPatriarch();
-                    var anchorVis = patriarchVis.CreateAnchor((int)(0), (int)(9 * emuTo100), 0, 0, 6, RowCount, 11, RowCount + 1);
+                    var anchorVis = patriarchVis.CreateAnchor(0, 9 * emuTo100, 0, 0, 6, RowCount, 11, RowCount + 1);
                     anchorVis.AnchorType = AnchorType.MoveAndResize;
                     var picVis = patriarchVis.CreatePicture(anchorVis, pictureIdxVis);
 
                     // Same aspect correction for the visible picture, against a wider 587:401 box,
                     // because it sits in columns 6 to 11.
-                    double rate = (vislibitmap.Width * 1d / vislibitmap.Height) / (587d / 401d);
+                    double rate = (visBitmap.Width * 1d / visBitmap.Height) / (587d / 401d);
                     picVis.Resize(rate, 1);
                 }
             }
@@ -507,31 +498,31 @@ namespace ThermviewPro
 
         private void InsertImage(System.Drawing.Bitmap bitmap, int w, int h, int x, int y)
         {
-            int pointToNPOI = 11;
-            int pointToWord = 55;
-            double tempWidth = 595, tempHeight = 842;
+            int colsPerPage = 11;
+            int rowsPerPage = 55;
+            double pageWidth = 595, pageHeight = 842;
             int emuTo100 = 14300;
             // The cover is laid out on a 595 x 842 point page. Horizontal points map to columns at
             // 11 columns per page width, and vertical points to rows at 55 rows per page height.
             // For x = 100: 100 * 11 / 595 = 1.85, so the image starts in column 1.
-            int colNum = (int)((x * pointToNPOI) / tempWidth);
-            int rowNum = (int)((y * pointToWord) / tempHeight);
+            int colNum = (int)((x * colsPerPage) / pageWidth);
+            int rowNum = (int)((y * rowsPerPage) / pageHeight);
             // The fractional part of the column position becomes an offset inside the start cell.
             // For x = 100: 0.85 * 1.9 * 28.35 is about 45, and that is then multiplied by 14300 to
             // give EMU.
-            int dxRate = (int)(((x * pointToNPOI) / tempWidth - colNum) * 1.9 * 28.35);
+            int dxRate = (int)(((x * colsPerPage) / pageWidth - colNum) * 1.9 * 28.35);
             // Same for rows, with 0.48 as the row factor. For y = 200: 200 * 55 / 842 = 13.06, so
             // row 13 with a remainder of 0.06 * 0.48 * 28.35, which truncates to 0.
-            int dyRate = (int)(((y * pointToWord) / tempHeight - rowNum) * 0.48 * 28.35);
+            int dyRate = (int)(((y * rowsPerPage) / pageHeight - rowNum) * 0.48 * 28.35);
             // Ceiling makes sure even a narrow object spans at least one column or row, so the
             // anchor never has zero width.
-            int colSize = (int)Math.Ceiling((w * pointToNPOI) / tempWidth);
-            int rowSize = (int)Math.Ceiling((h * pointToWord) / tempHeight);
+            int colSize = (int)Math.Ceiling((w * colsPerPage) / pageWidth);
+            int rowSize = (int)Math.Ceiling((h * rowsPerPage) / pageHeight);
             Byte[] bytes = ImageToByte(bitmap);
             int pictureIdx = workbook.AddPicture(bytes, PictureType.JPEG);
             var patriarch = sheet.CreateDrawingPatriarch();
-                var anchor = patriarch.CreateAnchor((int)(dxRate * emuTo100), (int)(dyRate * emuTo100), 
-                                                    (int)(dxRate * emuTo100), (int)(dyRate * emuTo100), 
+                var anchor = patriarch.CreateAnchor(dxRate * emuTo100, dyRate * emuTo100, 
+                                                    dxRate * emuTo100, dyRate * emuTo100, 
                                                     colNum, rowNum, 
                                                     colNum + colSize, rowNum + rowSize);
                 anchor.AnchorType = AnchorType.MoveAndResize;
@@ -543,27 +534,27 @@ namespace ThermviewPro
 
         private void InsertText(TextBoxObj TextObj, int w, int h, int x, int y)
         {
-            int pointToNPOI = 11;
-            int pointToWord = 55;
-            double tempWidth = 595, tempHeight = 842;
+            int colsPerPage = 11;
+            int rowsPerPage = 55;
+            double pageWidth = 595, pageHeight = 842;
             int emuTo100 = 14300;
             // Uses the same page-to-cell mapping as the cover image method, so text boxes and
             // images on the cover line up with each other.
-            int colNum = (int)((x * pointToNPOI) / tempWidth);
-            int rowNum = (int)((y * pointToWord) / tempHeight);
-            int dxRate = (int)(((x * pointToNPOI) / tempWidth - colNum) * 1.9 * 28.35);
-            int dyRate = (int)(((y * pointToWord) / tempHeight - rowNum) * 0.48 * 28.35);
-            int colSize = (int)Math.Ceiling((w * pointToNPOI) / tempWidth);
-            int rowSize = (int)Math.Ceiling((h * pointToWord) / tempHeight);
+            int colNum = (int)((x * colsPerPage) / pageWidth);
+            int rowNum = (int)((y * rowsPerPage) / pageHeight);
+            int dxRate = (int)(((x * colsPerPage) / pageWidth - colNum) * 1.9 * 28.35);
+            int dyRate = (int)(((y * rowsPerPage) / pageHeight - rowNum) * 0.48 * 28.35);
+            int colSize = (int)Math.Ceiling((w * colsPerPage) / pageWidth);
+            int rowSize = (int)Math.Ceiling((h * rowsPerPage) / pageHeight);
 
             var patriarch = sheet.CreateDrawingPatriarch();
-            var anchor = patriarch.CreateAnchor((int)(dxRate * emuTo100), (int)(dyRate * emuTo100),
-                                                (int)(dxRate * emuTo100), (int)(dyRate * emuTo100),
+            var anchor = patriarch.CreateAnchor(dxRate * emuTo100, dyRate * emuTo100,
+                                                dxRate * emuTo100, dyRate * emuTo100,
                                                 colNum, rowNum,
                                                 colNum + colSize, rowNum + rowSize);
 
             // The text box gets a white fill so cell gridlines do not show through the cover text.
-            XSSFTextBox textBox = (patriarch as XSSFDrawing).CreateTextbox(anchor) as XSSFTextBox;
+            XSSFTextBox textBox = (patriarch as XSSFDrawing).CreateTextbox(anchor);
             XSSFRichTextString textBox_content = new XSSFRichTextString(TextObj.Text);
             
             System.Drawing.Color bg = System.Drawing.Color.White;
@@ -642,22 +633,18 @@ namespace ThermviewPro
             rowinfo1.GetCell(0).CellStyle = centerGrey;
             // Only the part after the last backslash is shown, which is the file name of a Windows
             // path.
-            String filename1 = path.Split('\\')[path.Split('\\').Length - 1];
-            rowinfo1.CreateCell(2).SetCellValue(filename1);
+            String fileName = path.Split('\\')[path.Split('\\').Length - 1];
+            rowinfo1.CreateCell(2).SetCellValue(fileName);
             rowinfo1.GetCell(2).CellStyle = centerStyle;
             rowinfo1.CreateCell(4).SetCellValue(strEmis);
             rowinfo1.GetCell(4).CellStyle = centerGrey;
             // Emissivity is stored in hundredths. For example 95 is shown as 0.95.
             rowinfo1.CreateCell(6).SetCellValue(String.Format("{0}", IRHeader.Emiss / 100.0f));
             rowinfo1.GetCell(6).CellStyle = centerStyle;
-            CellRangeAddress regioninfo1 = new CellRangeAddress(RowCount, RowCount, 0, 1);
-            sheet.AddMergedRegion(regioninfo1);
-            CellRangeAddress regioninfo2 = new CellRangeAddress(RowCount, RowCount, 2, 3);
-            sheet.AddMergedRegion(regioninfo2);
-            CellRangeAddress regioninfo3 = new CellRangeAddress(RowCount, RowCount, 4, 5);
-            sheet.AddMergedRegion(regioninfo3);
-            CellRangeAddress regioninfo4 = new CellRangeAddress(RowCount, RowCount, 6, 7);
-            sheet.AddMergedRegion(regioninfo4);
+            sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 0, 1));
+            sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 2, 3));
+            sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 4, 5));
+            sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 6, 7));
 
             RowCount++;
             IRow rowinfo2 = sheet.CreateRow(RowCount);
@@ -672,16 +659,16 @@ namespace ThermviewPro
             rowinfo2.GetCell(0).CellStyle = centerGrey;
             // The save time is split on the first space: the part before it is shown as the date,
             // the part after it as the time.
-            String Time1 = Common.GetTime(FilePara.Save_Time);
+            String saveTime = Common.GetTime(FilePara.Save_Time);
             try
             {
                 // If the text has no space, index 1 throws and the time cell shows "---". Any
                 // failure here shows "---" for the date.
-                rowinfo2.CreateCell(2).SetCellValue(String.Format("{0}", Time1.Split(' ')[0]));
+                rowinfo2.CreateCell(2).SetCellValue(saveTime.Split(' ')[0]);
             }
             catch
             {
-                rowinfo2.CreateCell(2).SetCellValue(String.Format("{0}", "---"));
+                rowinfo2.CreateCell(2).SetCellValue("---");
             }
             rowinfo2.GetCell(2).CellStyle = centerStyle;
             rowinfo2.CreateCell(4).SetCellValue(strAmbient);
@@ -693,14 +680,10 @@ namespace ThermviewPro
             else
                 rowinfo2.CreateCell(6).SetCellValue(string.Format("{0}{1}", Common.GetTemp((int)IRHeader.Env).ToString("0.0"), Common.TempUnit));
             rowinfo2.GetCell(6).CellStyle = centerStyle;
-            CellRangeAddress regioninfo5 = new CellRangeAddress(RowCount, RowCount, 0, 1);
-            sheet.AddMergedRegion(regioninfo5);
-            CellRangeAddress regioninfo6 = new CellRangeAddress(RowCount, RowCount, 2, 3);
-            sheet.AddMergedRegion(regioninfo6);
-            CellRangeAddress regioninfo7 = new CellRangeAddress(RowCount, RowCount, 4, 5);
-            sheet.AddMergedRegion(regioninfo7);
-            CellRangeAddress regioninfo8 = new CellRangeAddress(RowCount, RowCount, 6, 7);
-            sheet.AddMergedRegion(regioninfo8);
+            sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 0, 1));
+            sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 2, 3));
+            sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 4, 5));
+            sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 6, 7));
             
             RowCount++;
             IRow rowinfo3 = sheet.CreateRow(RowCount);
@@ -715,25 +698,21 @@ namespace ThermviewPro
             rowinfo3.GetCell(0).CellStyle = centerGrey;
             try
             {
-                rowinfo3.CreateCell(2).SetCellValue(String.Format("{0}", Time1.Split(' ')[1]));
+                rowinfo3.CreateCell(2).SetCellValue(saveTime.Split(' ')[1]);
             }
             catch
             {
-                rowinfo3.CreateCell(2).SetCellValue(String.Format("{0}", "---"));
+                rowinfo3.CreateCell(2).SetCellValue("---");
             }
             rowinfo3.GetCell(2).CellStyle = centerStyle;
             rowinfo3.CreateCell(4).SetCellValue(strRefTemp);
             rowinfo3.GetCell(4).CellStyle = centerGrey;
             rowinfo3.CreateCell(6).SetCellValue(string.Format("{0}{1}", Common.GetTemp((int)IRHeader.Ref_Temp).ToString("0.0"), Common.TempUnit));
             rowinfo3.GetCell(6).CellStyle = centerStyle;
-            CellRangeAddress regioninfo9 = new CellRangeAddress(RowCount, RowCount, 0, 1);
-            sheet.AddMergedRegion(regioninfo9);
-            CellRangeAddress regioninfo10 = new CellRangeAddress(RowCount, RowCount, 2, 3);
-            sheet.AddMergedRegion(regioninfo10);
-            CellRangeAddress regioninfo11 = new CellRangeAddress(RowCount, RowCount, 4, 5);
-            sheet.AddMergedRegion(regioninfo11);
-            CellRangeAddress regioninfo12 = new CellRangeAddress(RowCount, RowCount, 6, 7);
-            sheet.AddMergedRegion(regioninfo12);
+            sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 0, 1));
+            sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 2, 3));
+            sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 4, 5));
+            sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 6, 7));
             
             RowCount++;
             IRow rowinfo4 = sheet.CreateRow(RowCount);
@@ -757,14 +736,10 @@ namespace ThermviewPro
             else
                 rowinfo4.CreateCell(6).SetCellValue(string.Format("{0}%", IRHeader.Humid));
             rowinfo4.GetCell(6).CellStyle = centerStyle;
-            CellRangeAddress regioninfo13 = new CellRangeAddress(RowCount, RowCount, 0, 1);
-            sheet.AddMergedRegion(regioninfo13);
-            CellRangeAddress regioninfo14 = new CellRangeAddress(RowCount, RowCount, 2, 3);
-            sheet.AddMergedRegion(regioninfo14);
-            CellRangeAddress regioninfo15 = new CellRangeAddress(RowCount, RowCount, 4, 5);
-            sheet.AddMergedRegion(regioninfo15);
-            CellRangeAddress regioninfo16 = new CellRangeAddress(RowCount, RowCount, 6, 7);
-            sheet.AddMergedRegion(regioninfo16);
+            sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 0, 1));
+            sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 2, 3));
+            sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 4, 5));
+            sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 6, 7));
             RowCount++;
             IRow rowinfo5 = sheet.CreateRow(RowCount);
             rowinfo5.HeightInPoints = RowHeight;
@@ -782,14 +757,10 @@ namespace ThermviewPro
             // Distance comes from the parameter setup read by IrParaSetupAll, not from IRHeader.
             rowinfo5.CreateCell(6).SetCellValue(string.Format("{0}{1}", Common.GetLength(IRHeaderDistancePatch.Dist).ToString("0.0"), Common.LengthUnit));
             rowinfo5.GetCell(6).CellStyle = centerStyle;
-            CellRangeAddress regioninfo17 = new CellRangeAddress(RowCount, RowCount, 0, 1);
-            sheet.AddMergedRegion(regioninfo17);
-            CellRangeAddress regioninfo18 = new CellRangeAddress(RowCount, RowCount, 2, 3);
-            sheet.AddMergedRegion(regioninfo18);
-            CellRangeAddress regioninfo19 = new CellRangeAddress(RowCount, RowCount, 4, 5);
-            sheet.AddMergedRegion(regioninfo19);
-            CellRangeAddress regioninfo20 = new CellRangeAddress(RowCount, RowCount, 6, 7);
-            sheet.AddMergedRegion(regioninfo20);
+            sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 0, 1));
+            sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 2, 3));
+            sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 4, 5));
+            sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 6, 7));
             RowCount++;
             // Blank spacer row after the info block.
             IRow rowinfoTemp = sheet.CreateRow(RowCount++);
@@ -808,27 +779,19 @@ namespace ThermviewPro
             //排序
             listPonit.Sort((a, b) =>
                 {
-                    int x = Convert.ToInt32(a.Index);
-                    int y = Convert.ToInt32(b.Index);
-                    return x.CompareTo(y);
+                    return a.Index.CompareTo(b.Index);
                 });
             listLine.Sort((a, b) =>
             {
-                int x = Convert.ToInt32(a.Index);
-                int y = Convert.ToInt32(b.Index);
-                return x.CompareTo(y);
+                return a.Index.CompareTo(b.Index);
             });
             listRect.Sort((a, b) =>
             {
-                int x = Convert.ToInt32(a.Index);
-                int y = Convert.ToInt32(b.Index);
-                return x.CompareTo(y);
+                return a.Index.CompareTo(b.Index);
             });
             listDPoint.Sort((a, b) =>
             {
-                int x = Convert.ToInt32(a.Index);
-                int y = Convert.ToInt32(b.Index);
-                return x.CompareTo(y);
+                return a.Index.CompareTo(b.Index);
             });
             // Writes nothing, not even a header, when the image has no measurements.
             if ((listPonit.Count != 0 || listLine.Count != 0 || listRect.Count != 0) || listDPoint.Count != 0)
@@ -859,12 +822,9 @@ namespace ThermviewPro
                 rowData.Cells[10].SetCellValue(strDistance);
                 rowData.GetCell(10).CellStyle = centerGrey;
 
-                CellRangeAddress regionData1 = new CellRangeAddress(RowCount, RowCount, 1, 2);
-                sheet.AddMergedRegion(regionData1);
-                CellRangeAddress regionData2 = new CellRangeAddress(RowCount, RowCount, 4, 5);
-                sheet.AddMergedRegion(regionData2);
-                CellRangeAddress regionData3 = new CellRangeAddress(RowCount, RowCount, 7, 8);
-                sheet.AddMergedRegion(regionData3);
+                sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 1, 2));
+                sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 4, 5));
+                sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 7, 8));
                 RowCount++;
                 // Rows are written as points, then lines, then point-to-point (D), then rectangles
                 // (R), each group in Index order.
@@ -873,12 +833,9 @@ namespace ThermviewPro
                     IRow rowDataP = sheet.CreateRow(RowCount);
                     rowDataP.HeightInPoints = RowHeight;
 
-                    CellRangeAddress regionDataP1 = new CellRangeAddress(RowCount, RowCount, 1, 2);
-                    sheet.AddMergedRegion(regionDataP1);
-                    CellRangeAddress regionDataP2 = new CellRangeAddress(RowCount, RowCount, 4, 5);
-                    sheet.AddMergedRegion(regionDataP2);
-                    CellRangeAddress regionDataP3 = new CellRangeAddress(RowCount, RowCount, 7, 8);
-                    sheet.AddMergedRegion(regionDataP3);
+                    sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 1, 2));
+                    sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 4, 5));
+                    sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 7, 8));
                     for (int j = 0; j < arrColWidth.Length; j++)
                     {
                         rowDataP.CreateCell(j);
@@ -914,12 +871,9 @@ namespace ThermviewPro
                     IRow rowDataP = sheet.CreateRow(RowCount);
                     rowDataP.HeightInPoints = RowHeight;
 
-                    CellRangeAddress regionDataP1 = new CellRangeAddress(RowCount, RowCount, 1, 2);
-                    sheet.AddMergedRegion(regionDataP1);
-                    CellRangeAddress regionDataP2 = new CellRangeAddress(RowCount, RowCount, 4, 5);
-                    sheet.AddMergedRegion(regionDataP2);
-                    CellRangeAddress regionDataP3 = new CellRangeAddress(RowCount, RowCount, 7, 8);
-                    sheet.AddMergedRegion(regionDataP3);
+                    sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 1, 2));
+                    sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 4, 5));
+                    sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 7, 8));
                     for (int j = 0; j < arrColWidth.Length; j++)
                     {
                         rowDataP.CreateCell(j);
@@ -950,12 +904,9 @@ namespace ThermviewPro
                     IRow rowDataP = sheet.CreateRow(RowCount);
                     rowDataP.HeightInPoints = RowHeight;
 
-                    CellRangeAddress regionDataP1 = new CellRangeAddress(RowCount, RowCount, 1, 2);
-                    sheet.AddMergedRegion(regionDataP1);
-                    CellRangeAddress regionDataP2 = new CellRangeAddress(RowCount, RowCount, 4, 5);
-                    sheet.AddMergedRegion(regionDataP2);
-                    CellRangeAddress regionDataP3 = new CellRangeAddress(RowCount, RowCount, 7, 8);
-                    sheet.AddMergedRegion(regionDataP3);
+                    sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 1, 2));
+                    sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 4, 5));
+                    sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 7, 8));
                     for (int j = 0; j < arrColWidth.Length; j++)
                     {
                         rowDataP.CreateCell(j);
@@ -986,12 +937,9 @@ namespace ThermviewPro
                     IRow rowDataP = sheet.CreateRow(RowCount);
                     rowDataP.HeightInPoints = RowHeight;
 
-                    CellRangeAddress regionDataP1 = new CellRangeAddress(RowCount, RowCount, 1, 2);
-                    sheet.AddMergedRegion(regionDataP1);
-                    CellRangeAddress regionDataP2 = new CellRangeAddress(RowCount, RowCount, 4, 5);
-                    sheet.AddMergedRegion(regionDataP2);
-                    CellRangeAddress regionDataP3 = new CellRangeAddress(RowCount, RowCount, 7, 8);
-                    sheet.AddMergedRegion(regionDataP3);
+                    sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 1, 2));
+                    sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 4, 5));
+                    sheet.AddMergedRegion(new CellRangeAddress(RowCount, RowCount, 7, 8));
                     for (int j = 0; j < arrColWidth.Length; j++)
                     {
                         rowDataP.CreateCell(j);
@@ -1030,23 +978,21 @@ namespace ThermviewPro
         /// <returns></returns>
         private byte[] ImageToByte(System.Drawing.Bitmap bitmap)
         {
-            byte[] matByt;
-            var bmp = bitmap;
-            double rate = (double)bmp.Width / (double)bmp.Height;
+            byte[] bytes;
             int newWidth = 0;
             int newHeight = 0;
-            newHeight = bmp.Height;
-            newWidth = bmp.Width;
+            newHeight = bitmap.Height;
+            newWidth = bitmap.Width;
             // Copying into a new bitmap before saving gives a plain bitmap that the GDI JPEG
             // encoder can always write. The bytes are then stored as JPEG, which matches the
             // picture type passed to AddPicture.
-            using (System.Drawing.Bitmap outBmp = new System.Drawing.Bitmap(bmp, newWidth, newHeight))
+            using (System.Drawing.Bitmap outBmp = new System.Drawing.Bitmap(bitmap, newWidth, newHeight))
             using (System.IO.MemoryStream memStream = new System.IO.MemoryStream())
             {
                 outBmp.Save(memStream, System.Drawing.Imaging.ImageFormat.Jpeg);
-                matByt = memStream.ToArray();
+                bytes = memStream.ToArray();
             }
-            return matByt;
+            return bytes;
         }
     }
 }
