@@ -309,10 +309,10 @@ namespace ThermviewPro
         private void DrawTable()
         {
             List<KeyValuePair<string, IRImageView.DrawIRObj.IRDrawBaseObj>> marks = new List<KeyValuePair<string, IRImageView.DrawIRObj.IRDrawBaseObj>>();
-            marks.AddRange(irbox.ListPoint.OrderBy(o => Convert.ToInt32(o.Index)).Select(o => new KeyValuePair<string, IRImageView.DrawIRObj.IRDrawBaseObj>("P", o)));
-            marks.AddRange(irbox.ListLine.OrderBy(o => Convert.ToInt32(o.Index)).Select(o => new KeyValuePair<string, IRImageView.DrawIRObj.IRDrawBaseObj>("L", o)));
-            marks.AddRange(irbox.ListPointToPoint.OrderBy(o => Convert.ToInt32(o.Index)).Select(o => new KeyValuePair<string, IRImageView.DrawIRObj.IRDrawBaseObj>("D", o)));
-            marks.AddRange(irbox.ListRect.OrderBy(o => Convert.ToInt32(o.Index)).Select(o => new KeyValuePair<string, IRImageView.DrawIRObj.IRDrawBaseObj>("R", o)));
+            marks.AddRange(irbox.ListPoint.OrderBy(o => o.Index).Select(o => new KeyValuePair<string, IRImageView.DrawIRObj.IRDrawBaseObj>("P", o)));
+            marks.AddRange(irbox.ListLine.OrderBy(o => o.Index).Select(o => new KeyValuePair<string, IRImageView.DrawIRObj.IRDrawBaseObj>("L", o)));
+            marks.AddRange(irbox.ListPointToPoint.OrderBy(o => o.Index).Select(o => new KeyValuePair<string, IRImageView.DrawIRObj.IRDrawBaseObj>("D", o)));
+            marks.AddRange(irbox.ListRect.OrderBy(o => o.Index).Select(o => new KeyValuePair<string, IRImageView.DrawIRObj.IRDrawBaseObj>("R", o)));
             // Writes nothing, not even a header, when the image has no measurements.
             if (marks.Count == 0)
                 return;
