@@ -50,11 +50,11 @@ namespace ThermviewPro
 
         private void AddComponent(FrameworkElement element)
         {
-            DesignerComponent d = new DesignerComponent(element);
-            d.CanMove = true;
-            d.CanHResize = true;
-            d.CanVResize = true;
-            designer.Add(d);
+            DesignerComponent component = new DesignerComponent(element);
+            component.CanMove = true;
+            component.CanHResize = true;
+            component.CanVResize = true;
+            designer.Add(component);
         }
 
         /// <summary>
