@@ -89,136 +89,132 @@ namespace ThermviewPro
 
             System.Windows.Controls.GridView gridView = new System.Windows.Controls.GridView();
             gridView.ColumnHeaderContainerStyle = FindResource("ReportGridViewColumnHeader") as Style;
-            System.Windows.Controls.GridViewColumn gvc1 = new System.Windows.Controls.GridViewColumn();
-            gvc1.Header = FindResource("rpt_No").ToString();
-            gvc1.Width = 36;
-            gvc1.DisplayMemberBinding = new System.Windows.Data.Binding("Name");
+            System.Windows.Controls.GridViewColumn gvcNo = new System.Windows.Controls.GridViewColumn();
+            gvcNo.Header = FindResource("rpt_No").ToString();
+            gvcNo.Width = 36;
+            gvcNo.DisplayMemberBinding = new System.Windows.Data.Binding("Name");
 
-            System.Windows.Controls.GridViewColumn gvc2 = new System.Windows.Controls.GridViewColumn();
-            gvc2.Header = FindResource("rpt_MaxTemp").ToString();
-            gvc2.Width = 65;
-            gvc2.DisplayMemberBinding = new Binding("MaxTemp");
+            System.Windows.Controls.GridViewColumn gvcMaxTemp = new System.Windows.Controls.GridViewColumn();
+            gvcMaxTemp.Header = FindResource("rpt_MaxTemp").ToString();
+            gvcMaxTemp.Width = 65;
+            gvcMaxTemp.DisplayMemberBinding = new Binding("MaxTemp");
 
-            System.Windows.Controls.GridViewColumn gvc3 = new System.Windows.Controls.GridViewColumn();
-            gvc3.Header = FindResource("rpt_MinTemp").ToString();
-            gvc3.Width = 65;
-            gvc3.DisplayMemberBinding = new Binding("MinTemp");
+            System.Windows.Controls.GridViewColumn gvcMinTemp = new System.Windows.Controls.GridViewColumn();
+            gvcMinTemp.Header = FindResource("rpt_MinTemp").ToString();
+            gvcMinTemp.Width = 65;
+            gvcMinTemp.DisplayMemberBinding = new Binding("MinTemp");
 
-            System.Windows.Controls.GridViewColumn gvc4 = new System.Windows.Controls.GridViewColumn();
-            gvc4.Header = FindResource("rpt_AvgTemp").ToString();
-            gvc4.Width = 65;
-            gvc4.DisplayMemberBinding = new Binding("AvgTemp");
+            System.Windows.Controls.GridViewColumn gvcAvgTemp = new System.Windows.Controls.GridViewColumn();
+            gvcAvgTemp.Header = FindResource("rpt_AvgTemp").ToString();
+            gvcAvgTemp.Width = 65;
+            gvcAvgTemp.DisplayMemberBinding = new Binding("AvgTemp");
 
-            System.Windows.Controls.GridViewColumn gvc5 = new System.Windows.Controls.GridViewColumn();
-            gvc5.Header = FindResource("rpt_Emiss").ToString();
-            gvc5.Width = 65;
-            gvc5.DisplayMemberBinding = new Binding("Emis");
+            System.Windows.Controls.GridViewColumn gvcEmiss = new System.Windows.Controls.GridViewColumn();
+            gvcEmiss.Header = FindResource("rpt_Emiss").ToString();
+            gvcEmiss.Width = 65;
+            gvcEmiss.DisplayMemberBinding = new Binding("Emis");
 
-            System.Windows.Controls.GridViewColumn gvc7 = new System.Windows.Controls.GridViewColumn();
-            gvc7.Header = FindResource("rpt_RefTemp").ToString();
-            gvc7.Width = 65;
-            gvc7.DisplayMemberBinding = new Binding("Show_RefTemp");
+            System.Windows.Controls.GridViewColumn gvcRefTemp = new System.Windows.Controls.GridViewColumn();
+            gvcRefTemp.Header = FindResource("rpt_RefTemp").ToString();
+            gvcRefTemp.Width = 65;
+            gvcRefTemp.DisplayMemberBinding = new Binding("Show_RefTemp");
 
-            System.Windows.Controls.GridViewColumn gvc9 = new System.Windows.Controls.GridViewColumn();
-            gvc9.Header = FindResource("rpt_Distance").ToString();
-            gvc9.Width = 80;
-            gvc9.DisplayMemberBinding = new Binding("Distance");
+            System.Windows.Controls.GridViewColumn gvcDistance = new System.Windows.Controls.GridViewColumn();
+            gvcDistance.Header = FindResource("rpt_Distance").ToString();
+            gvcDistance.Width = 80;
+            gvcDistance.DisplayMemberBinding = new Binding("Distance");
 
-            System.Windows.Controls.GridViewColumn gvc10 = new System.Windows.Controls.GridViewColumn();
-            gvc10.Header = FindResource("rpt_Hum").ToString();
-            gvc10.Width = 65;
-            gvc10.DisplayMemberBinding = new Binding("Hum");
+            System.Windows.Controls.GridViewColumn gvcHum = new System.Windows.Controls.GridViewColumn();
+            gvcHum.Header = FindResource("rpt_Hum").ToString();
+            gvcHum.Width = 65;
+            gvcHum.DisplayMemberBinding = new Binding("Hum");
 
 
-            gridView.Columns.Add(gvc1);
-            gridView.Columns.Add(gvc2);
-            gridView.Columns.Add(gvc3);
-            gridView.Columns.Add(gvc4);
-            gridView.Columns.Add(gvc5);
+            gridView.Columns.Add(gvcNo);
+            gridView.Columns.Add(gvcMaxTemp);
+            gridView.Columns.Add(gvcMinTemp);
+            gridView.Columns.Add(gvcAvgTemp);
+            gridView.Columns.Add(gvcEmiss);
             // Columns are added in a different order than they are declared: humidity goes before
             // distance.
-            gridView.Columns.Add(gvc7);           
-            gridView.Columns.Add(gvc10);
-            gridView.Columns.Add(gvc9);
+            gridView.Columns.Add(gvcRefTemp);           
+            gridView.Columns.Add(gvcHum);
+            gridView.Columns.Add(gvcDistance);
 
             IRObjData.View = gridView;
 
-            System.Collections.ObjectModel.ObservableCollection<ListViewData> _listViewDatas = new System.Collections.ObjectModel.ObservableCollection<ListViewData>();
-            foreach (var p in irPic.ListPoint)
+            System.Collections.ObjectModel.ObservableCollection<ListViewData> listViewDatas = new System.Collections.ObjectModel.ObservableCollection<ListViewData>();
+            foreach (var point in irPic.ListPoint)
             {
                 ListViewData listViewData = new ListViewData();
-                var po = p;
-                listViewData.Name = "P" + po.Index.ToString();
-                listViewData.Index = po.Key;
-                listViewData.AvgTemp = Common.GetTemp(po.Tempobj.AvgTemp).ToString("0.0") + Common.TempUnit;
-                listViewData.MaxTemp = Common.GetTemp(po.Tempobj.MaxTemp).ToString("0.0") + Common.TempUnit;
-                listViewData.MinTemp = Common.GetTemp(po.Tempobj.MinTemp).ToString("0.0") + Common.TempUnit;
-                listViewData.RefTemp = Common.GetTemp(po.Tempobj.Reflec);
+                listViewData.Name = "P" + point.Index.ToString();
+                listViewData.Index = point.Key;
+                listViewData.AvgTemp = Common.GetTemp(point.Tempobj.AvgTemp).ToString("0.0") + Common.TempUnit;
+                listViewData.MaxTemp = Common.GetTemp(point.Tempobj.MaxTemp).ToString("0.0") + Common.TempUnit;
+                listViewData.MinTemp = Common.GetTemp(point.Tempobj.MinTemp).ToString("0.0") + Common.TempUnit;
+                listViewData.RefTemp = Common.GetTemp(point.Tempobj.Reflec);
                 listViewData.RefTempUnit = Common.TempUnit;
                 // The reference temperature is kept both as a number with its unit and as a
                 // formatted string. Only Show_RefTemp is bound to a column.
                 listViewData.Show_RefTemp = listViewData.RefTemp.ToString("0.0") + listViewData.RefTempUnit;
-                listViewData.Hum = po.Tempobj.Humid.ToString("F0") + "%";
-                listViewData.Distance = Common.GetLength(po.Tempobj.Dist).ToString("0.0") + Common.LengthUnit;
-                listViewData.Type = (int)po.Type;
-                listViewData.Emis = po.Tempobj.Eess;
-                _listViewDatas.Add(listViewData);
+                listViewData.Hum = point.Tempobj.Humid.ToString("F0") + "%";
+                listViewData.Distance = Common.GetLength(point.Tempobj.Dist).ToString("0.0") + Common.LengthUnit;
+                listViewData.Type = (int)point.Type;
+                listViewData.Emis = point.Tempobj.Eess;
+                listViewDatas.Add(listViewData);
             }
             foreach (var line in irPic.ListLine)
             {
                 ListViewData listViewData = new ListViewData();
-                var l = line;
-                listViewData.Name = "L" + l.Index.ToString();
-                listViewData.Index = l.Key;
-                listViewData.AvgTemp = Common.GetTemp(l.Tempobj.AvgTemp).ToString("0.0") + Common.TempUnit;
-                listViewData.MaxTemp = Common.GetTemp(l.Tempobj.MaxTemp).ToString("0.0") + Common.TempUnit;
-                listViewData.MinTemp = Common.GetTemp(l.Tempobj.MinTemp).ToString("0.0") + Common.TempUnit;
-                listViewData.RefTemp = Common.GetTemp(l.Tempobj.Reflec);
+                listViewData.Name = "L" + line.Index.ToString();
+                listViewData.Index = line.Key;
+                listViewData.AvgTemp = Common.GetTemp(line.Tempobj.AvgTemp).ToString("0.0") + Common.TempUnit;
+                listViewData.MaxTemp = Common.GetTemp(line.Tempobj.MaxTemp).ToString("0.0") + Common.TempUnit;
+                listViewData.MinTemp = Common.GetTemp(line.Tempobj.MinTemp).ToString("0.0") + Common.TempUnit;
+                listViewData.RefTemp = Common.GetTemp(line.Tempobj.Reflec);
                 listViewData.RefTempUnit = Common.TempUnit;
                 listViewData.Show_RefTemp = listViewData.RefTemp.ToString("0.0") + listViewData.RefTempUnit;
-                listViewData.Hum = l.Tempobj.Humid.ToString("F0") + "%";
-                listViewData.Distance = Common.GetLength(l.Tempobj.Dist).ToString("0.0") + Common.LengthUnit;
-                listViewData.Type = (int)l.Type;
-                listViewData.Emis = l.Tempobj.Eess;
-                _listViewDatas.Add(listViewData);
+                listViewData.Hum = line.Tempobj.Humid.ToString("F0") + "%";
+                listViewData.Distance = Common.GetLength(line.Tempobj.Dist).ToString("0.0") + Common.LengthUnit;
+                listViewData.Type = (int)line.Type;
+                listViewData.Emis = line.Tempobj.Eess;
+                listViewDatas.Add(listViewData);
             }
-            foreach (var d in irPic.ListPointToPoint)
+            foreach (var pointToPoint in irPic.ListPointToPoint)
             {
                 ListViewData listViewData = new ListViewData();
-                var dt = d;
-                listViewData.Name = "D" + dt.Index.ToString();
-                listViewData.Index = dt.Key;
-                listViewData.AvgTemp = Common.GetTemp(dt.Tempobj.AvgTemp).ToString("0.0") + Common.TempUnit;
-                listViewData.MaxTemp = Common.GetTemp(dt.Tempobj.MaxTemp).ToString("0.0") + Common.TempUnit;
-                listViewData.MinTemp = Common.GetTemp(dt.Tempobj.MinTemp).ToString("0.0") + Common.TempUnit;
-                listViewData.RefTemp = Common.GetTemp(dt.Tempobj.Reflec);
+                listViewData.Name = "D" + pointToPoint.Index.ToString();
+                listViewData.Index = pointToPoint.Key;
+                listViewData.AvgTemp = Common.GetTemp(pointToPoint.Tempobj.AvgTemp).ToString("0.0") + Common.TempUnit;
+                listViewData.MaxTemp = Common.GetTemp(pointToPoint.Tempobj.MaxTemp).ToString("0.0") + Common.TempUnit;
+                listViewData.MinTemp = Common.GetTemp(pointToPoint.Tempobj.MinTemp).ToString("0.0") + Common.TempUnit;
+                listViewData.RefTemp = Common.GetTemp(pointToPoint.Tempobj.Reflec);
                 listViewData.RefTempUnit = Common.TempUnit;
                 listViewData.Show_RefTemp = listViewData.RefTemp.ToString("0.0") + listViewData.RefTempUnit;
-                listViewData.Hum = dt.Tempobj.Humid.ToString("F0") + "%";
-                listViewData.Distance = Common.GetLength(dt.Tempobj.Dist).ToString("0.0") + Common.LengthUnit;
-                listViewData.Type = (int)dt.Type;
-                listViewData.Emis = dt.Tempobj.Eess;
-                _listViewDatas.Add(listViewData);
+                listViewData.Hum = pointToPoint.Tempobj.Humid.ToString("F0") + "%";
+                listViewData.Distance = Common.GetLength(pointToPoint.Tempobj.Dist).ToString("0.0") + Common.LengthUnit;
+                listViewData.Type = (int)pointToPoint.Type;
+                listViewData.Emis = pointToPoint.Tempobj.Eess;
+                listViewDatas.Add(listViewData);
             }
-            foreach (var r in irPic.ListRect)
+            foreach (var rect in irPic.ListRect)
             {
                 ListViewData listViewData = new ListViewData();
-                var rt = r;
-                listViewData.Name = "R" + rt.Index.ToString();
-                listViewData.Index = rt.Key;
-                listViewData.AvgTemp = Common.GetTemp(rt.Tempobj.AvgTemp).ToString("0.0") + Common.TempUnit;
-                listViewData.MaxTemp = Common.GetTemp(rt.Tempobj.MaxTemp).ToString("0.0") + Common.TempUnit;
-                listViewData.MinTemp = Common.GetTemp(rt.Tempobj.MinTemp).ToString("0.0") + Common.TempUnit;
-                listViewData.RefTemp = Common.GetTemp(rt.Tempobj.Reflec);
+                listViewData.Name = "R" + rect.Index.ToString();
+                listViewData.Index = rect.Key;
+                listViewData.AvgTemp = Common.GetTemp(rect.Tempobj.AvgTemp).ToString("0.0") + Common.TempUnit;
+                listViewData.MaxTemp = Common.GetTemp(rect.Tempobj.MaxTemp).ToString("0.0") + Common.TempUnit;
+                listViewData.MinTemp = Common.GetTemp(rect.Tempobj.MinTemp).ToString("0.0") + Common.TempUnit;
+                listViewData.RefTemp = Common.GetTemp(rect.Tempobj.Reflec);
                 listViewData.RefTempUnit = Common.TempUnit;
                 listViewData.Show_RefTemp = listViewData.RefTemp.ToString("0.0") + listViewData.RefTempUnit;
-                listViewData.Hum = rt.Tempobj.Humid.ToString("F0") + "%";
-                listViewData.Distance = Common.GetLength(rt.Tempobj.Dist).ToString("0.0") + Common.LengthUnit;
-                listViewData.Type = (int)rt.Type;
-                listViewData.Emis = rt.Tempobj.Eess;
-                _listViewDatas.Add(listViewData);
+                listViewData.Hum = rect.Tempobj.Humid.ToString("F0") + "%";
+                listViewData.Distance = Common.GetLength(rect.Tempobj.Dist).ToString("0.0") + Common.LengthUnit;
+                listViewData.Type = (int)rect.Type;
+                listViewData.Emis = rect.Tempobj.Eess;
+                listViewDatas.Add(listViewData);
             }
-            IRObjData.ItemsSource = _listViewDatas;
+            IRObjData.ItemsSource = listViewDatas;
 
             // Each row gets 40 units of height, so 3 points and 2 rectangles give 5 * 40 = 200.
             // With no measured objects the height is 0 and the table takes no space.
@@ -245,10 +241,10 @@ namespace ThermviewPro
 
             IRMeterLibrary.IR160struct._IR_Para_Setup irPara = irPic.IRImageLibrary.IrParaSetupAll();
             IRMeterLibrary.IR160struct.IR_Header_t irHeader = irPic.IRImageLibrary.IRHeader;
-            IRMeterLibrary.IR160struct.File_Para_t ftyptHeader = irPic.IRImageLibrary.FilePara;
+            IRMeterLibrary.IR160struct.File_Para_t filePara = irPic.IRImageLibrary.FilePara;
 
             IRInfo.lblFileName.Content = System.IO.Path.GetFileName(ImgPath);
-            string time = Common.GetTime(ftyptHeader.Save_Time);
+            string time = Common.GetTime(filePara.Save_Time);
             // The save time is expected as "date time" split by one space. Any other shape, such
             // as one with no space, shows dashes in both labels.
             try
@@ -266,9 +262,9 @@ namespace ThermviewPro
             IRInfo.lblMinTemp.Content = Common.GetTemp(irPic.IRImageLibrary.RectMinTemp).ToString("F1") + Common.TempUnit;
             // Emissivity is stored scaled by 100, so a header value of 95 displays as 0.95.
             IRInfo.lblEmiss.Content = (float)irHeader.Emiss / 100;
-            IRInfo.lblAmbient.Content = Common.GetTemp((int)irHeader.Env).ToString("0.0") + Common.TempUnit; ;
+            IRInfo.lblAmbient.Content = Common.GetTemp((int)irHeader.Env).ToString("0.0") + Common.TempUnit;
             IRInfo.lblHum.Content = irHeader.Humid + "%";
-            IRInfo.lblReflect.Content = Common.GetTemp((int)irHeader.Ref_Temp).ToString("0.0") + Common.TempUnit; ;
+            IRInfo.lblReflect.Content = Common.GetTemp((int)irHeader.Ref_Temp).ToString("0.0") + Common.TempUnit;
             IRInfo.lblDistance.Content = Common.GetLength(irPara.Dist).ToString("F1") + Common.LengthUnit;
 
             IRInfo.SetValue(Canvas.TopProperty, 320.0);
@@ -307,25 +303,25 @@ namespace ThermviewPro
 
                     break;
                 case "chk_VL":
-                    System.Windows.Controls.Image img2 = new System.Windows.Controls.Image();
-                    img2.Name = "PART_VL";
+                    System.Windows.Controls.Image vlImg = new System.Windows.Controls.Image();
+                    vlImg.Name = "PART_VL";
                     // Without a visible image, nothing is added. The unchecked path then finds no
                     // PART_VL to remove.
                     if (VisibleImage != null)
                     {
-                        img2.Source = Common.makeSmallImage(VisibleImage, 200, 200);
-                        img2.Width = 200;
-                        img2.Height = 200;
-                        img2.SetValue(Canvas.TopProperty, 80.0);
-                        img2.SetValue(Canvas.LeftProperty, 320.0);
+                        vlImg.Source = Common.makeSmallImage(VisibleImage, 200, 200);
+                        vlImg.Width = 200;
+                        vlImg.Height = 200;
+                        vlImg.SetValue(Canvas.TopProperty, 80.0);
+                        vlImg.SetValue(Canvas.LeftProperty, 320.0);
 
-                        DesignerComponent img2Component = new DesignerComponent(img2);
+                        DesignerComponent vlComponent = new DesignerComponent(vlImg);
 
-                        img2Component.CanMove = false;
-                        img2Component.CanHResize = false;
-                        img2Component.CanVResize = false;
+                        vlComponent.CanMove = false;
+                        vlComponent.CanHResize = false;
+                        vlComponent.CanVResize = false;
 
-                        this.designer.Add(img2Component);
+                        this.designer.Add(vlComponent);
                     }
 
                     break;
@@ -356,22 +352,22 @@ namespace ThermviewPro
                 // The ItemT image shares the top of 320 with the other stacked sections, and
                 // DynamicLayout does not move it.
                 case "chk_ItemT":
-                    System.Windows.Controls.Image img3 = new System.Windows.Controls.Image();
-                    img3.Name = "PART_ItemT";
+                    System.Windows.Controls.Image itemTitleImg = new System.Windows.Controls.Image();
+                    itemTitleImg.Name = "PART_ItemT";
                     BitmapImage bitmap = new BitmapImage(new Uri(@"pack://application:,,,/Resource/ItemT.png"));
-                    img3.Source = bitmap;
+                    itemTitleImg.Source = bitmap;
 
-                    img3.Width = 500;
-                    img3.Height = 120;
-                    img3.SetValue(Canvas.TopProperty, 320.0);
-                    img3.SetValue(Canvas.LeftProperty, 40.0);
+                    itemTitleImg.Width = 500;
+                    itemTitleImg.Height = 120;
+                    itemTitleImg.SetValue(Canvas.TopProperty, 320.0);
+                    itemTitleImg.SetValue(Canvas.LeftProperty, 40.0);
 
-                    DesignerComponent img3Component = new DesignerComponent(img3);
-                    img3Component.CanMove = false;
-                    img3Component.CanHResize = false;
-                    img3Component.CanVResize = false;
+                    DesignerComponent itemTitleComponent = new DesignerComponent(itemTitleImg);
+                    itemTitleComponent.CanMove = false;
+                    itemTitleComponent.CanHResize = false;
+                    itemTitleComponent.CanVResize = false;
 
-                    this.designer.Add(img3Component);
+                    this.designer.Add(itemTitleComponent);
 
                     break;
                 case "chk_Comment":
@@ -408,7 +404,7 @@ namespace ThermviewPro
             if (e.ClickCount == 2)
             {
 
-                MainWindow _mainWindow = null;
+                MainWindow mainWindow = null;
                 DependencyObject parent = VisualTreeHelper.GetParent(this);
 
                 // Walks up the visual tree to the hosting MainWindow. The search ends at null if
@@ -417,8 +413,8 @@ namespace ThermviewPro
                 {
                     parent = VisualTreeHelper.GetParent(parent);
                 }
-                _mainWindow = parent as MainWindow;
-                _mainWindow.OpenFile(this.ImgPath);
+                mainWindow = parent as MainWindow;
+                mainWindow.OpenFile(this.ImgPath);
                 System.Diagnostics.Debug.WriteLine("Img_MouseLeftButtonDown");
             }
         }
@@ -466,18 +462,18 @@ namespace ThermviewPro
                     {
                         if (chk_Comment.IsChecked == true)
                         {
-                            enumerator.Current.SetValue(Canvas.TopProperty, (double)(320 + heightINF + heightCOMMENT));
+                            enumerator.Current.SetValue(Canvas.TopProperty, 320 + heightINF + heightCOMMENT);
                         }
                         else
                         {
-                            enumerator.Current.SetValue(Canvas.TopProperty, (double)(320 + heightINF));
+                            enumerator.Current.SetValue(Canvas.TopProperty, 320 + heightINF);
                         }
                     }
                     else
                     {
                         if (chk_Comment.IsChecked == true)
                         {
-                            enumerator.Current.SetValue(Canvas.TopProperty, (double)(320 + heightCOMMENT));
+                            enumerator.Current.SetValue(Canvas.TopProperty, 320 + heightCOMMENT);
                         }
                         else
                         {
@@ -512,26 +508,26 @@ namespace ThermviewPro
                     }
                     break;
                 case "chk_VL":
-                    IEnumerator<DesignerComponent> enumerator2 = designer.GetEnumerator();
+                    IEnumerator<DesignerComponent> vlEnumerator = designer.GetEnumerator();
 
-                    while (enumerator2.MoveNext())
+                    while (vlEnumerator.MoveNext())
                     {
-                        if ((enumerator2.Current.Content as FrameworkElement).Name == "PART_VL")
+                        if ((vlEnumerator.Current.Content as FrameworkElement).Name == "PART_VL")
                         {
-                            this.designer.Remove(enumerator2.Current);
+                            this.designer.Remove(vlEnumerator.Current);
                             break;
                         }
                     }
                     break;
                 case "chk_INF":
 
-                    IEnumerator<DesignerComponent> enumerator3 = designer.GetEnumerator();
+                    IEnumerator<DesignerComponent> infEnumerator = designer.GetEnumerator();
 
-                    while (enumerator3.MoveNext())
+                    while (infEnumerator.MoveNext())
                     {
-                        if ((enumerator3.Current.Content as FrameworkElement).Name == "PART_INF")
+                        if ((infEnumerator.Current.Content as FrameworkElement).Name == "PART_INF")
                         {
-                            this.designer.Remove(enumerator3.Current);
+                            this.designer.Remove(infEnumerator.Current);
                             break;
                         }
                     }
@@ -540,26 +536,26 @@ namespace ThermviewPro
                     break;
                 case "chk_Data":
 
-                    IEnumerator<DesignerComponent> enumerator4 = designer.GetEnumerator();
+                    IEnumerator<DesignerComponent> dataEnumerator = designer.GetEnumerator();
 
-                    while (enumerator4.MoveNext())
+                    while (dataEnumerator.MoveNext())
                     {
-                        if ((enumerator4.Current.Content as FrameworkElement).Name == "PART_Data")
+                        if ((dataEnumerator.Current.Content as FrameworkElement).Name == "PART_Data")
                         {
-                            this.designer.Remove(enumerator4.Current);
+                            this.designer.Remove(dataEnumerator.Current);
                             break;
                         }
                     }
                     break;
                 case "chk_Comment":
 
-                    IEnumerator<DesignerComponent> enumerator5 = designer.GetEnumerator();
+                    IEnumerator<DesignerComponent> commentEnumerator = designer.GetEnumerator();
 
-                    while (enumerator5.MoveNext())
+                    while (commentEnumerator.MoveNext())
                     {
-                        if ((enumerator5.Current.Content as FrameworkElement).Name == "PART_COMMENT")
+                        if ((commentEnumerator.Current.Content as FrameworkElement).Name == "PART_COMMENT")
                         {
-                            this.designer.Remove(enumerator5.Current);
+                            this.designer.Remove(commentEnumerator.Current);
                             break;
                         }
                     }
@@ -569,13 +565,13 @@ namespace ThermviewPro
                     break;
                 case "chk_ItemT":
 
-                    IEnumerator<DesignerComponent> enumerator6 = designer.GetEnumerator();
+                    IEnumerator<DesignerComponent> itemTitleEnumerator = designer.GetEnumerator();
 
-                    while (enumerator6.MoveNext())
+                    while (itemTitleEnumerator.MoveNext())
                     {
-                        if ((enumerator6.Current.Content as FrameworkElement).Name == "PART_ItemT")
+                        if ((itemTitleEnumerator.Current.Content as FrameworkElement).Name == "PART_ItemT")
                         {
-                            this.designer.Remove(enumerator6.Current);
+                            this.designer.Remove(itemTitleEnumerator.Current);
                             break;
                         }
                     }
