@@ -109,8 +109,7 @@ namespace ThermviewPro
                     IRPictureBoxLibrary irPic = new IRPictureBoxLibrary();
                     irPic.Width = 400;
                     irPic.Height = 400;
-                    bool bIs = irPic.OpenImage(imageControl.Path);
-                    if (bIs)
+                    if (irPic.OpenImage(imageControl.Path))
                     {
                         PageRpt2 page2 = new PageRpt2(imageControl.Path, irPic);
                         page2.Delete += new PageRpt2.DeleteHandler(pageRpt2_Delete);
@@ -136,13 +135,13 @@ namespace ThermviewPro
 
         public void pageRpt2_Delete(Object sender)
         {
-            PageRpt2 p = sender as PageRpt2;
+            PageRpt2 reportPage = sender as PageRpt2;
             // The page is deleted through the list's current selection, not through the sender, so
             // the delete acts on whichever item is selected at the time. Selection then falls back
             // to the cover.
             if (PageContentList.ContainsKey(lstFilePath.SelectedItem as ImageControl))
             {
-                p.DeleteEvent();
+                reportPage.DeleteEvent();
                 PageContentList.Remove(lstFilePath.SelectedItem as ImageControl);
             }
             lstImgList.Remove(lstFilePath.SelectedItem as ImageControl);
@@ -240,74 +239,74 @@ namespace ThermviewPro
                     // OpenRehir later loads the file back with XmlDocument.Load.
                     XmlDeclaration xmldecl = doc.CreateXmlDeclaration("1.0", "Unicode", null);
                     doc.AppendChild(xmldecl);
-                    XmlElement root1 = doc.CreateElement("root");
-                    doc.AppendChild(root1);
+                    XmlElement root = doc.CreateElement("root");
+                    doc.AppendChild(root);
                     // 向文档中添加节点开始
                     IEnumerator items = page.designer.GetEnumerator();
                     while (items.MoveNext())
                     {
-                        DesignerComponent design = (DesignerComponent)items.Current;
-                        Type type1 = design.Content.GetType();
+                        DesignerComponent component = (DesignerComponent)items.Current;
+                        Type contentType = component.Content.GetType();
                         // Only Image and TextBox items on the cover are serialised; any other
                         // designer content is dropped from the saved cover. Each item becomes a
                         // ContentItem element wrapping a single Image or TextBox child, and
                         // OpenRehir reads that child as ChildNodes[0].
-                        if (type1 == typeof(System.Windows.Controls.Image))
+                        if (contentType == typeof(System.Windows.Controls.Image))
                         {
-                            XmlElement elemento = doc.CreateElement("ContentItem");
-                            root1.AppendChild(elemento);
-                            System.Windows.Controls.Image img1 = (design.Content as System.Windows.Controls.Image);
+                            XmlElement contentItem = doc.CreateElement("ContentItem");
+                            root.AppendChild(contentItem);
+                            System.Windows.Controls.Image img = (component.Content as System.Windows.Controls.Image);
 
-                            XmlElement image = doc.CreateElement("Image");
+                            XmlElement imageElement = doc.CreateElement("Image");
                             // Position and size are truncated to whole numbers, so a value such as
                             // 12.7 is stored as 12. Canvas.GetTop returns NaN when Top was never
                             // set, and the int cast of NaN gives an unspecified value.
-                            image.SetAttribute("Top", ((int)Canvas.GetTop(img1)).ToString());
-                            image.SetAttribute("Left", ((int)Canvas.GetLeft(img1)).ToString());
-                            image.SetAttribute("Height", ((int)img1.Height).ToString());
-                            image.SetAttribute("Width", ((int)img1.Width).ToString());
+                            imageElement.SetAttribute("Top", ((int)Canvas.GetTop(img)).ToString());
+                            imageElement.SetAttribute("Left", ((int)Canvas.GetLeft(img)).ToString());
+                            imageElement.SetAttribute("Height", ((int)img.Height).ToString());
+                            imageElement.SetAttribute("Width", ((int)img.Width).ToString());
                             // The picture is stored inline as base64 in the element text, so the
                             // cover XML is self-contained and holds no file references.
-                            MemoryStream strPhoto = Common.ImageSourceToStream((design.Content as System.Windows.Controls.Image).Source);
-                            byte[] b = new byte[strPhoto.Length];
-                            strPhoto.Seek(0, SeekOrigin.Begin);
-                            strPhoto.Read(b, 0, System.Convert.ToInt32(strPhoto.Length));
-                            string base64Str = Convert.ToBase64String(b);
-                            image.InnerText = base64Str;
-                            elemento.AppendChild(image);
+                            MemoryStream photoStream = Common.ImageSourceToStream((component.Content as System.Windows.Controls.Image).Source);
+                            byte[] photoBytes = new byte[photoStream.Length];
+                            photoStream.Seek(0, SeekOrigin.Begin);
+                            photoStream.Read(photoBytes, 0, System.Convert.ToInt32(photoStream.Length));
+                            string base64Str = Convert.ToBase64String(photoBytes);
+                            imageElement.InnerText = base64Str;
+                            contentItem.AppendChild(imageElement);
                         }
-                        if (type1 == typeof(System.Windows.Controls.TextBox))
+                        if (contentType == typeof(System.Windows.Controls.TextBox))
                         {
-                            XmlElement elemento = doc.CreateElement("ContentItem");
-                            root1.AppendChild(elemento);
+                            XmlElement contentItem = doc.CreateElement("ContentItem");
+                            root.AppendChild(contentItem);
 
-                            TextBox textBox1 = design.Content as System.Windows.Controls.TextBox;
-                            XmlElement textBox = doc.CreateElement("TextBox");
-                            textBox.SetAttribute("Top", ((int)Canvas.GetTop(textBox1)).ToString());
-                            textBox.SetAttribute("Left", ((int)Canvas.GetLeft(textBox1)).ToString());
-                            textBox.SetAttribute("Height", ((int)textBox1.Height).ToString());
-                            textBox.SetAttribute("Width", ((int)textBox1.Width).ToString());
-                            textBox.SetAttribute("Text", textBox1.Text);
-                            textBox.SetAttribute("FontSize", textBox1.FontSize.ToString());
-                            textBox.SetAttribute("FontStyle", textBox1.FontStyle.ToString());
-                            textBox.SetAttribute("FontWeight", textBox1.FontWeight.ToString());
-                            textBox.SetAttribute("FontName", textBox1.FontFamily.ToString());
-                            textBox.SetAttribute("Align", textBox1.HorizontalContentAlignment.ToString());
-                            string str = "";
+                            TextBox textBox = component.Content as System.Windows.Controls.TextBox;
+                            XmlElement textBoxElement = doc.CreateElement("TextBox");
+                            textBoxElement.SetAttribute("Top", ((int)Canvas.GetTop(textBox)).ToString());
+                            textBoxElement.SetAttribute("Left", ((int)Canvas.GetLeft(textBox)).ToString());
+                            textBoxElement.SetAttribute("Height", ((int)textBox.Height).ToString());
+                            textBoxElement.SetAttribute("Width", ((int)textBox.Width).ToString());
+                            textBoxElement.SetAttribute("Text", textBox.Text);
+                            textBoxElement.SetAttribute("FontSize", textBox.FontSize.ToString());
+                            textBoxElement.SetAttribute("FontStyle", textBox.FontStyle.ToString());
+                            textBoxElement.SetAttribute("FontWeight", textBox.FontWeight.ToString());
+                            textBoxElement.SetAttribute("FontName", textBox.FontFamily.ToString());
+                            textBoxElement.SetAttribute("Align", textBox.HorizontalContentAlignment.ToString());
+                            string textDecorations = "";
                             // Of the text decorations, only Underline is kept. When a TextBox has
                             // several decorations the last underline wins, and every other
                             // decoration kind is lost.
-                            foreach (TextDecoration Decoration in textBox1.TextDecorations)
+                            foreach (TextDecoration Decoration in textBox.TextDecorations)
                             {
                                 switch (Decoration.Location)
                                 {
                                     case TextDecorationLocation.Underline:
-                                        str = "Underline";
+                                        textDecorations = "Underline";
                                         break;
                                 }
                             }
-                            textBox.SetAttribute("TextDecorations", str);
-                            elemento.AppendChild(textBox);
+                            textBoxElement.SetAttribute("TextDecorations", textDecorations);
+                            contentItem.AppendChild(textBoxElement);
                         }
                         else
                         {
@@ -316,9 +315,9 @@ namespace ThermviewPro
                     }
                     // 向文档中添加节点结束
                     string path = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-                    string file = Path.GetFileName(Assembly.GetEntryAssembly().GetName().Name);
-                    string tempPath = path + "\\Temp\\" + file;
-                    string defaultPath = path + "\\" + file + "\\defaultTemplate";
+                    string appName = Path.GetFileName(Assembly.GetEntryAssembly().GetName().Name);
+                    string tempPath = path + "\\Temp\\" + appName;
+                    string defaultPath = path + "\\" + appName + "\\defaultTemplate";
                     if (!Directory.Exists(tempPath))
                     {
                         Directory.CreateDirectory(tempPath);
@@ -375,62 +374,62 @@ namespace ThermviewPro
                         XmlDocument doc = new XmlDocument();
                         XmlDeclaration xmldecl = doc.CreateXmlDeclaration("1.0", "Unicode", null);
                         doc.AppendChild(xmldecl);
-                        XmlElement root1 = doc.CreateElement("root");
-                        doc.AppendChild(root1);
+                        XmlElement root = doc.CreateElement("root");
+                        doc.AppendChild(root);
                         // 向文档中添加节点开始
                         IEnumerator items = page.designer.GetEnumerator();
                         while (items.MoveNext())
                         {
-                            DesignerComponent design = (DesignerComponent)items.Current;
-                            Type type1 = design.Content.GetType();
-                            if (type1 == typeof(System.Windows.Controls.Image))
+                            DesignerComponent component = (DesignerComponent)items.Current;
+                            Type contentType = component.Content.GetType();
+                            if (contentType == typeof(System.Windows.Controls.Image))
                             {
-                                XmlElement elemento = doc.CreateElement("ContentItem");
-                                root1.AppendChild(elemento);
-                                System.Windows.Controls.Image img1 = (design.Content as System.Windows.Controls.Image);
+                                XmlElement contentItem = doc.CreateElement("ContentItem");
+                                root.AppendChild(contentItem);
+                                System.Windows.Controls.Image img = (component.Content as System.Windows.Controls.Image);
 
-                                XmlElement image = doc.CreateElement("Image");
-                                image.SetAttribute("Top", ((int)Canvas.GetTop(img1)).ToString());
-                                image.SetAttribute("Left", ((int)Canvas.GetLeft(img1)).ToString());
-                                image.SetAttribute("Height", ((int)img1.Height).ToString());
-                                image.SetAttribute("Width", ((int)img1.Width).ToString());
-                                MemoryStream strPhoto = Common.ImageSourceToStream((design.Content as System.Windows.Controls.Image).Source);
-                                byte[] b = new byte[strPhoto.Length];
-                                strPhoto.Seek(0, SeekOrigin.Begin);
-                                strPhoto.Read(b, 0, System.Convert.ToInt32(strPhoto.Length));
-                                string base64Str = Convert.ToBase64String(b);
-                                image.InnerText = base64Str;
-                                elemento.AppendChild(image);
+                                XmlElement imageElement = doc.CreateElement("Image");
+                                imageElement.SetAttribute("Top", ((int)Canvas.GetTop(img)).ToString());
+                                imageElement.SetAttribute("Left", ((int)Canvas.GetLeft(img)).ToString());
+                                imageElement.SetAttribute("Height", ((int)img.Height).ToString());
+                                imageElement.SetAttribute("Width", ((int)img.Width).ToString());
+                                MemoryStream photoStream = Common.ImageSourceToStream((component.Content as System.Windows.Controls.Image).Source);
+                                byte[] photoBytes = new byte[photoStream.Length];
+                                photoStream.Seek(0, SeekOrigin.Begin);
+                                photoStream.Read(photoBytes, 0, System.Convert.ToInt32(photoStream.Length));
+                                string base64Str = Convert.ToBase64String(photoBytes);
+                                imageElement.InnerText = base64Str;
+                                contentItem.AppendChild(imageElement);
                             }
-                            if (type1 == typeof(System.Windows.Controls.TextBox))
+                            if (contentType == typeof(System.Windows.Controls.TextBox))
                             {
-                                XmlElement elemento = doc.CreateElement("ContentItem");
-                                root1.AppendChild(elemento);
+                                XmlElement contentItem = doc.CreateElement("ContentItem");
+                                root.AppendChild(contentItem);
 
-                                TextBox textBox1 = design.Content as System.Windows.Controls.TextBox;
-                                XmlElement textBox = doc.CreateElement("TextBox");
-                                textBox.SetAttribute("Top", ((int)Canvas.GetTop(textBox1)).ToString());
-                                textBox.SetAttribute("Left", ((int)Canvas.GetLeft(textBox1)).ToString());
-                                textBox.SetAttribute("Height", ((int)textBox1.Height).ToString());
-                                textBox.SetAttribute("Width", ((int)textBox1.Width).ToString());
-                                textBox.SetAttribute("Text", textBox1.Text);
-                                textBox.SetAttribute("FontSize", textBox1.FontSize.ToString());
-                                textBox.SetAttribute("FontStyle", textBox1.FontStyle.ToString());
-                                textBox.SetAttribute("FontWeight", textBox1.FontWeight.ToString());
-                                textBox.SetAttribute("FontName", textBox1.FontFamily.ToString());
-                                textBox.SetAttribute("Align", textBox1.HorizontalContentAlignment.ToString());
-                                string str = "";
-                                foreach (TextDecoration Decoration in textBox1.TextDecorations)
+                                TextBox textBox = component.Content as System.Windows.Controls.TextBox;
+                                XmlElement textBoxElement = doc.CreateElement("TextBox");
+                                textBoxElement.SetAttribute("Top", ((int)Canvas.GetTop(textBox)).ToString());
+                                textBoxElement.SetAttribute("Left", ((int)Canvas.GetLeft(textBox)).ToString());
+                                textBoxElement.SetAttribute("Height", ((int)textBox.Height).ToString());
+                                textBoxElement.SetAttribute("Width", ((int)textBox.Width).ToString());
+                                textBoxElement.SetAttribute("Text", textBox.Text);
+                                textBoxElement.SetAttribute("FontSize", textBox.FontSize.ToString());
+                                textBoxElement.SetAttribute("FontStyle", textBox.FontStyle.ToString());
+                                textBoxElement.SetAttribute("FontWeight", textBox.FontWeight.ToString());
+                                textBoxElement.SetAttribute("FontName", textBox.FontFamily.ToString());
+                                textBoxElement.SetAttribute("Align", textBox.HorizontalContentAlignment.ToString());
+                                string textDecorations = "";
+                                foreach (TextDecoration Decoration in textBox.TextDecorations)
                                 {
                                     switch (Decoration.Location)
                                     {
                                         case TextDecorationLocation.Underline:
-                                            str = "Underline";
+                                            textDecorations = "Underline";
                                             break;
                                     }
                                 }
-                                textBox.SetAttribute("TextDecorations", str);
-                                elemento.AppendChild(textBox);
+                                textBoxElement.SetAttribute("TextDecorations", textDecorations);
+                                contentItem.AppendChild(textBoxElement);
                             }
                             else
                             {
@@ -439,8 +438,8 @@ namespace ThermviewPro
                         }
                         // 向文档中添加节点结束
                         string path = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-                        string file = Path.GetFileName(Assembly.GetEntryAssembly().GetName().Name);
-                        string tempPath = path + "\\Temp\\" + file;
+                        string appName = Path.GetFileName(Assembly.GetEntryAssembly().GetName().Name);
+                        string tempPath = path + "\\Temp\\" + appName;
                         if (!Directory.Exists(tempPath))
                         {
                             Directory.CreateDirectory(tempPath);
@@ -475,14 +474,14 @@ namespace ThermviewPro
                             // blocks this loop until the append is done.
                             this.Dispatcher.Invoke((Action)(() =>
                             {
-                                PageRpt2 p = null;
+                                PageRpt2 reportPage = null;
                                 // An image that was added but never selected has no page yet. A
                                 // temporary PageRpt2 is built just to read its default settings,
                                 // and it is not stored in PageContentList. If OpenImage fails,
                                 // the image is left out of the bundle.
                                 if (PageContentList.ContainsKey(lstImgList[j]))
                                 {
-                                    p = PageContentList[lstImgList[j]] as PageRpt2;
+                                    reportPage = PageContentList[lstImgList[j]] as PageRpt2;
                                 }
                                 else
                                 {
@@ -490,34 +489,33 @@ namespace ThermviewPro
                                     IRPictureBoxLibrary irPic = new IRPictureBoxLibrary();
                                     irPic.Width = 400;
                                     irPic.Height = 400;
-                                    bool bIs = irPic.OpenImage(ic.Path);
-                                    if (bIs)
+                                    if (irPic.OpenImage(ic.Path))
                                     {
-                                        p = new PageRpt2(ic.Path, irPic);
+                                        reportPage = new PageRpt2(ic.Path, irPic);
                                         irPic.CloseImage();
                                     }
                                 }
-                                if (p == null)
+                                if (reportPage == null)
                                     return;
-                                model.IsShowIR = (bool)p.chk_IR.IsChecked;
-                                model.IsShowVL = (bool)p.chk_VL.IsChecked;
-                                model.IsShowInfo = (bool)p.chk_INF.IsChecked;
-                                model.IsShowComment = (bool)p.chk_Comment.IsChecked;
-                                model.IsShowData = (bool)p.chk_Data.IsChecked;
+                                model.IsShowIR = (bool)reportPage.chk_IR.IsChecked;
+                                model.IsShowVL = (bool)reportPage.chk_VL.IsChecked;
+                                model.IsShowInfo = (bool)reportPage.chk_INF.IsChecked;
+                                model.IsShowComment = (bool)reportPage.chk_Comment.IsChecked;
+                                model.IsShowData = (bool)reportPage.chk_Data.IsChecked;
 
-                                string str = "";
-                                IEnumerator items = p.designer.GetEnumerator();
+                                string commentText = "";
+                                IEnumerator items = reportPage.designer.GetEnumerator();
                                 while (items.MoveNext())
                                 {
-                                    object co = (items.Current as DesignerComponent).Content;
+                                    object content = (items.Current as DesignerComponent).Content;
                                     // Only the designer item named PART_COMMENT carries the
                                     // comment text, and the text is trimmed before it is stored in
                                     // the header.
-                                    if ((co as FrameworkElement).Name == "PART_COMMENT")
+                                    if ((content as FrameworkElement).Name == "PART_COMMENT")
                                     {
-                                        CommentControl comment = co as CommentControl;
-                                        str += comment.txtComment.Text.Trim();
-                                        model.Comment = str;
+                                        CommentControl comment = content as CommentControl;
+                                        commentText += comment.txtComment.Text.Trim();
+                                        model.Comment = commentText;
                                     }
                                     else
                                     {
@@ -554,11 +552,9 @@ namespace ThermviewPro
             Microsoft.Win32.OpenFileDialog dialog = new Microsoft.Win32.OpenFileDialog();
             dialog.Filter = "*.rephir|*.rephir";
             dialog.Multiselect = false;
-            bool isSure = (bool)dialog.ShowDialog();
-            if (isSure)
+            if ((bool)dialog.ShowDialog())
             {
-                string tempFilePath = dialog.FileName;
-                OpenRehir(tempFilePath);
+                OpenRehir(dialog.FileName);
             }
         }
 
@@ -567,9 +563,9 @@ namespace ThermviewPro
             // Each opened bundle unpacks into its own new GUID folder under the temp directory.
             // This keeps two opened bundles from overwriting each other's cover.xml or .Hir files.
             Guid guid = Guid.NewGuid();
-            string lp = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-            string file = Path.GetFileName(Assembly.GetEntryAssembly().GetName().Name);
-            string tempPath = lp + "\\Temp\\" + file + "\\" + guid;
+            string localAppData = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+            string appName = Path.GetFileName(Assembly.GetEntryAssembly().GetName().Name);
+            string tempPath = localAppData + "\\Temp\\" + appName + "\\" + guid;
 
             List<RPControl> rpControllist = null;
 
@@ -599,7 +595,7 @@ namespace ThermviewPro
                 main.btnReport.IsChecked = true;
                 main.IndexPage = PageTypeEnum.Report;
 
-                List<string> imgControl = new List<string>();
+                List<string> hirPaths = new List<string>();
                 if (!Directory.Exists(tempPath))
                 {
                     Directory.CreateDirectory(tempPath);
@@ -609,9 +605,9 @@ namespace ThermviewPro
                 // name.
                 rpControllist = MainWindow.ReadImg(path, tempPath);
                 DirectoryInfo folder = new DirectoryInfo(tempPath);
-                foreach (FileInfo file2 in folder.GetFiles("*.Hir"))
+                foreach (FileInfo hirFile in folder.GetFiles("*.Hir"))
                 {
-                    imgControl.Add(file2.FullName);
+                    hirPaths.Add(hirFile.FullName);
                 }
                 #region 恢复封面
                 // The old report page is replaced by a fresh PageRptList rather than cleared, so
@@ -632,40 +628,40 @@ namespace ThermviewPro
                 doc.Load(tempPath + "\\cover.xml");
                 XmlNode nodeRoot = doc.SelectSingleNode("/root");
                 XmlNodeList nodeList = nodeRoot.ChildNodes;
-                foreach (XmlNode node1 in nodeList)
+                foreach (XmlNode contentItem in nodeList)
                 {
                     // Each ContentItem is expected to have exactly one child element. A
-                    // ContentItem with no child makes node2 null and throws.
-                    XmlNode node2 = node1.ChildNodes[0];
-                    switch (node2.Name)
+                    // ContentItem with no child makes itemNode null and throws.
+                    XmlNode itemNode = contentItem.ChildNodes[0];
+                    switch (itemNode.Name)
                     {
                         case "TextBox":
-                            string Top = node2.Attributes.GetNamedItem("Top").InnerText;
-                            string Left = node2.Attributes.GetNamedItem("Left").InnerText;
-                            string Width = node2.Attributes.GetNamedItem("Width").InnerText;
-                            string Height = node2.Attributes.GetNamedItem("Height").InnerText;
-                            string FontName = node2.Attributes.GetNamedItem("FontName").InnerText;
-                            string FontSize = node2.Attributes.GetNamedItem("FontSize").InnerText;
-                            string FontWeight = node2.Attributes.GetNamedItem("FontWeight").InnerText;
-                            string FontStyle = node2.Attributes.GetNamedItem("FontStyle").InnerText;
-                            string Align = node2.Attributes.GetNamedItem("Align").InnerText;
-                            string Text = node2.Attributes.GetNamedItem("Text").InnerText;
+                            string Top = itemNode.Attributes.GetNamedItem("Top").InnerText;
+                            string Left = itemNode.Attributes.GetNamedItem("Left").InnerText;
+                            string Width = itemNode.Attributes.GetNamedItem("Width").InnerText;
+                            string Height = itemNode.Attributes.GetNamedItem("Height").InnerText;
+                            string FontName = itemNode.Attributes.GetNamedItem("FontName").InnerText;
+                            string FontSize = itemNode.Attributes.GetNamedItem("FontSize").InnerText;
+                            string FontWeight = itemNode.Attributes.GetNamedItem("FontWeight").InnerText;
+                            string FontStyle = itemNode.Attributes.GetNamedItem("FontStyle").InnerText;
+                            string Align = itemNode.Attributes.GetNamedItem("Align").InnerText;
+                            string Text = itemNode.Attributes.GetNamedItem("Text").InnerText;
                             string TextDecorations = "";
                             // Older covers may have no TextDecorations attribute; GetNamedItem
                             // then returns null, and the catch turns that into "no decoration".
                             try
                             {
-                                TextDecorations = node2.Attributes.GetNamedItem("TextDecorations").InnerText;
+                                TextDecorations = itemNode.Attributes.GetNamedItem("TextDecorations").InnerText;
                             }
                             catch
                             {
                                 TextDecorations = "";
                             }
-                            TextBox text2 = new TextBox();
+                            TextBox textBox = new TextBox();
                             switch (TextDecorations)
                             {
                                 case "Underline":
-                                    text2.TextDecorations = System.Windows.TextDecorations.Underline;
+                                    textBox.TextDecorations = System.Windows.TextDecorations.Underline;
                                     break;
                             }
                             // Width and height fall back to 100 x 50 when the stored text does not
@@ -673,70 +669,70 @@ namespace ThermviewPro
                             // bad value there aborts the load.
                             try
                             {
-                                text2.Width = System.Convert.ToInt32(Width);
+                                textBox.Width = System.Convert.ToInt32(Width);
                             }
                             catch
                             {
-                                text2.Width = 100;
+                                textBox.Width = 100;
                             }
                             try
                             {
-                                text2.Height = System.Convert.ToInt32(Height);
+                                textBox.Height = System.Convert.ToInt32(Height);
                             }
                             catch
                             {
-                                text2.Height = 50;
+                                textBox.Height = 50;
                             }
-                            text2.Style = this.FindResource("ReportTextBoxStyle") as Style;
-                            text2.TextWrapping = TextWrapping.Wrap;
-                            text2.SetValue(Canvas.TopProperty, System.Convert.ToDouble(Top));
-                            text2.SetValue(Canvas.LeftProperty, System.Convert.ToDouble(Left));
-                            text2.FontFamily = new System.Windows.Media.FontFamily(FontName);
-                            text2.FontSize = System.Convert.ToDouble(FontSize);
+                            textBox.Style = this.FindResource("ReportTextBoxStyle") as Style;
+                            textBox.TextWrapping = TextWrapping.Wrap;
+                            textBox.SetValue(Canvas.TopProperty, System.Convert.ToDouble(Top));
+                            textBox.SetValue(Canvas.LeftProperty, System.Convert.ToDouble(Left));
+                            textBox.FontFamily = new System.Windows.Media.FontFamily(FontName);
+                            textBox.FontSize = System.Convert.ToDouble(FontSize);
                             // Any weight other than "Bold" is restored as Normal. Styles and
                             // alignments that are not recognised keep the TextBox defaults, or
                             // Left for alignment.
                             switch (FontWeight)
                             {
                                 case "Bold":
-                                    text2.FontWeight = FontWeights.Bold;
+                                    textBox.FontWeight = FontWeights.Bold;
                                     break;
                                 default:
-                                    text2.FontWeight = FontWeights.Normal;
+                                    textBox.FontWeight = FontWeights.Normal;
                                     break;
                             }
                             switch (FontStyle)
                             {
                                 case "Italic":
-                                    text2.FontStyle = FontStyles.Italic;
+                                    textBox.FontStyle = FontStyles.Italic;
                                     break;
                             }
                             switch (Align)
                             {
                                 case "Center":
-                                    text2.HorizontalContentAlignment = HorizontalAlignment.Center;
+                                    textBox.HorizontalContentAlignment = HorizontalAlignment.Center;
                                     break;
                                 case "Right":
-                                    text2.HorizontalContentAlignment = HorizontalAlignment.Right;
+                                    textBox.HorizontalContentAlignment = HorizontalAlignment.Right;
                                     break;
                                 default:
-                                    text2.HorizontalContentAlignment = HorizontalAlignment.Left;
+                                    textBox.HorizontalContentAlignment = HorizontalAlignment.Left;
                                     break;
                             }
-                            text2.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(page.text_PreviewMouseLeftButtonDown);
-                            text2.Text = Text;
-                            DesignerComponent star = new DesignerComponent(text2);
-                            star.CanMove = true;
-                            star.CanHResize = true;
-                            star.CanVResize = true;
-                            page.designer.Add(star);
+                            textBox.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(page.text_PreviewMouseLeftButtonDown);
+                            textBox.Text = Text;
+                            DesignerComponent textComponent = new DesignerComponent(textBox);
+                            textComponent.CanMove = true;
+                            textComponent.CanHResize = true;
+                            textComponent.CanVResize = true;
+                            page.designer.Add(textComponent);
                             break;
                         case "Image":
-                            string Top1 = node2.Attributes.GetNamedItem("Top").InnerText;
-                            string Left1 = node2.Attributes.GetNamedItem("Left").InnerText;
-                            string Width1 = node2.Attributes.GetNamedItem("Width").InnerText;
-                            string Height1 = node2.Attributes.GetNamedItem("Height").InnerText;
-                            string base64Str = node2.InnerText;
+                            string imgTop = itemNode.Attributes.GetNamedItem("Top").InnerText;
+                            string imgLeft = itemNode.Attributes.GetNamedItem("Left").InnerText;
+                            string imgWidth = itemNode.Attributes.GetNamedItem("Width").InnerText;
+                            string imgHeight = itemNode.Attributes.GetNamedItem("Height").InnerText;
+                            string base64Str = itemNode.InnerText;
                             byte[] imgBytes = System.Convert.FromBase64String(base64Str);
 
                             System.Windows.Controls.Image img = new System.Windows.Controls.Image();
@@ -745,7 +741,7 @@ namespace ThermviewPro
                             img.Focusable = true;
                             try
                             {
-                                img.Width = System.Convert.ToDouble(Width1);
+                                img.Width = System.Convert.ToDouble(imgWidth);
                             }
                             catch
                             {
@@ -753,26 +749,26 @@ namespace ThermviewPro
                             }
                             try
                             {
-                                img.Height = System.Convert.ToDouble(Height1);
+                                img.Height = System.Convert.ToDouble(imgHeight);
                             }
                             catch
                             {
                                 img.Height = 50;
                             }
-                            img.SetValue(Canvas.TopProperty, System.Convert.ToDouble(Top1));
-                            img.SetValue(Canvas.LeftProperty, System.Convert.ToDouble(Left1));
+                            img.SetValue(Canvas.TopProperty, System.Convert.ToDouble(imgTop));
+                            img.SetValue(Canvas.LeftProperty, System.Convert.ToDouble(imgLeft));
                             img.MouseLeftButtonDown += new MouseButtonEventHandler(page.img_MouseLeftButtonDown);
-                            DesignerComponent star1 = new DesignerComponent(img);
-                            star1.CanMove = true;
-                            star1.CanHResize = true;
-                            star1.CanVResize = true;
-                            page.designer.Add(star1);
+                            DesignerComponent imageComponent = new DesignerComponent(img);
+                            imageComponent.CanMove = true;
+                            imageComponent.CanHResize = true;
+                            imageComponent.CanVResize = true;
+                            page.designer.Add(imageComponent);
                             break;
                     }
                 }
-                string str = this.FindResource("lblCover") as string;
+                string coverLabel = this.FindResource("lblCover") as string;
                 ImageControl model = new ImageControl();
-                model.FileName = str;
+                model.FileName = coverLabel;
                 main.pagelist.PageContentList.Add(model, page);
                 main.pagelist.lstImgList.Add(model);
                 main.pagelist.lstFilePath.SelectedIndex = 0;
@@ -810,15 +806,14 @@ namespace ThermviewPro
                         // Pages are rebuilt in header order, not folder order. A header whose Name
                         // matches no unpacked file is skipped silently, and a file whose OpenImage
                         // fails is skipped as well.
-                        foreach (string irPath in imgControl)
+                        foreach (string irPath in hirPaths)
                         {
                             if (controlRp.Name == Path.GetFileName(irPath))
                             {
                                 IRPictureBoxLibrary irPic = new IRPictureBoxLibrary();
                                 irPic.Width = 400;
                                 irPic.Height = 400;
-                                bool bIs = irPic.OpenImage(irPath);
-                                if (bIs)
+                                if (irPic.OpenImage(irPath))
                                 {
                                     // PageRpt2 is a UI object, so it is built on the dispatcher.
                                     // irPic is closed only after Invoke returns, which means the
@@ -876,8 +871,7 @@ namespace ThermviewPro
 
             MsgWindow msg = new MsgWindow();
             msg.Owner = main;
-            bool bIs = (bool)msg.ShowDialog();
-            if (bIs)
+            if ((bool)msg.ShowDialog())
             {
                 #region 恢复报告
                 if (main.pagelist != null)
@@ -887,9 +881,9 @@ namespace ThermviewPro
                 }
                 main.pagelist = new PageRptList();
                 PageCover page = new PageCover();
-                string str = this.FindResource("lblCover") as string;
+                string coverLabel = this.FindResource("lblCover") as string;
                 ImageControl model = new ImageControl();
-                model.FileName = str;
+                model.FileName = coverLabel;
                 main.pagelist.PageContentList.Add(model, page);
                 main.pagelist.lstImgList.Add(model);
                 main.pagelist.lstFilePath.SelectedIndex = 0;
@@ -944,26 +938,26 @@ namespace ThermviewPro
         /// 存为报告文件
         /// </summary>
         /// <param name="path"></param>
-        /// <param name="file"></param>
-        public void InsertImg(string path, RPControl file, string savePath, FileMode mode = FileMode.Append)
+        /// <param name="header"></param>
+        public void InsertImg(string path, RPControl header, string savePath, FileMode mode = FileMode.Append)
         {
             //打开数据据源
             using FileStream infoSource = new FileStream(path, FileMode.Open, FileAccess.Read);
             using System.IO.BinaryReader reader = new System.IO.BinaryReader(infoSource, Encoding.Default);
          
-            file.Length = (Int32)reader.BaseStream.Length;
-            file.Name = Path.GetFileName(path);
-            byte[] m_bt = StructToBytes(file);
+            header.Length = (Int32)reader.BaseStream.Length;
+            header.Name = Path.GetFileName(path);
+            byte[] buffer = StructToBytes(header);
 
             // FileMode.Create truncates the target, so the cover entry must be written this way
             // first and every later image written with FileMode.Append. Swapping the order would
             // leave only the last entry in the bundle.
             using FileStream copyTarget = new FileStream(savePath, mode);
             using System.IO.BinaryWriter write = new System.IO.BinaryWriter(copyTarget,Encoding.Unicode);
-            write.Write(m_bt, 0, m_bt.Length);
-            m_bt = new byte[reader.BaseStream.Length];
-            reader.Read(m_bt, 0, m_bt.Length);
-            write.Write(m_bt, 0, m_bt.Length);
+            write.Write(buffer, 0, buffer.Length);
+            buffer = new byte[reader.BaseStream.Length];
+            reader.Read(buffer, 0, buffer.Length);
+            write.Write(buffer, 0, buffer.Length);
             write.Close();
             reader.Close();
             infoSource.Close();
@@ -1049,20 +1043,19 @@ namespace ThermviewPro
                 ImgList.Clear();
             }));
 
-            PhotoList FileList = new PhotoList(path);
-            List<ImageFile> fileList = FileList.ToList<ImageFile>();
-            Base_Irimage_data file1 = new Base_Irimage_data();
+            PhotoList photoList = new PhotoList(path);
+            List<ImageFile> fileList = photoList.ToList<ImageFile>();
+            Base_Irimage_data irImageData = new Base_Irimage_data();
             List<ImageFile> fileListCheck = new List<ImageFile>();
             for (int i = 0; i < fileList.Count; i++)
             {
 
                 try
                 {
-                    string file = fileList[i].Path;
                     string ext = Path.GetExtension(fileList[i].Path).ToLower();
                     if (ext == ".hir")
                     {
-                        file1.OpenImage(fileList[i].Path);
+                        irImageData.OpenImage(fileList[i].Path);
                         fileListCheck.Add(fileList[i]);
                     }
                     else
@@ -1087,9 +1080,8 @@ namespace ThermviewPro
                     {
                         img.Ico = Common.makeSmallImage(fileListCheck[FileCount - 1].Path, 200, 200);
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
-                        string text = ex.Message;
                         // When no thumbnail can be made, the placeholder picture from the relative
                         // resource path is shown instead, and the entry is still added.
                         img.Ico = new BitmapImage(new System.Uri(@"Resource\Photo.png", UriKind.Relative));
@@ -1153,13 +1145,13 @@ namespace ThermviewPro
             Task.Factory.StartNew(() =>
             {
                 int count = 0;
-                foreach (ImageControl rf in imgControl)
+                foreach (ImageControl selectedImg in imgControl)
                 {
                     this.Dispatcher.Invoke((Action)(() =>
                     {
                         ImageControl model = new ImageControl();
-                        model.FileName = Path.GetFileName(rf.Path);
-                        model.Path = rf.Path;
+                        model.FileName = Path.GetFileName(selectedImg.Path);
+                        model.Path = selectedImg.Path;
                         main.pagelist.lstImgList.Add(model);
                     }));
                     // The final Progress call repeats the end value, so the window also closes
@@ -1233,8 +1225,7 @@ namespace ThermviewPro
                     }catch{}                    
                     break;
                 case "menuRefresh":
-                    ImageControl imgCtr2 = lstFilePath.SelectedItem as ImageControl;
-                    PageRpt2Refresh(imgCtr2);                   
+                    PageRpt2Refresh(lstFilePath.SelectedItem as ImageControl);                   
                     break;
             }
         }
@@ -1247,22 +1238,22 @@ namespace ThermviewPro
             {
                 if (item.Path != null)
                 {
-                    bool chk_IR = true;
-                    bool chk_VL = true;
-                    bool chk_INF = true;
-                    bool chk_Data = true;
-                    bool chk_Comment = false;
+                    bool isShowIR = true;
+                    bool isShowVL = true;
+                    bool isShowInfo = true;
+                    bool isShowData = true;
+                    bool isShowComment = false;
                     string txt = "";
                     #region 记录版单图信息           
                     // The check boxes and comment are captured before DeleteEvent is called and
                     // then put back on the rebuilt page. If OpenImage fails, the old page stays in
                     // PageContentList even though DeleteEvent has already run on it.
                     PageRpt2 page = PageContentList[item] as PageRpt2;
-                    chk_IR = (bool)page.chk_IR.IsChecked;
-                    chk_VL = (bool)page.chk_VL.IsChecked;
-                    chk_INF = (bool)page.chk_INF.IsChecked;
-                    chk_Data = (bool)page.chk_Data.IsChecked;
-                    chk_Comment = (bool)page.chk_Comment.IsChecked;
+                    isShowIR = (bool)page.chk_IR.IsChecked;
+                    isShowVL = (bool)page.chk_VL.IsChecked;
+                    isShowInfo = (bool)page.chk_INF.IsChecked;
+                    isShowData = (bool)page.chk_Data.IsChecked;
+                    isShowComment = (bool)page.chk_Comment.IsChecked;
                     IEnumerator<DesignerComponent> items = page.designer.GetEnumerator();
                     while (items.MoveNext())
                     {
@@ -1276,8 +1267,7 @@ namespace ThermviewPro
                     IRPictureBoxLibrary irPic = new IRPictureBoxLibrary();
                     irPic.Width = 400;
                     irPic.Height = 400;
-                    bool bIs = irPic.OpenImage(item.Path);
-                    if (bIs)
+                    if (irPic.OpenImage(item.Path))
                     {
                         PageRpt2 page2 = new PageRpt2(item.Path, irPic);
                         page2.Delete += new PageRpt2.DeleteHandler(pageRpt2_Delete);
@@ -1285,11 +1275,11 @@ namespace ThermviewPro
                         PageContentList[item] = page2;
                         irPic.CloseImage();
                         #region 还原修改版单图信息
-                        page2.chk_IR.IsChecked = chk_IR;
-                        page2.chk_VL.IsChecked = chk_VL;
-                        page2.chk_INF.IsChecked = chk_INF;
-                        page2.chk_Data.IsChecked = chk_Data;
-                        page2.chk_Comment.IsChecked = chk_Comment;
+                        page2.chk_IR.IsChecked = isShowIR;
+                        page2.chk_VL.IsChecked = isShowVL;
+                        page2.chk_INF.IsChecked = isShowInfo;
+                        page2.chk_Data.IsChecked = isShowData;
+                        page2.chk_Comment.IsChecked = isShowComment;
                         #endregion
                         // The frame is updated only when this item is still the one on screen.
                         if ((lstFilePath.SelectedItem as ImageControl) == item)
@@ -1404,7 +1394,7 @@ namespace ThermviewPro
                         pro.Show();
 
                         #region MyRegion
-                        string fileName1 = pathSaveData + "\\" + fileNameSaveData + "_DAT.txt";
+                        string fileSaveData = pathSaveData + "\\" + fileNameSaveData + "_DAT.txt";
                         IrImageLibrary irimage = irPicSaveData.IRImageLibrary;
                         // The grid size is read on the UI thread before the worker starts. Each
                         // cell is written as the converted temperature with one decimal and the
@@ -1413,10 +1403,10 @@ namespace ThermviewPro
                         int height = irimage.IrImage.Height;
                         Task.Factory.StartNew(() =>
                         {
-                            DataTable t1 = new DataTable("");
+                            DataTable table = new DataTable("");
                             for (int i = 0; i < width; i++)
                             {
-                                t1.Columns.Add(new DataColumn());
+                                table.Columns.Add(new DataColumn());
                             }
                             for (int j = 0; j < height; j++)
                             {
@@ -1428,21 +1418,21 @@ namespace ThermviewPro
                                     pro.testPro.Value = j * 100.0 / height;
                                 }));
 
-                                DataRow dr = t1.NewRow();
+                                DataRow dr = table.NewRow();
                                 for (int i = 0; i < width; i++)
                                 {
                                     float temp = irimage.getPointTemp(i, j);
                                     dr[i] = Common.GetTemp(temp).ToString("F1") + Common.TempUnit;
                                 }
-                                t1.Rows.Add(dr);
+                                table.Rows.Add(dr);
                             }
-                            TxtHelper.dt2txt(t1, fileName1, false);
+                            TxtHelper.dt2txt(table, fileSaveData, false);
                             Dispatcher.BeginInvoke((Action)(() =>
                             {
                                 irPicSaveData.CloseImage();
                                 pro.Close();
                                 string msg = this.FindResource("msgSaveOK") as string;
-                                MessageBox.Show(msg + "\r\n" + fileName1);
+                                MessageBox.Show(msg + "\r\n" + fileSaveData);
                             }));
                         });
                         #endregion
