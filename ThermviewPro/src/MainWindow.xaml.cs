@@ -44,7 +44,7 @@ namespace ThermviewPro
 
         #region 全局变量
 
-        private bool flag = true;
+        private bool isNormalSize = true;
 
         private Rect rcnormal;
 
@@ -90,11 +90,11 @@ namespace ThermviewPro
 
         #region 主界面
 
-        public void OpenFile(string arg)
+        public void OpenFile(string filePath)
 
         {
 
-            string extension = Path.GetExtension(arg).ToLower();
+            string extension = Path.GetExtension(filePath).ToLower();
 
             switch (extension)
 
@@ -106,7 +106,7 @@ namespace ThermviewPro
 
                     CboIndex.Items.Clear();
 
-                    CboIndex.Items.Add(Path.GetFileName(arg));
+                    CboIndex.Items.Add(Path.GetFileName(filePath));
 
                     lblSelectIndex.Content = string.Format("{0}/{1}", 1, 1);
 
@@ -114,9 +114,9 @@ namespace ThermviewPro
                     // counted from 1 (SelectedIndex + 1).
                     ImageManage.SelectIndex = 0;
 
-                    CboIndex.SelectedItem = Path.GetFileName(arg);
+                    CboIndex.SelectedItem = Path.GetFileName(filePath);
 
-                    PageImg img = new PageImg(arg);
+                    PageImg img = new PageImg(filePath);
 
                     TestPanel.Content = img;
 
@@ -146,7 +146,7 @@ namespace ThermviewPro
 
                 case ".rephir":
 
-                    OpenHir(arg);
+                    OpenReport(filePath);
 
                     break;
 
@@ -158,7 +158,7 @@ namespace ThermviewPro
 
 
 
-        private void OpenHir(string path)
+        private void OpenReport(string path)
 
         {
 
@@ -170,9 +170,9 @@ namespace ThermviewPro
 
             string localPath = System.Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
 
-            string strDire = System.IO.Path.GetFileName(Assembly.GetEntryAssembly().GetName().Name);
+            string productName = System.IO.Path.GetFileName(Assembly.GetEntryAssembly().GetName().Name);
 
-            string savePath = localPath + "\\Temp\\" + strDire + "\\" + guid;
+            string savePath = localPath + "\\Temp\\" + productName + "\\" + guid;
 
             List<RPControl> lstRp = null;
 
@@ -211,7 +211,7 @@ namespace ThermviewPro
                 IndexPage = PageTypeEnum.Report;
 
 
-                List<string> imgControl = new List<string>();
+                List<string> lstImgPath = new List<string>();
 
                 if (!Directory.Exists(savePath))
 
@@ -227,13 +227,13 @@ namespace ThermviewPro
                 lstRp = ReadImg(path, savePath);
 
 
-                DirectoryInfo fileInfo = new DirectoryInfo(savePath);
+                DirectoryInfo dirInfo = new DirectoryInfo(savePath);
 
-                foreach (var i in fileInfo.GetFiles("*.Hir"))
+                foreach (var file in dirInfo.GetFiles("*.Hir"))
 
                 {
 
-                    imgControl.Add(i.FullName);
+                    lstImgPath.Add(file.FullName);
 
                 }
 
@@ -280,9 +280,9 @@ namespace ThermviewPro
                 {
 
                     // Only the first inner element of each wrapper is read.
-                    System.Xml.XmlNode n2 = node.ChildNodes[0];
+                    System.Xml.XmlNode element = node.ChildNodes[0];
 
-                    switch (n2.Name)
+                    switch (element.Name)
 
                     {
 
@@ -291,25 +291,25 @@ namespace ThermviewPro
                             // Top, Left, FontName, FontSize, FontWeight, FontStyle, Align and Text
                             // are required. A missing attribute throws on InnerText, and there is
                             // no fallback for them.
-                            string top = n2.Attributes.GetNamedItem("Top").InnerText;
+                            string top = element.Attributes.GetNamedItem("Top").InnerText;
 
-                            string left = n2.Attributes.GetNamedItem("Left").InnerText;
+                            string left = element.Attributes.GetNamedItem("Left").InnerText;
 
-                            string width = n2.Attributes.GetNamedItem("Width").InnerText;
+                            string width = element.Attributes.GetNamedItem("Width").InnerText;
 
-                            string height = n2.Attributes.GetNamedItem("Height").InnerText;
+                            string height = element.Attributes.GetNamedItem("Height").InnerText;
 
-                            string fontName = n2.Attributes.GetNamedItem("FontName").InnerText;
+                            string fontName = element.Attributes.GetNamedItem("FontName").InnerText;
 
-                            string fontSize = n2.Attributes.GetNamedItem("FontSize").InnerText;
+                            string fontSize = element.Attributes.GetNamedItem("FontSize").InnerText;
 
-                            string fontWeight = n2.Attributes.GetNamedItem("FontWeight").InnerText;
+                            string fontWeight = element.Attributes.GetNamedItem("FontWeight").InnerText;
 
-                            string fontStyle = n2.Attributes.GetNamedItem("FontStyle").InnerText;
+                            string fontStyle = element.Attributes.GetNamedItem("FontStyle").InnerText;
 
-                            string align = n2.Attributes.GetNamedItem("Align").InnerText;
+                            string align = element.Attributes.GetNamedItem("Align").InnerText;
 
-                            string text = n2.Attributes.GetNamedItem("Text").InnerText;
+                            string text = element.Attributes.GetNamedItem("Text").InnerText;
 
                             string decorations = "";
 
@@ -319,7 +319,7 @@ namespace ThermviewPro
 
                             {
 
-                                decorations = n2.Attributes.GetNamedItem("TextDecorations").InnerText;
+                                decorations = element.Attributes.GetNamedItem("TextDecorations").InnerText;
 
                             }
 
@@ -454,31 +454,31 @@ namespace ThermviewPro
 
                             // Wrapping each control in a DesignerComponent makes it movable and
                             // resizable on the cover canvas.
-                            var d = new WPFDesigner.DesignerComponent(tb);
+                            var textComponent = new WPFDesigner.DesignerComponent(tb);
 
-                            d.CanMove = true;
+                            textComponent.CanMove = true;
 
-                            d.CanHResize = true;
+                            textComponent.CanHResize = true;
 
-                            d.CanVResize = true;
+                            textComponent.CanVResize = true;
 
-                            cover.designer.Add(d);
+                            cover.designer.Add(textComponent);
 
                             break;
 
                         case "Image":
 
-                            string top1 = n2.Attributes.GetNamedItem("Top").InnerText;
+                            string top1 = element.Attributes.GetNamedItem("Top").InnerText;
 
-                            string left1 = n2.Attributes.GetNamedItem("Left").InnerText;
+                            string left1 = element.Attributes.GetNamedItem("Left").InnerText;
 
-                            string width1 = n2.Attributes.GetNamedItem("Width").InnerText;
+                            string width1 = element.Attributes.GetNamedItem("Width").InnerText;
 
-                            string height1 = n2.Attributes.GetNamedItem("Height").InnerText;
+                            string height1 = element.Attributes.GetNamedItem("Height").InnerText;
 
                             // The image element carries its bitmap as base64 text inside the
                             // element, with geometry in attributes.
-                            string strImgBase64 = n2.InnerText;
+                            string strImgBase64 = element.InnerText;
 
                             byte[] buff = Convert.FromBase64String(strImgBase64);
 
@@ -532,15 +532,15 @@ namespace ThermviewPro
                             img.MouseLeftButtonDown += cover.img_MouseLeftButtonDown;
 
 
-                            var d1 = new WPFDesigner.DesignerComponent(img);
+                            var imageComponent = new WPFDesigner.DesignerComponent(img);
 
-                            d1.CanMove = true;
+                            imageComponent.CanMove = true;
 
-                            d1.CanHResize = true;
+                            imageComponent.CanHResize = true;
 
-                            d1.CanVResize = true;
+                            imageComponent.CanVResize = true;
 
-                            cover.designer.Add(d1);
+                            cover.designer.Add(imageComponent);
 
                             break;
 
@@ -553,17 +553,17 @@ namespace ThermviewPro
 
                 //文件名(模拟控件）
 
-                string fileName1 = this.FindResource("lblCover") as string;
+                string coverName = this.FindResource("lblCover") as string;
 
                 // The cover is represented by a placeholder ImageControl with no Path. It is
                 // always the first entry in the page list.
-                ImageControl img1 = new ImageControl();
+                ImageControl coverControl = new ImageControl();
 
-                img1.FileName = fileName1;
+                coverControl.FileName = coverName;
 
-                pagelist.PageContentList.Add(img1, cover);
+                pagelist.PageContentList.Add(coverControl, cover);
 
-                pagelist.lstImgList.Add(img1);
+                pagelist.lstImgList.Add(coverControl);
 
                 pagelist.lstFilePath.SelectedIndex = 0;
 
@@ -628,11 +628,11 @@ namespace ThermviewPro
 
                     {
 
-                        foreach (var img in imgControl)
+                        foreach (var imgPath in lstImgPath)
 
                         {
 
-                            if (item.Name == Path.GetFileName(img))
+                            if (item.Name == Path.GetFileName(imgPath))
 
                             {
 
@@ -644,7 +644,7 @@ namespace ThermviewPro
 
                                 // An image that fails to open is skipped silently and does not
                                 // advance the progress count.
-                                var ret= irPic.OpenImage(img);
+                                var ret= irPic.OpenImage(imgPath);
 
                                 if (ret)
 
@@ -654,31 +654,31 @@ namespace ThermviewPro
 
                                     {
 
-                                        PageRpt2 page1 = new PageRpt2(img, irPic);//页面
+                                        PageRpt2 page = new PageRpt2(imgPath, irPic);//页面
 
-                                        page1.Comment = item.Comment;
+                                        page.Comment = item.Comment;
 
-                                        page1.chk_IR.IsChecked = item.IsShowIR;
+                                        page.chk_IR.IsChecked = item.IsShowIR;
 
-                                        page1.chk_VL.IsChecked = item.IsShowVL;
+                                        page.chk_VL.IsChecked = item.IsShowVL;
 
-                                        page1.chk_Data.IsChecked = item.IsShowData;
+                                        page.chk_Data.IsChecked = item.IsShowData;
 
-                                        page1.chk_INF.IsChecked = item.IsShowInfo;
+                                        page.chk_INF.IsChecked = item.IsShowInfo;
 
-                                        page1.chk_Comment.IsChecked = item.IsShowComment;
+                                        page.chk_Comment.IsChecked = item.IsShowComment;
 
-                                        page1.Delete += rptList.pageRpt2_Delete;
+                                        page.Delete += rptList.pageRpt2_Delete;
 
-                                        ImageControl img2 = new ImageControl();
+                                        ImageControl imageControl = new ImageControl();
 
-                                        img2.FileName = item.Name;
+                                        imageControl.FileName = item.Name;
 
-                                        img2.Path = img;
+                                        imageControl.Path = imgPath;
 
-                                        rptList.PageContentList.Add(img2, page1);
+                                        rptList.PageContentList.Add(imageControl, page);
 
-                                        rptList.lstImgList.Add(img2);
+                                        rptList.lstImgList.Add(imageControl);
 
                                         rptList.Progress(++count, lstRp.Count);
 
@@ -727,11 +727,11 @@ namespace ThermviewPro
 
             string localPath = System.Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
 
-            string strDire = System.IO.Path.GetFileName(Assembly.GetEntryAssembly().GetName().Name);
+            string productName = System.IO.Path.GetFileName(Assembly.GetEntryAssembly().GetName().Name);
 
-            string savePath = localPath + "\\Temp\\" + strDire + "\\" + guid;
+            string savePath = localPath + "\\Temp\\" + productName + "\\" + guid;
 
-            string path = localPath + "\\" + strDire + "\\defaultTemplate";
+            string path = localPath + "\\" + productName + "\\defaultTemplate";
 
 
             btnReport.IsChecked = true;
@@ -793,33 +793,33 @@ namespace ThermviewPro
 
                 {
 
-                    System.Xml.XmlNode n2 = node.ChildNodes[0];
+                    System.Xml.XmlNode element = node.ChildNodes[0];
 
-                    switch (n2.Name)
+                    switch (element.Name)
 
                     {
 
                         case "TextBox":
 
-                            string top = n2.Attributes.GetNamedItem("Top").InnerText;
+                            string top = element.Attributes.GetNamedItem("Top").InnerText;
 
-                            string left = n2.Attributes.GetNamedItem("Left").InnerText;
+                            string left = element.Attributes.GetNamedItem("Left").InnerText;
 
-                            string width = n2.Attributes.GetNamedItem("Width").InnerText;
+                            string width = element.Attributes.GetNamedItem("Width").InnerText;
 
-                            string height = n2.Attributes.GetNamedItem("Height").InnerText;
+                            string height = element.Attributes.GetNamedItem("Height").InnerText;
 
-                            string fontName = n2.Attributes.GetNamedItem("FontName").InnerText;
+                            string fontName = element.Attributes.GetNamedItem("FontName").InnerText;
 
-                            string fontSize = n2.Attributes.GetNamedItem("FontSize").InnerText;
+                            string fontSize = element.Attributes.GetNamedItem("FontSize").InnerText;
 
-                            string fontWeight = n2.Attributes.GetNamedItem("FontWeight").InnerText;
+                            string fontWeight = element.Attributes.GetNamedItem("FontWeight").InnerText;
 
-                            string fontStyle = n2.Attributes.GetNamedItem("FontStyle").InnerText;
+                            string fontStyle = element.Attributes.GetNamedItem("FontStyle").InnerText;
 
-                            string align = n2.Attributes.GetNamedItem("Align").InnerText;
+                            string align = element.Attributes.GetNamedItem("Align").InnerText;
 
-                            string text = n2.Attributes.GetNamedItem("Text").InnerText;
+                            string text = element.Attributes.GetNamedItem("Text").InnerText;
 
                             string decorations ="";
 
@@ -827,7 +827,7 @@ namespace ThermviewPro
 
                             {
 
-                                decorations= n2.Attributes.GetNamedItem("TextDecorations").InnerText;
+                                decorations= element.Attributes.GetNamedItem("TextDecorations").InnerText;
 
                             }
 
@@ -955,29 +955,29 @@ namespace ThermviewPro
 
                             tb.Text = text;
 
-                            var d = new WPFDesigner.DesignerComponent(tb);
+                            var textComponent = new WPFDesigner.DesignerComponent(tb);
 
-                            d.CanMove = true;
+                            textComponent.CanMove = true;
 
-                            d.CanHResize = true;
+                            textComponent.CanHResize = true;
 
-                            d.CanVResize = true;
+                            textComponent.CanVResize = true;
 
-                            cover.designer.Add(d);
+                            cover.designer.Add(textComponent);
 
                             break;
 
                         case "Image":
 
-                            string top1 = n2.Attributes.GetNamedItem("Top").InnerText;
+                            string top1 = element.Attributes.GetNamedItem("Top").InnerText;
 
-                            string left1 = n2.Attributes.GetNamedItem("Left").InnerText;
+                            string left1 = element.Attributes.GetNamedItem("Left").InnerText;
 
-                            string width1 = n2.Attributes.GetNamedItem("Width").InnerText;
+                            string width1 = element.Attributes.GetNamedItem("Width").InnerText;
 
-                            string height1 = n2.Attributes.GetNamedItem("Height").InnerText;
+                            string height1 = element.Attributes.GetNamedItem("Height").InnerText;
 
-                            string strImgBase64 = n2.InnerText;
+                            string strImgBase64 = element.InnerText;
 
                             byte[] buff = Convert.FromBase64String(strImgBase64);
 
@@ -1028,15 +1028,15 @@ namespace ThermviewPro
                             img.MouseLeftButtonDown += cover.img_MouseLeftButtonDown;
 
 
-                            var d1 = new WPFDesigner.DesignerComponent(img);
+                            var imageComponent = new WPFDesigner.DesignerComponent(img);
 
-                            d1.CanMove = true;
+                            imageComponent.CanMove = true;
 
-                            d1.CanHResize = true;
+                            imageComponent.CanHResize = true;
 
-                            d1.CanVResize = true;
+                            imageComponent.CanVResize = true;
 
-                            cover.designer.Add(d1);
+                            cover.designer.Add(imageComponent);
 
                             break;
 
@@ -1051,15 +1051,15 @@ namespace ThermviewPro
 
             //文件名(模拟控件）
 
-            string fileName1 = this.FindResource("lblCover") as string;
+            string coverName = this.FindResource("lblCover") as string;
 
-            ImageControl img1 = new ImageControl();
+            ImageControl coverControl = new ImageControl();
 
-            img1.FileName = fileName1;
+            coverControl.FileName = coverName;
 
-            pagelist.PageContentList.Add(img1, cover);
+            pagelist.PageContentList.Add(coverControl, cover);
 
-            pagelist.lstImgList.Add(img1);
+            pagelist.lstImgList.Add(coverControl);
 
             pagelist.lstFilePath.SelectedIndex = 0;
             #endregion
@@ -1108,17 +1108,17 @@ namespace ThermviewPro
 
                 string localPath = System.Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
 
-                string strDire = System.IO.Path.GetFileName(Assembly.GetEntryAssembly().GetName().Name);
+                string productName = System.IO.Path.GetFileName(Assembly.GetEntryAssembly().GetName().Name);
 
 
 
-                string savePath = localPath + "\\Temp\\" + strDire + "\\";
+                string savePath = localPath + "\\Temp\\" + productName + "\\";
 
 
 
-                DirectoryInfo fileInfo = new DirectoryInfo(savePath);
+                DirectoryInfo dirInfo = new DirectoryInfo(savePath);
 
-                foreach (FileSystemInfo info in fileInfo.GetFileSystemInfos())
+                foreach (FileSystemInfo info in dirInfo.GetFileSystemInfos())
 
                 {
 
@@ -1312,11 +1312,11 @@ namespace ThermviewPro
             {
 
                 // The report pages are refreshed so their captions follow the new language.
-                foreach (var ii in pagelist.lstImgList)
+                foreach (var imageControl in pagelist.lstImgList)
 
                 {
 
-                    pagelist.PageRpt2Refresh(ii);
+                    pagelist.PageRpt2Refresh(imageControl);
 
                 }
 
@@ -1324,131 +1324,131 @@ namespace ThermviewPro
 
             #region PDFWriter
 
-            string letter = this.FindResource("rpt_FileName").ToString();
+            string caption = this.FindResource("rpt_FileName").ToString();
 
-            PDFWriter.strFileName = letter;
+            PDFWriter.strFileName = caption;
 
-            ExcelWriter.strFileName = letter;
+            ExcelWriter.strFileName = caption;
 
-            WordWriter.strFileName = letter;
+            WordWriter.strFileName = caption;
 
 
 
-            letter = this.FindResource("rpt_SaveDate").ToString();
+            caption = this.FindResource("rpt_SaveDate").ToString();
 
-            PDFWriter.strSaveDate = letter;
+            PDFWriter.strSaveDate = caption;
 
-            ExcelWriter.strSaveDate = letter;
+            ExcelWriter.strSaveDate = caption;
 
-            WordWriter.strSaveDate = letter;
+            WordWriter.strSaveDate = caption;
 
 
 
-            letter = this.FindResource("rpt_SaveHour").ToString();
+            caption = this.FindResource("rpt_SaveHour").ToString();
 
-            PDFWriter.strSaveHour = letter;
+            PDFWriter.strSaveHour = caption;
 
-            ExcelWriter.strSaveHour = letter;
+            ExcelWriter.strSaveHour = caption;
 
-            WordWriter.strSaveHour = letter;
+            WordWriter.strSaveHour = caption;
 
 
 
-            letter = this.FindResource("rpt_MaxTemp").ToString();
+            caption = this.FindResource("rpt_MaxTemp").ToString();
 
-            PDFWriter.strMaxTemp = letter;
+            PDFWriter.strMaxTemp = caption;
 
-            ExcelWriter.strMaxTemp = letter;
+            ExcelWriter.strMaxTemp = caption;
 
-            WordWriter.strMaxTemp = letter;
+            WordWriter.strMaxTemp = caption;
 
 
 
-            letter = this.FindResource("rpt_MinTemp").ToString();
+            caption = this.FindResource("rpt_MinTemp").ToString();
 
-            PDFWriter.strMinTemp = letter;
+            PDFWriter.strMinTemp = caption;
 
-            ExcelWriter.strMinTemp = letter;
+            ExcelWriter.strMinTemp = caption;
 
-            WordWriter.strMinTemp = letter;
+            WordWriter.strMinTemp = caption;
 
 
 
-            letter = this.FindResource("rpt_Emiss").ToString();
+            caption = this.FindResource("rpt_Emiss").ToString();
 
-            PDFWriter.strEmis = letter;
+            PDFWriter.strEmis = caption;
 
-            ExcelWriter.strEmis = letter;
+            ExcelWriter.strEmis = caption;
 
-            WordWriter.strEmis = letter;
+            WordWriter.strEmis = caption;
 
 
 
-            letter = this.FindResource("rpt_Ambient").ToString();
+            caption = this.FindResource("rpt_Ambient").ToString();
 
-            PDFWriter.strAmbient = letter;
+            PDFWriter.strAmbient = caption;
 
-            ExcelWriter.strAmbient = letter;
+            ExcelWriter.strAmbient = caption;
 
-            WordWriter.strAmbient = letter;
+            WordWriter.strAmbient = caption;
 
 
 
-            letter = this.FindResource("rpt_RefTemp").ToString();
+            caption = this.FindResource("rpt_RefTemp").ToString();
 
-            PDFWriter.strRefTemp = letter;
+            PDFWriter.strRefTemp = caption;
 
-            ExcelWriter.strRefTemp = letter;
+            ExcelWriter.strRefTemp = caption;
 
-            WordWriter.strRefTemp = letter;
+            WordWriter.strRefTemp = caption;
 
 
 
-            letter = this.FindResource("rpt_Hum").ToString();
+            caption = this.FindResource("rpt_Hum").ToString();
 
-            PDFWriter.strHum = letter;
+            PDFWriter.strHum = caption;
 
-            ExcelWriter.strHum = letter;
+            ExcelWriter.strHum = caption;
 
-            WordWriter.strHum = letter;
+            WordWriter.strHum = caption;
 
 
 
-            letter = this.FindResource("rpt_Distance").ToString();
+            caption = this.FindResource("rpt_Distance").ToString();
 
-            PDFWriter.strDistance = letter;
+            PDFWriter.strDistance = caption;
 
-            ExcelWriter.strDistance = letter;
+            ExcelWriter.strDistance = caption;
 
-            WordWriter.strDistance = letter;
+            WordWriter.strDistance = caption;
 
 
 
-            letter = this.FindResource("rpt_No").ToString();
+            caption = this.FindResource("rpt_No").ToString();
 
-            PDFWriter.strNo = letter;
+            PDFWriter.strNo = caption;
 
-            ExcelWriter.strNo = letter;
+            ExcelWriter.strNo = caption;
 
-            WordWriter.strNo = letter;
+            WordWriter.strNo = caption;
 
 
 
-            letter = this.FindResource("rpt_AvgTemp").ToString();
+            caption = this.FindResource("rpt_AvgTemp").ToString();
 
-            PDFWriter.strAvgTemp = letter;
+            PDFWriter.strAvgTemp = caption;
 
-            ExcelWriter.strAvgTemp = letter;
+            ExcelWriter.strAvgTemp = caption;
 
-            WordWriter.strAvgTemp = letter;
+            WordWriter.strAvgTemp = caption;
 
-            letter = this.FindResource("rpt_Comment").ToString();
+            caption = this.FindResource("rpt_Comment").ToString();
 
-            PDFWriter.strComment = letter;
+            PDFWriter.strComment = caption;
 
-            ExcelWriter.strComment = letter;
+            ExcelWriter.strComment = caption;
 
-            WordWriter.strComment = letter;
+            WordWriter.strComment = caption;
 
             #endregion
 
@@ -1528,13 +1528,13 @@ namespace ThermviewPro
 
                 int index = ImageManage.GetPreIndex();
 
-                IRImageFile file1 = ImageManage.FileList.Find(o => o.Index == index);
+                IRImageFile file = ImageManage.FileList.Find(o => o.Index == index);
 
                 lblSelectIndex.Content = string.Format("{0}/{1}", index, ImageManage.FileList.Count);
 
                 ImageManage.SelectIndex = index;
 
-                CboIndex.SelectedItem = Path.GetFileName(file1.Path);
+                CboIndex.SelectedItem = Path.GetFileName(file.Path);
 
                 PageImg page = TestPanel.Content as PageImg;
 
@@ -1581,7 +1581,7 @@ namespace ThermviewPro
                 }
 
                 // A fresh page is created for the target file rather than reusing the current one.
-                PageImg img = new PageImg(file1.Path);
+                PageImg img = new PageImg(file.Path);
 
                 TestPanel.Content = img;
 
@@ -1621,13 +1621,13 @@ namespace ThermviewPro
 
                 int index = ImageManage.GetNextIndex();
 
-                IRImageFile file1 = ImageManage.FileList.Find(o => o.Index == index);
+                IRImageFile file = ImageManage.FileList.Find(o => o.Index == index);
 
                 lblSelectIndex.Content = string.Format("{0}/{1}", index, ImageManage.FileList.Count);
 
                 ImageManage.SelectIndex = index;
 
-                CboIndex.SelectedItem = Path.GetFileName(file1.Path);
+                CboIndex.SelectedItem = Path.GetFileName(file.Path);
 
                 PageImg page = TestPanel.Content as PageImg;
 
@@ -1671,7 +1671,7 @@ namespace ThermviewPro
 
                 }
 
-                PageImg img = new PageImg(file1.Path);
+                PageImg img = new PageImg(file.Path);
 
                 TestPanel.Content = img;
 
@@ -1766,15 +1766,15 @@ namespace ThermviewPro
 
                     }
 
-                    IRImageFile file1 = ImageManage.FileList.Find(o => o.Index == index);
+                    IRImageFile file = ImageManage.FileList.Find(o => o.Index == index);
 
                     lblSelectIndex.Content = string.Format("{0}/{1}", index, ImageManage.FileList.Count);
 
                     ImageManage.SelectIndex = index;
 
-                    CboIndex.SelectedItem = Path.GetFileName(file1.Path);
+                    CboIndex.SelectedItem = Path.GetFileName(file.Path);
 
-                    PageImg img = new PageImg(file1.Path);
+                    PageImg img = new PageImg(file.Path);
 
                     TestPanel.Content = img;
 
@@ -1898,15 +1898,15 @@ namespace ThermviewPro
 
                         //文件名(模拟控件）
 
-                        string fileName1 = this.FindResource("lblCover") as string;
+                        string coverName = this.FindResource("lblCover") as string;
 
-                        ImageControl img1 = new ImageControl();
+                        ImageControl coverControl = new ImageControl();
 
-                        img1.FileName = fileName1;
+                        coverControl.FileName = coverName;
 
-                        pagelist.PageContentList.Add(img1, cover);
+                        pagelist.PageContentList.Add(coverControl, cover);
 
-                        pagelist.lstImgList.Add(img1);
+                        pagelist.lstImgList.Add(coverControl);
 
 
 
@@ -2150,8 +2150,8 @@ namespace ThermviewPro
 
         {
 
-            // flag is true while the window is at its normal size.
-            if (flag)
+            // isNormalSize is true while the window is at its normal size.
+            if (isNormalSize)
 
             {
 
@@ -2167,7 +2167,7 @@ namespace ThermviewPro
 
                 btnMax.SetResourceReference(Button.StyleProperty, "maxButton");
 
-                flag = false;
+                isNormalSize = false;
 
             }
 
@@ -2185,7 +2185,7 @@ namespace ThermviewPro
 
                 btnMax.SetResourceReference(Button.StyleProperty, "normalButton");
 
-                flag = true;
+                isNormalSize = true;
 
             }
 
@@ -2217,17 +2217,17 @@ namespace ThermviewPro
 
             CboIndex.Items.Clear();
 
-            foreach (IRImageFile ff in ImageManage.FileList)
+            foreach (IRImageFile file in ImageManage.FileList)
 
             {
 
-                var fileExtension = Path.GetExtension(ff.Path).ToLower();
+                var fileExtension = Path.GetExtension(file.Path).ToLower();
 
                 if (fileExtension == ".hir")
 
                 {
 
-                    string fileName = Path.GetFileName(ff.Path);
+                    string fileName = Path.GetFileName(file.Path);
 
                     CboIndex.Items.Add(fileName);
 
@@ -2304,13 +2304,13 @@ namespace ThermviewPro
 
             string path = System.IO.Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName);
 
-            string path2 = System.IO.Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName)+ "\\help\\en-US\\help.pdf";
+            string defaultHelpPath = System.IO.Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName)+ "\\help\\en-US\\help.pdf";
 
-            string strDire = Assembly.GetEntryAssembly().GetName().Name;
+            string productName = Assembly.GetEntryAssembly().GetName().Name;
 
             // Only this product name looks for a help file per language. Every other build uses
             // the en-US help.
-            switch (strDire)
+            switch (productName)
 
             {
 
@@ -2319,7 +2319,7 @@ namespace ThermviewPro
                     break;
 
                 default:
-                    path = path2;
+                    path = defaultHelpPath;
                     break;
 
             }
@@ -2333,9 +2333,9 @@ namespace ThermviewPro
                 System.Diagnostics.Process.Start(path);
 
             }
-            else if(File.Exists(path2))
+            else if(File.Exists(defaultHelpPath))
             {
-                System.Diagnostics.Process.Start(path2);
+                System.Diagnostics.Process.Start(defaultHelpPath);
             }
             #endregion
         }
@@ -2486,14 +2486,14 @@ namespace ThermviewPro
                 // The header size comes from the marshalled layout of RPControl, not from the
                 // file. Changing the struct layout changes how every existing report file is
                 // split.
-                byte[] b1 = br.ReadBytes(Marshal.SizeOf(rp));
+                byte[] bytes = br.ReadBytes(Marshal.SizeOf(rp));
 
-                length -= b1.Length;
+                length -= bytes.Length;
 
                 // ByteToStruct returns null when fewer header bytes remain than the struct size.
                 // So a truncated file fails here on the unboxing cast instead of producing a
                 // partial record.
-                rp = (RPControl)ByteToStruct(b1, typeof(RPControl));
+                rp = (RPControl)ByteToStruct(bytes, typeof(RPControl));
 
                 // Every header is added to the list, even when its payload is not written to disk
                 // below. Callers match these names against the extracted files, so an entry
@@ -2502,9 +2502,9 @@ namespace ThermviewPro
 
                 // The payload is always consumed, whether it is saved or not. This keeps the
                 // reader aligned on the next header.
-                b1 = br.ReadBytes(rp.Length);
+                bytes = br.ReadBytes(rp.Length);
 
-                length -= b1.Length;
+                length -= bytes.Length;
 
                 string entryPath = savePath + "\\" + rp.Name;
 
@@ -2515,7 +2515,7 @@ namespace ThermviewPro
 
                 {
 
-                    SaveImg(b1, entryPath, FileMode.Create);
+                    SaveImg(bytes, entryPath, FileMode.Create);
 
                 }
 
@@ -2558,13 +2558,13 @@ namespace ThermviewPro
             // report keeps only the last payload.
             FileStream fs = new FileStream(savePath, mode);
 
-            BinaryWriter bw1 = new BinaryWriter(fs, Encoding.Unicode);
+            BinaryWriter bw = new BinaryWriter(fs, Encoding.Unicode);
 
-            bw1.Write(buff, 0, buff.Length);
+            bw.Write(buff, 0, buff.Length);
 
             fs.Close();
 
-            bw1.Close();
+            bw.Close();
 
 
 
@@ -2610,13 +2610,13 @@ namespace ThermviewPro
 
             //将内存空间转换为目标结构体
 
-            object obj = Marshal.PtrToStructure(structPtr, type);
+            object structObj = Marshal.PtrToStructure(structPtr, type);
 
             // The unmanaged buffer is freed only on the normal path, because there is no
             // try/finally here, unlike StructToBytes.
             Marshal.FreeHGlobal(structPtr);
 
-            return obj;
+            return structObj;
 
         }
 
