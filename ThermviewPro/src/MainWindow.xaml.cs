@@ -84,7 +84,7 @@ namespace ThermviewPro
 
             InitializeComponent();
 
-            this.Title = System.Reflection.Assembly.GetExecutingAssembly().GetName().Name.ToString() + " ";
+            this.Title = System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + " ";
 
         }
 
@@ -116,9 +116,7 @@ namespace ThermviewPro
 
                     CboIndex.SelectedItem = Path.GetFileName(filePath);
 
-                    PageImg img = new PageImg(filePath);
-
-                    TestPanel.Content = img;
+                    TestPanel.Content = new PageImg(filePath);
 
                     try
 
@@ -194,9 +192,7 @@ namespace ThermviewPro
 
             {
 
-                string a = FindResource("MsgOpenReport") as string;
-
-                result =  MessageBox.Show(a, "", MessageBoxButton.YesNo, MessageBoxImage.Question);
+                result =  MessageBox.Show(FindResource("MsgOpenReport") as string, "", MessageBoxButton.YesNo, MessageBoxImage.Question);
 
             }
 
@@ -484,9 +480,7 @@ namespace ThermviewPro
 
                             System.Windows.Controls.Image img = new System.Windows.Controls.Image();
 
-                            var bimg = Common.ByteArrayToBitmapImage(buff);
-
-                            img.Source = bimg;
+                            img.Source = Common.ByteArrayToBitmapImage(buff);
 
                             img.Focusable = true;
 
@@ -644,9 +638,7 @@ namespace ThermviewPro
 
                                 // An image that fails to open is skipped silently and does not
                                 // advance the progress count.
-                                var ret= irPic.OpenImage(imgPath);
-
-                                if (ret)
+                                if (irPic.OpenImage(imgPath))
 
                                 {
 
@@ -983,9 +975,7 @@ namespace ThermviewPro
 
                             System.Windows.Controls.Image img = new System.Windows.Controls.Image();
 
-                            var bimg = Common.ByteArrayToBitmapImage(buff);
-
-                            img.Source = bimg;
+                            img.Source = Common.ByteArrayToBitmapImage(buff);
 
                             img.Focusable = true;
 
@@ -1230,8 +1220,6 @@ namespace ThermviewPro
             Common.LengthUnit = config.ReadConfig("LengthUnit").ToString();
 
             Common.TempUnit = config.ReadConfig("TempUnit").ToString();
-
-            string width = config.ReadConfig("BrushWidth").ToString();
 
             // BrushWidth must be an integer in the config, or startup throws here.
             Common.BrushWidth = int.Parse(config.ReadConfig("BrushWidth").ToString());
@@ -1581,9 +1569,7 @@ namespace ThermviewPro
                 }
 
                 // A fresh page is created for the target file rather than reusing the current one.
-                PageImg img = new PageImg(file.Path);
-
-                TestPanel.Content = img;
+                TestPanel.Content = new PageImg(file.Path);
 
                 try
 
@@ -1671,9 +1657,7 @@ namespace ThermviewPro
 
                 }
 
-                PageImg img = new PageImg(file.Path);
-
-                TestPanel.Content = img;
+                TestPanel.Content = new PageImg(file.Path);
 
                 try
 
@@ -1774,9 +1758,7 @@ namespace ThermviewPro
 
                     CboIndex.SelectedItem = Path.GetFileName(file.Path);
 
-                    PageImg img = new PageImg(file.Path);
-
-                    TestPanel.Content = img;
+                    TestPanel.Content = new PageImg(file.Path);
 
                     try
 
@@ -1993,9 +1975,7 @@ namespace ThermviewPro
 
                     qw.ShowInTaskbar = false;
 
-                    bool r = qw.ShowDialog().Value;
-
-                    if (r)
+                    if (qw.ShowDialog().Value)
 
                     {
 
@@ -2242,9 +2222,7 @@ namespace ThermviewPro
 
             CboIndex.SelectedItem = Path.GetFileName(img.Path);
 
-            PageImg page = new PageImg(img.Path);
-
-            TestPanel.Content = page;
+            TestPanel.Content = new PageImg(img.Path);
 
             try
 
