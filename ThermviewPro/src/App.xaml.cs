@@ -18,7 +18,7 @@ namespace ThermviewPro
             // MainWindow's IRImageProcess field is created first and would otherwise be the MainWindow.
             this.MainWindow = window;
             if (e.Args.Length > 0)
-                window.TempDuty = Path.GetFullPath(e.Args[0]);
+                window.StartupFilePath = Path.GetFullPath(e.Args[0]);
             Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
             window.Show();
         }

@@ -60,7 +60,7 @@ namespace ThermviewPro
 
 
 
-        public string TempDuty = null;
+        public string StartupFilePath = null;
 
         #endregion
 
@@ -1277,11 +1277,11 @@ namespace ThermviewPro
 
             // A file passed at startup is opened only after settings and language are loaded,
             // because the pages depend on them.
-            if (TempDuty != null)
+            if (StartupFilePath != null)
 
             {
 
-                OpenFile(TempDuty);
+                OpenFile(StartupFilePath);
 
             }
 
