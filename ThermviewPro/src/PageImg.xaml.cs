@@ -258,8 +258,8 @@ namespace ThermviewPro
             // As on load, a Save_Time that does not parse as yyyyMMddHHmmss shows as "---".
             try
             {
-                DateTime dirInfo = DateTime.ParseExact(irPic.IRImageLibrary.FilePara.Save_Time, "yyyyMMddHHmmss", CultureInfo.CurrentCulture);
-                lbl5.Content = dirInfo.ToString().Trim();
+                DateTime saveTime = DateTime.ParseExact(irPic.IRImageLibrary.FilePara.Save_Time, "yyyyMMddHHmmss", CultureInfo.CurrentCulture);
+                lbl5.Content = saveTime.ToString().Trim();
             }
             catch
             {
@@ -320,9 +320,9 @@ namespace ThermviewPro
                 int w = irImage.IrImage.Width;
                 int h = irImage.IrImage.Height;
                 // The pixel export runs on a worker thread. The width and height, the library
-                // reference, the path and the filter index are read beforehand, and progress
-                // updates and closing the window (with the error shown if the export fails) are
-                // posted back to the UI thread through the Dispatcher.
+                // reference and the path are read beforehand; sf.FilterIndex is read by the worker
+                // after the rows are built. Progress updates and closing the window (with the error
+                // shown on failure) are posted back to the UI thread through the Dispatcher.
                 Task.Factory.StartNew(()=>
                 {
                     try
@@ -384,27 +384,27 @@ namespace ThermviewPro
             try
             {
 
-                int w1 = irPic.Image.Width;
-                int h1 = irPic.Image.Height;
-                double f1 = (double)w1 / (double)h1;
+                int imgWidth = irPic.Image.Width;
+                int imgHeight = irPic.Image.Height;
+                double imgRatio = (double)imgWidth / (double)imgHeight;
 
-                int w2 = irPic.Width;
-                int h2 = irPic.Height;
-                double f2 = (double)w2 / (double)h2;
+                int boxWidth = irPic.Width;
+                int boxHeight = irPic.Height;
+                double boxRatio = (double)boxWidth / (double)boxHeight;
 
                 int newWidth = 0;
                 int newHeight = 0;
                 int offset = 0;
                 Bitmap b;
-                // f1 > f2 means the image is relatively wider than the control. In that case the
+                // imgRatio > boxRatio means the image is relatively wider than the control. In that case the
                 // full control width is kept and a vertically centred strip of matching height is
                 // cropped. Otherwise a horizontally centred strip is cropped. For example, a
                 // 320x240 image in an 800x400 control takes the else branch: newWidth = 320 * 400
                 // / 240 = 533, cropped from x = 133.
-                if (f1 > f2)
+                if (imgRatio > boxRatio)
                 {
                     newWidth = irPic.Width - offset * 2;
-                    newHeight = h1 * newWidth / w1 - offset * 2;
+                    newHeight = imgHeight * newWidth / imgWidth - offset * 2;
                     // The control, including the drawn measurement objects, is rendered first. The
                     // letterbox margins are then cut away.
                     b = new Bitmap(irPic.Width, irPic.Height);
@@ -420,7 +420,7 @@ namespace ThermviewPro
                 else
                 {
                     newHeight = irPic.Height - offset * 2;
-                    newWidth = w1 * newHeight / h1 - offset * 2;
+                    newWidth = imgWidth * newHeight / imgHeight - offset * 2;
                     b = new Bitmap(irPic.Width, irPic.Height);
                     irPic.DrawToBitmap(b, new System.Drawing.Rectangle(0, 0, irPic.Width, irPic.Height));
                     System.Drawing.Bitmap saveImage = new System.Drawing.Bitmap(newWidth, newHeight, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
@@ -448,13 +448,13 @@ namespace ThermviewPro
                 if (sf.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
 
-                    int w1 = irPic.Image.Width;
-                    int h1 = irPic.Image.Height;
-                    double f1 = (double)w1 / (double)h1;
+                    int imgWidth = irPic.Image.Width;
+                    int imgHeight = irPic.Image.Height;
+                    double imgRatio = (double)imgWidth / (double)imgHeight;
 
-                    int w2 = irPic.Width;
-                    int h2 = irPic.Height;
-                    double f2 = (double)w2 / (double)h2;
+                    int boxWidth = irPic.Width;
+                    int boxHeight = irPic.Height;
+                    double boxRatio = (double)boxWidth / (double)boxHeight;
 
                     int newWidth = 0;
                     int newHeight = 0;
@@ -462,10 +462,10 @@ namespace ThermviewPro
                     Bitmap b;
                     // This uses the same letterbox crop as CopyImg, but the result is saved to the
                     // chosen file instead of the clipboard.
-                    if (f1 > f2)
+                    if (imgRatio > boxRatio)
                     {
                         newWidth = irPic.Width - offset * 2;
-                        newHeight = h1 * newWidth / w1 - offset * 2;
+                        newHeight = imgHeight * newWidth / imgWidth - offset * 2;
                         b = new Bitmap(irPic.Width, irPic.Height);
                         irPic.DrawToBitmap(b, new System.Drawing.Rectangle(0, 0, irPic.Width, irPic.Height));
                         System.Drawing.Bitmap saveImage = new System.Drawing.Bitmap(newWidth, newHeight, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
@@ -479,7 +479,7 @@ namespace ThermviewPro
                     else
                     {
                         newHeight = irPic.Height - offset * 2;
-                        newWidth = w1 * newHeight / h1 - offset * 2;
+                        newWidth = imgWidth * newHeight / imgHeight - offset * 2;
                         b = new Bitmap(irPic.Width, irPic.Height);
                         irPic.DrawToBitmap(b, new System.Drawing.Rectangle(0, 0, irPic.Width, irPic.Height));
                         System.Drawing.Bitmap saveImage = new System.Drawing.Bitmap(newWidth, newHeight, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
@@ -501,12 +501,11 @@ namespace ThermviewPro
 
         public void  GetControlImg(FrameworkElement frameworkElement)
         {
-            FrameworkElement element = frameworkElement;
             int width = (int)frameworkElement.ActualWidth;
             int height = (int)frameworkElement.ActualHeight;
             System.Windows.Media.Imaging.RenderTargetBitmap bitmap =
                 new System.Windows.Media.Imaging.RenderTargetBitmap(width, height, 96, 96, PixelFormats.Pbgra32);
-            bitmap.Render(element);
+            bitmap.Render(frameworkElement);
             BitmapEncoder encoder = new PngBitmapEncoder();
             encoder.Frames.Add(System.Windows.Media.Imaging.BitmapFrame.Create(bitmap));
             System.Windows.Clipboard.SetImage(bitmap);
@@ -565,8 +564,8 @@ namespace ThermviewPro
             // failing the load.
             try
             {
-                DateTime dirInfo = DateTime.ParseExact(irPic.IRImageLibrary.FilePara.Save_Time, "yyyyMMddHHmmss", CultureInfo.CurrentCulture);
-                lbl5.Content = dirInfo.ToString().Trim();
+                DateTime saveTime = DateTime.ParseExact(irPic.IRImageLibrary.FilePara.Save_Time, "yyyyMMddHHmmss", CultureInfo.CurrentCulture);
+                lbl5.Content = saveTime.ToString().Trim();
             }
             catch
             {
@@ -648,38 +647,35 @@ namespace ThermviewPro
             }
             linearGradient.Add(new GradientStop(listColor[255], 1));
             // A 90 degree gradient angle runs the colours vertically down the narrow colour label.
-            System.Windows.Media.Brush gradinetStopBrush = new LinearGradientBrush(linearGradient, 90);
-            color.Background = gradinetStopBrush;
+            color.Background = new LinearGradientBrush(linearGradient, 90);
         }
 
         public void SetLabelColorSpan()
         {
-            float[] fArry = new float[256];
+            float[] temps = new float[256];
             for (int i = 0; i < 256; i++)
             {
                 // This builds 256 evenly spaced temperatures from RectMinTemp to RectMaxTemp. For
                 // example, with 20 to 45.5 each step is 0.1, so entry i is 20 + 0.1*i.
-                float n = ((irPic.IRImageLibrary.RectMaxTemp - irPic.IRImageLibrary.RectMinTemp) / 255) * i + irPic.IRImageLibrary.RectMinTemp;
-                fArry[i] = n;
+                temps[i] = ((irPic.IRImageLibrary.RectMaxTemp - irPic.IRImageLibrary.RectMinTemp) / 255) * i + irPic.IRImageLibrary.RectMinTemp;
             }
             int[] reslut = new int[256];
             for (int i = 0; i < 256; i++)
             {
-                int n = irPic.IRImageLibrary.TempToAD(fArry[i]);
+                int n = irPic.IRImageLibrary.TempToAD(temps[i]);
                 reslut[i] = n;
             }
             int pixelRectMin = irPic.IRImageLibrary.TempToAD(irPic.IRImageLibrary.RectMinTemp);
             int pixelRectMax = irPic.IRImageLibrary.TempToAD(irPic.IRImageLibrary.LevelSpanMaxTemp);
             int pixelRectSpanMin = irPic.IRImageLibrary.TempToAD(irPic.IRImageLibrary.LevelSpanMinTemp);
-            int[] reslut2 = new int[256];
+            int[] colorIndex = new int[256];
             for (int i = 0; i < 256; i++)
             {
                 // Each temperature is mapped into palette index space through the window the image
                 // is drawn with: UserLevel and UserSpan, or the file's level and span while those
                 // are 0. For example, if the level is 1000 and the span is 510, a temperature whose
                 // AD value (TempToAD) is 1255 gives index 127.
-                int n = irPic.IRImageLibrary.TempToColorIndex(fArry[i]);
-                reslut2[i] = n;
+                colorIndex[i] = irPic.IRImageLibrary.TempToColorIndex(temps[i]);
             }
             int[,] arryColor = irPic.IRImageLibrary.ColorArray;
             List<Color> listColor = new List<Color>();
@@ -693,21 +689,21 @@ namespace ThermviewPro
             {
                 // Indices are clamped to 0..255 so listColor can be indexed safely. Temperatures
                 // outside the current level window therefore show the end colours of the palette.
-                if (reslut2[i] > 255)
-                    reslut2[i] = 255;
-                if (reslut2[i] < 0)
-                    reslut2[i] = 0;
+                if (colorIndex[i] > 255)
+                    colorIndex[i] = 255;
+                if (colorIndex[i] < 0)
+                    colorIndex[i] = 0;
                 // The step 0.0039 is roughly 1/256, so the last stop (i = 255) sits at about 0.994
                 // rather than exactly 1.
-                linearGradient.Add(new GradientStop(listColor[reslut2[i]], i * 0.0039));
+                linearGradient.Add(new GradientStop(listColor[colorIndex[i]], i * 0.0039));
             }
 
             System.Windows.Media.Brush gradinetStopBrush = new LinearGradientBrush(linearGradient, 90);
             // The stops run from the coldest temperature to the hottest. Rotating the bar by 180
             // degrees puts the hottest colour at the top, next to lblMax.
-            RotateTransform rotateTransform1 = new RotateTransform(180.0);
+            RotateTransform rotate180 = new RotateTransform(180.0);
             color.Background = gradinetStopBrush;
-            color.LayoutTransform = rotateTransform1;
+            color.LayoutTransform = rotate180;
         }
 
         #region--------------------------ListViewItem数据填充-------------------------------
@@ -795,23 +791,23 @@ namespace ThermviewPro
         }
         ListViewData selectListObj(IRDrawBaseObj BaseObj)
         {
-            ListViewData objIr = null;
+            ListViewData found = null;
             if (BaseObj != null)
             {
-                ObservableCollection<ListViewData> vs = (listView1.ItemsSource as ObservableCollection<ListViewData>);
-                foreach (var item in vs)
+                ObservableCollection<ListViewData> dataList = (listView1.ItemsSource as ObservableCollection<ListViewData>);
+                foreach (var item in dataList)
                 {
                     // Rows are matched to drawn objects by the object's Key, which setListViewItem
                     // stores in Index.
                     if (item.Index == BaseObj.Key)
                     {
-                        objIr = item;
+                        found = item;
                         listView1.SelectedItem = item;
                         break;
                     }
                 }
             }
-            return objIr;
+            return found;
         }
         void setListViewItem(ref ListViewData listdata)
         {
@@ -1032,11 +1028,11 @@ namespace ThermviewPro
 
         private void btn_Text_Click_1(object sender, RoutedEventArgs e)
         {
-            string str = irPic.IRImageLibrary.getUserStr;
-            if (str != "" && str != null)
+            string userStr = irPic.IRImageLibrary.getUserStr;
+            if (userStr != "" && userStr != null)
             {
-                string text = this.FindResource("TxtAnnotation") as string;
-                System.Windows.Forms.MessageBox.Show(str, text + "                    ", MessageBoxButtons.OK);
+                string caption = this.FindResource("TxtAnnotation") as string;
+                System.Windows.Forms.MessageBox.Show(userStr, caption + "                    ", MessageBoxButtons.OK);
             }
         }
 
@@ -1045,8 +1041,7 @@ namespace ThermviewPro
             string msg = "";
             string title = this.FindResource("MsgClear") as string;
             // The dialog result is nullable, and .Value assumes it always returns true or false.
-            bool result = MessageBox1.Show(msg, title).Value;
-            if (result)
+            if (MessageBox1.Show(msg, title).Value)
             {
                 IRImageView.IRPictureBoxLibrary irp = (IRImageView.IRPictureBoxLibrary)wifIR.Child;
                 irp.ClearAllObj();
@@ -1067,8 +1062,8 @@ namespace ThermviewPro
 #region--------------------------绘制图形
             zedGraphControl.GraphPane.CurveList.Clear();
             zedGraphControl.GraphPane.GraphObjList.Clear();
-            System.Drawing.Color color1 = System.Drawing.Color.FromArgb(173, 175, 178);
-            System.Drawing.Color color2 = System.Drawing.Color.FromArgb(122, 122, 122);
+            System.Drawing.Color axisColor = System.Drawing.Color.FromArgb(173, 175, 178);
+            System.Drawing.Color gridColor = System.Drawing.Color.FromArgb(122, 122, 122);
             PointPairList list = new PointPairList();
 
             for(int i=0;i<DataList.Count;i++)
@@ -1085,11 +1080,11 @@ namespace ThermviewPro
             myPane.XAxis.Title.FontSpec.Size = 26;
             myPane.XAxis.Title.FontSpec.IsAntiAlias = true;
             myPane.XAxis.Title.FontSpec.IsBold = false;
-            myPane.XAxis.Title.FontSpec.FontColor = color1;
+            myPane.XAxis.Title.FontSpec.FontColor = axisColor;
 
             myPane.XAxis.Scale.FontSpec.Size =24;
-            myPane.XAxis.Scale.FontSpec.FontColor = color1;
-            myPane.XAxis.MajorTic.Color = color1;
+            myPane.XAxis.Scale.FontSpec.FontColor = axisColor;
+            myPane.XAxis.MajorTic.Color = axisColor;
             myPane.XAxis.MajorTic.IsInside = false;
             myPane.XAxis.MajorTic.IsOutside = false;
             myPane.XAxis.MajorTic.IsOpposite = false;
@@ -1114,14 +1109,14 @@ namespace ThermviewPro
             myPane.YAxis.MajorTic.IsOpposite = false;
             myPane.YAxis.MajorTic.IsInside = false;
             myPane.YAxis.MajorTic.IsOutside = false;
-            myPane.YAxis.Title.FontSpec.FontColor = color1; 
+            myPane.YAxis.Title.FontSpec.FontColor = axisColor; 
             myPane.YAxis.Scale.FontSpec.Size = 24;
             myPane.YAxis.MajorGrid.IsVisible = true;
-            myPane.YAxis.MajorGrid.Color = color2;
-            myPane.YAxis.MajorTic.Color = color1;
+            myPane.YAxis.MajorGrid.Color = gridColor;
+            myPane.YAxis.MajorTic.Color = axisColor;
             myPane.YAxis.Title.FontSpec.Size = 26;
             myPane.YAxis.Title.FontSpec.IsAntiAlias = true;
-            myPane.YAxis.Scale.FontSpec.FontColor = color1;
+            myPane.YAxis.Scale.FontSpec.FontColor = axisColor;
             myPane.YAxis.Type = AxisType.Linear;
 
             myPane.XAxis.Type = AxisType.Text;
@@ -1131,8 +1126,8 @@ namespace ThermviewPro
 
             myCurve.Symbol = new Symbol(SymbolType.Circle, System.Drawing.Color.FromArgb(196, 250, 10));
             myPane.Fill = new ZedGraph.Fill(System.Drawing.Color.Black);
-            myPane.XAxis.Color = color1;
-            myPane.YAxis.Color = color1;
+            myPane.XAxis.Color = axisColor;
+            myPane.YAxis.Color = axisColor;
             myPane.Border.IsVisible = true;
             myPane.XAxis.Title.IsVisible = false;
             lblAxis.Content = "Pxl";
@@ -1148,8 +1143,8 @@ namespace ThermviewPro
             #region--------------------------绘制图形
             zedGraphControl.GraphPane.CurveList.Clear();
             zedGraphControl.GraphPane.GraphObjList.Clear();
-            System.Drawing.Color color1 = System.Drawing.Color.FromArgb(173, 175, 178);
-            System.Drawing.Color color2 = System.Drawing.Color.FromArgb(122, 122, 122);
+            System.Drawing.Color axisColor = System.Drawing.Color.FromArgb(173, 175, 178);
+            System.Drawing.Color gridColor = System.Drawing.Color.FromArgb(122, 122, 122);
             PointPairList list = new PointPairList();
             for (int i = 0; i < DataList.Count; i++)
             {
@@ -1164,12 +1159,12 @@ namespace ThermviewPro
             myPane.XAxis.Title.FontSpec.Size = 26;
             myPane.XAxis.Title.FontSpec.IsAntiAlias = true;
             myPane.XAxis.Title.FontSpec.IsBold= false;
-            myPane.XAxis.Title.FontSpec.FontColor = color1;
+            myPane.XAxis.Title.FontSpec.FontColor = axisColor;
 
             myPane.XAxis.Scale.FontSpec.Size = 24;
-            myPane.XAxis.Scale.FontSpec.FontColor = color1;
+            myPane.XAxis.Scale.FontSpec.FontColor = axisColor;
             myPane.YAxis.Scale.FontSpec.Size = 24;
-            myPane.XAxis.MajorTic.Color = color1;
+            myPane.XAxis.MajorTic.Color = axisColor;
 
             myPane.XAxis.MajorTic.IsInside =false;
             myPane.XAxis.MajorTic.IsOutside = false;
@@ -1196,14 +1191,14 @@ namespace ThermviewPro
             myPane.YAxis.MajorTic.IsInside = false;
             myPane.YAxis.MajorTic.IsOutside = false;
 
-            myPane.YAxis.Title.FontSpec.FontColor = color1;
+            myPane.YAxis.Title.FontSpec.FontColor = axisColor;
             myPane.YAxis.MajorGrid.IsVisible = true;
-            myPane.YAxis.MajorGrid.Color = color2;
-            myPane.YAxis.MajorTic.Color = color1;
+            myPane.YAxis.MajorGrid.Color = gridColor;
+            myPane.YAxis.MajorTic.Color = axisColor;
             myPane.YAxis.Title.FontSpec.Size = 26;
             myPane.YAxis.Title.FontSpec.IsAntiAlias = true;
 
-            myPane.YAxis.Scale.FontSpec.FontColor =color1;
+            myPane.YAxis.Scale.FontSpec.FontColor =axisColor;
             myPane.YAxis.Type = AxisType.Linear;
 
             myPane.XAxis.Type = AxisType.Text;
@@ -1213,8 +1208,8 @@ namespace ThermviewPro
             LineItem myCurve = zedGraphControl.GraphPane.AddCurve("My Curve", list, System.Drawing.Color.FromArgb(196, 250, 10));
             myCurve.Symbol = new Symbol(SymbolType.None, System.Drawing.Color.FromArgb(196, 250, 10));
             myPane.Fill = new ZedGraph.Fill(System.Drawing.Color.Black);
-            myPane.XAxis.Color = color1;
-            myPane.YAxis.Color = color1;
+            myPane.XAxis.Color = axisColor;
+            myPane.YAxis.Color = axisColor;
             myPane.Border.IsVisible = true;
             myPane.XAxis.Title.IsVisible = false;
 
@@ -1244,17 +1239,17 @@ namespace ThermviewPro
             }
             float max = maxTemp;
             float min = minTemp;
-            // div splits the displayed temperature range into five equal labels. ptr splits the
-            // raw AD range into five integer-width bins. Because ptr uses integer division, the
+            // tempStep splits the displayed temperature range into five equal labels. adStep splits the
+            // raw AD range into five integer-width bins. Because adStep uses integer division, the
             // bins can differ from the temperature labels. For example, AD values from 1000 to
-            // 1012 give ptr = 2, so bins start at 1000, 1002, 1004 and 1006, and every value from
+            // 1012 give adStep = 2, so bins start at 1000, 1002, 1004 and 1006, and every value from
             // 1008 upward falls into g5.
-            float div = (max - min) / (5);
+            float tempStep = (max - min) / (5);
             // DataList must not be empty, because Max() and Min() throw on an empty list. This
             // relies on the rectangle returning at least one point.
             int maxdata = DataList.Max();
             int mindata = DataList.Min();
-            int ptr = (maxdata - mindata) / 5;
+            int adStep = (maxdata - mindata) / 5;
 
             int g1 = 0;
             int g2 = 0;
@@ -1265,22 +1260,22 @@ namespace ThermviewPro
             {
                 // Values are narrowed to UInt16 before binning, so the AD values are expected to
                 // fit in 0..65535.
-                UInt16 temp = (UInt16)item;
-                // If the AD range is smaller than 5, ptr is 0, every half-open range is empty, and
+                UInt16 ad = (UInt16)item;
+                // If the AD range is smaller than 5, adStep is 0, every half-open range is empty, and
                 // all pixels are counted in g5.
-                if (mindata <= temp && temp < (mindata + ptr))
+                if (mindata <= ad && ad < (mindata + adStep))
                 {
                     g1++;
                 }
-                else if ((mindata + ptr) <= temp && temp < (mindata + ptr * 2))
+                else if ((mindata + adStep) <= ad && ad < (mindata + adStep * 2))
                 {
                     g2++;
                 }
-                else if ((mindata + ptr * 2) <= temp && temp < (mindata + ptr * 3))
+                else if ((mindata + adStep * 2) <= ad && ad < (mindata + adStep * 3))
                 {
                     g3++;
                 }
-                else if ((mindata + ptr * 3) <= temp && temp < (mindata + ptr * 4))
+                else if ((mindata + adStep * 3) <= ad && ad < (mindata + adStep * 4))
                 {
                     g4++;
                 }
@@ -1292,12 +1287,12 @@ namespace ThermviewPro
             // Each bar is placed at its bin's lower temperature, except the fifth, which is placed
             // at max. The x axis is of text type, so these x values do not set the bar positions.
             c1.Add(min, g1);
-            c2.Add(min + div, g2);
-            c3.Add(min + div * 2, g3);
-            c4.Add(min + div * 3, g4);
+            c2.Add(min + tempStep, g2);
+            c3.Add(min + tempStep * 2, g3);
+            c4.Add(min + tempStep * 3, g4);
             c5.Add(max, g5);
 
-            System.Drawing.Color color1 = System.Drawing.Color.FromArgb(173, 175, 178);
+            System.Drawing.Color axisColor = System.Drawing.Color.FromArgb(173, 175, 178);
 
             GraphPane myPane = zedGraphControl.GraphPane;
 
@@ -1321,9 +1316,9 @@ namespace ThermviewPro
             myPane.XAxis.Title.FontSpec.Size = 24;
             myPane.XAxis.Title.FontSpec.IsAntiAlias = true;
             myPane.XAxis.Title.FontSpec.IsBold = false;
-            myPane.XAxis.Title.FontSpec.FontColor = color1;
+            myPane.XAxis.Title.FontSpec.FontColor = axisColor;
 
-            myPane.XAxis.MajorTic.Color = color1;
+            myPane.XAxis.MajorTic.Color = axisColor;
             myPane.YAxis.MajorTic.Color = System.Drawing.Color.Red;
 
             myPane.XAxis.MajorTic.IsInside = false;
@@ -1336,14 +1331,14 @@ namespace ThermviewPro
             myPane.YAxis.Title.IsVisible = true;
             myPane.XAxis.Scale.FontSpec.Size = 26;
             myPane.YAxis.Scale.FontSpec.Size = 26;
-            myPane.YAxis.Scale.FontSpec.FontColor = color1;
-            myPane.XAxis.Color = color1;
-            myPane.YAxis.Color = color1;
+            myPane.YAxis.Scale.FontSpec.FontColor = axisColor;
+            myPane.XAxis.Color = axisColor;
+            myPane.YAxis.Color = axisColor;
 
             myPane.Title.Text = "  ";
             myPane.YAxis.Title.Text = "Pxl";
             myPane.YAxis.Title.FontSpec.Size = 26;
-            myPane.YAxis.Title.FontSpec.FontColor = color1;
+            myPane.YAxis.Title.FontSpec.FontColor = axisColor;
             myPane.YAxis.MajorGrid.IsVisible = true;
             myPane.YAxis.MajorGrid.Color = System.Drawing.Color.FromArgb(66, 65, 66);
 
@@ -1356,11 +1351,11 @@ namespace ThermviewPro
             for (int i = 0; i < 5; i++)
             {
                 txt[i] = new TextObj();
-                txt[i].Text = Common.GetTemp(min + div * i).ToString("0.0");
+                txt[i].Text = Common.GetTemp(min + tempStep * i).ToString("0.0");
                 txt[i].FontSpec.Size = 24;
                 txt[i].FontSpec.Border.IsVisible = false;
                 txt[i].FontSpec.Fill = new Fill(System.Drawing.Color.FromArgb(0, 225, 225, 225));
-                txt[i].FontSpec.FontColor = color1;
+                txt[i].FontSpec.FontColor = axisColor;
                 // The temperature labels use AxisXYScale coordinates. They sit at x = 0.6, 0.775,
                 // ... to line up roughly under the five clustered bars, and at y = -5, just below
                 // the zero line of the count axis.
@@ -1370,7 +1365,7 @@ namespace ThermviewPro
             #endregion
             string[] label = { "1", "2", "3", "4", "5" };
             myPane.XAxis.Type = AxisType.Text;
-            myPane.XAxis.Scale.FontSpec.FontColor = color1;
+            myPane.XAxis.Scale.FontSpec.FontColor = axisColor;
             myPane.XAxis.Title.IsVisible = false;
 
             BarItem myCurve = myPane.AddBar("My Curve", c1, System.Drawing.Color.Red);
@@ -1470,70 +1465,70 @@ namespace ThermviewPro
         {
             if (listView1.SelectedItem != null)
             {
-                ListViewData ic1 = (ListViewData)listView1.SelectedItem;
-                IRDrawBaseObj IrObj1 = ic1.IrDrawObj as IRDrawBaseObj;
+                ListViewData lvd = (ListViewData)listView1.SelectedItem;
+                IRDrawBaseObj irObj = lvd.IrDrawObj as IRDrawBaseObj;
 
                 IRPictureBoxLibrary irp = (IRPictureBoxLibrary)wifIR.Child;
-                switch (IrObj1.Type)
+                switch (irObj.Type)
                 {
                     case IRObjType.PointToPointObj:
                         zedPanel.Visibility = System.Windows.Visibility.Visible;
                         lblAxis.Visibility = System.Windows.Visibility.Visible;
-                        IRPointToPointObj pointObj = IrObj1 as IRPointToPointObj;
-                        List<System.Drawing.PointF> tempP = pointObj.getAllPoint();
-                        List<float> data = new List<float>();
+                        IRPointToPointObj diffObj = irObj as IRPointToPointObj;
+                        List<System.Drawing.PointF> diffPixels = diffObj.getAllPoint();
+                        List<float> diffTemps = new List<float>();
 
-                        for (int i = 0; i < tempP.Count; i++)
+                        for (int i = 0; i < diffPixels.Count; i++)
                         {
-                            data.Add(irp.IRImageLibrary.getPointTemp(Convert.ToInt32(tempP[i].X), Convert.ToInt32(tempP[i].Y)));
+                            diffTemps.Add(irp.IRImageLibrary.getPointTemp(Convert.ToInt32(diffPixels[i].X), Convert.ToInt32(diffPixels[i].Y)));
                         }
                         // Difference objects reuse the line profile chart.
-                        line(zedGraphControl, data, irp.ListPointToPoint[0].Index);
+                        line(zedGraphControl, diffTemps, irp.ListPointToPoint[0].Index);
                         break;
                     case IRObjType.PointObj:
                         zedPanel.Visibility = System.Windows.Visibility.Visible;
                         lblAxis.Visibility = System.Windows.Visibility.Visible;
-                        IRPointObj pObj = IrObj1 as IRPointObj;
-                        List<System.Drawing.PointF> tempPP = pObj.getAllPoint();
-                        List<float> dataP = new List<float>();
+                        IRPointObj pObj = irObj as IRPointObj;
+                        List<System.Drawing.PointF> pointPixels = pObj.getAllPoint();
+                        List<float> pointTemps = new List<float>();
 
-                        for (int i = 0; i < tempPP.Count; i++)
+                        for (int i = 0; i < pointPixels.Count; i++)
                         {
-                            dataP.Add(irp.IRImageLibrary.getPointTemp(Convert.ToInt32(tempPP[i].X), Convert.ToInt32(tempPP[i].Y)));
+                            pointTemps.Add(irp.IRImageLibrary.getPointTemp(Convert.ToInt32(pointPixels[i].X), Convert.ToInt32(pointPixels[i].Y)));
                         }
 
-                        point(zedGraphControl, dataP, irp.ListPoint[0].Index);
+                        point(zedGraphControl, pointTemps, irp.ListPoint[0].Index);
                         break;
                     case IRObjType.LineObj:
                         zedPanel.Visibility = System.Windows.Visibility.Visible;
-                        IRLineObj lineObj = IrObj1 as IRLineObj;
-                        List<System.Drawing.PointF> tempL = lineObj.getAllPoint();
-                        List<float> datal = new List<float>();
+                        IRLineObj lineObj = irObj as IRLineObj;
+                        List<System.Drawing.PointF> linePixels = lineObj.getAllPoint();
+                        List<float> lineTemps = new List<float>();
 
-                        for (int i = 0; i < tempL.Count; i++)
+                        for (int i = 0; i < linePixels.Count; i++)
                         {
-                            datal.Add(irp.IRImageLibrary.getPointTemp(Convert.ToInt32(tempL[i].X), Convert.ToInt32(tempL[i].Y)));
+                            lineTemps.Add(irp.IRImageLibrary.getPointTemp(Convert.ToInt32(linePixels[i].X), Convert.ToInt32(linePixels[i].Y)));
                         }
 
-                        line(zedGraphControl, datal, irp.ListLine[0].Index);
+                        line(zedGraphControl, lineTemps, irp.ListLine[0].Index);
                         break;
                     case IRObjType.RectObj:
                         zedPanel.Visibility = System.Windows.Visibility.Visible;
 
-                        int[,] arr = irp.IRImageLibrary.ColorArray;
+                        int[,] colorArray = irp.IRImageLibrary.ColorArray;
 
-                        IRRectObj rectObj = IrObj1 as IRRectObj;
-                        List<System.Drawing.PointF> temp = rectObj.getAllPoint();
-                        List<int> transData = new List<int>();
+                        IRRectObj rectObj = irObj as IRRectObj;
+                        List<System.Drawing.PointF> rectPixels = rectObj.getAllPoint();
+                        List<int> adValues = new List<int>();
 
-                        foreach (System.Drawing.PointF item in temp)
+                        foreach (System.Drawing.PointF item in rectPixels)
                         {
                             // Rectangles are charted from raw AD values rather than temperatures.
                             // The histogram bins on those values.
-                            transData.Add(irp.IRImageLibrary.PointToAD(Convert.ToInt32(item.X), Convert.ToInt32(item.Y)));
+                            adValues.Add(irp.IRImageLibrary.PointToAD(Convert.ToInt32(item.X), Convert.ToInt32(item.Y)));
                         }
 
-                        RectGraph(zedGraphControl, transData, rectObj.Tempobj.MaxTemp, rectObj.Tempobj.MinTemp, arr, rectObj.Index);
+                        RectGraph(zedGraphControl, adValues, rectObj.Tempobj.MaxTemp, rectObj.Tempobj.MinTemp, colorArray, rectObj.Index);
 
                         
 
@@ -1545,7 +1540,7 @@ namespace ThermviewPro
 
                 // The selected row's object becomes the library's clicked object, so the picture
                 // highlights the same object the chart shows.
-                irp.ClickObj = IrObj1;
+                irp.ClickObj = irObj;
                 irp.Refresh();
 
             }
@@ -1799,7 +1794,7 @@ namespace ThermviewPro
         {
             // The upper bound must stay at least 0.05 above the lower one. The gap is added in the
             // library's unit, then converted back to the display unit.
-            maxAnalysis1.MinNum = Common.GetTemp(Common.SetTemp(minAnalysis1.Num) + 0.05f); ;
+            maxAnalysis1.MinNum = Common.GetTemp(Common.SetTemp(minAnalysis1.Num) + 0.05f);
             if (chk_Analysis1.IsChecked == true)
             {
                 EquAnalysisUpdata();
@@ -1834,12 +1829,12 @@ namespace ThermviewPro
             // The highlight colour is read from the checkbox background, which is bound to the
             // colour picker's SelectedColor.
             var backColor=((System.Windows.Media.SolidColorBrush)cboColor_Analysis1.Background).Color;
-            var colorr = Color.FromArgb(backColor.A,backColor.R, backColor.G, backColor.B);
+            var highlightColor = Color.FromArgb(backColor.A,backColor.R, backColor.G, backColor.B);
             colorView1.UpataEqualTemp(0
                 ,true
                 , Common.SetTemp(minAnalysis1.Num)
                 , Common.SetTemp(maxAnalysis1.Num)
-                , colorr
+                , highlightColor
                 ,equMode);
         
         }
@@ -1908,55 +1903,51 @@ namespace ThermviewPro
                     switch (obj.Type)
                     {
                         case IRObjType.PointObj:
-                            IRPointObj ir1 = (object)obj as IRPointObj;
-                            float emis11 = lvd.Emis;
-                            float offset11 = ir1.Tempobj.Offset;
-                            float Reflec11 = Common.SetTemp(lvd.RefTemp);
+                            IRPointObj pointObj = obj as IRPointObj;
+                            float pointOffset = pointObj.Tempobj.Offset;
+                            float pointReflec = Common.SetTemp(lvd.RefTemp);
                             // This uses the same two-decimal rounding of distance as
                             // TextNumEmiss_numChange, before converting to metres.
-                            float Dist11 = Common.GetLength(float.Parse((lvd.DistNum + 0.0001f).ToString("F2")), Common.LengthUnit, "m");
-                            float Humid11 = lvd.HumNum;
-                            float Env11 = ir1.Tempobj.Env;
-                            irPic.setObjParameter(obj, lvd.Emis, Dist11, offset11, Env11, Humid11, Reflec11);
+                            float pointDist = Common.GetLength(float.Parse((lvd.DistNum + 0.0001f).ToString("F2")), Common.LengthUnit, "m");
+                            float pointHumid = lvd.HumNum;
+                            float pointEnv = pointObj.Tempobj.Env;
+                            irPic.setObjParameter(obj, lvd.Emis, pointDist, pointOffset, pointEnv, pointHumid, pointReflec);
                             lvd.AvgTemp = Common.GetTemp(obj.Tempobj.AvgTemp).ToString("0.0") + Common.TempUnit;
                             lvd.MaxTemp = Common.GetTemp(obj.Tempobj.MaxTemp).ToString("0.0") + Common.TempUnit;
                             lvd.MinTemp = Common.GetTemp(obj.Tempobj.MinTemp).ToString("0.0") + Common.TempUnit;
                             break;
                         case IRObjType.LineObj:
-                            IRLineObj ir2 = (object)obj as IRLineObj;
-                            float emis12 = lvd.Emis;
-                            float offset12 = ir2.Tempobj.Offset;
-                            float Reflec12 = Common.SetTemp(lvd.RefTemp);
-                            float Dist12 = Common.GetLength(float.Parse((lvd.DistNum + 0.0001f).ToString("F2")), Common.LengthUnit, "m");
-                            float Humid12 = lvd.HumNum;
-                            float Env12 = ir2.Tempobj.Env;
-                            irPic.setObjParameter(obj, lvd.Emis, Dist12, offset12, Env12, Humid12, Reflec12);
+                            IRLineObj lineObj = obj as IRLineObj;
+                            float lineOffset = lineObj.Tempobj.Offset;
+                            float lineReflec = Common.SetTemp(lvd.RefTemp);
+                            float lineDist = Common.GetLength(float.Parse((lvd.DistNum + 0.0001f).ToString("F2")), Common.LengthUnit, "m");
+                            float lineHumid = lvd.HumNum;
+                            float lineEnv = lineObj.Tempobj.Env;
+                            irPic.setObjParameter(obj, lvd.Emis, lineDist, lineOffset, lineEnv, lineHumid, lineReflec);
                             lvd.AvgTemp = Common.GetTemp(obj.Tempobj.AvgTemp).ToString("0.0") + Common.TempUnit;
                             lvd.MaxTemp = Common.GetTemp(obj.Tempobj.MaxTemp).ToString("0.0") + Common.TempUnit;
                             lvd.MinTemp = Common.GetTemp(obj.Tempobj.MinTemp).ToString("0.0") + Common.TempUnit;
                             break;
                         case IRObjType.RectObj:
-                            IRRectObj ir3 = (object)obj as IRRectObj;
-                            float emis13 = lvd.Emis;
-                            float offset13 = ir3.Tempobj.Offset;
-                            float Reflec13 = Common.SetTemp(lvd.RefTemp);
-                            float Dist13 = Common.GetLength(float.Parse((lvd.DistNum + 0.0001f).ToString("F2")), Common.LengthUnit, "m");
-                            float Humid13 = lvd.HumNum;
-                            float Env13 = ir3.Tempobj.Env;
-                            irPic.setObjParameter(obj, lvd.Emis, Dist13, offset13, Env13, Humid13, Reflec13);
+                            IRRectObj rectObj = obj as IRRectObj;
+                            float rectOffset = rectObj.Tempobj.Offset;
+                            float rectReflec = Common.SetTemp(lvd.RefTemp);
+                            float rectDist = Common.GetLength(float.Parse((lvd.DistNum + 0.0001f).ToString("F2")), Common.LengthUnit, "m");
+                            float rectHumid = lvd.HumNum;
+                            float rectEnv = rectObj.Tempobj.Env;
+                            irPic.setObjParameter(obj, lvd.Emis, rectDist, rectOffset, rectEnv, rectHumid, rectReflec);
                             lvd.AvgTemp = Common.GetTemp(obj.Tempobj.AvgTemp).ToString("0.0") + Common.TempUnit;
                             lvd.MaxTemp = Common.GetTemp(obj.Tempobj.MaxTemp).ToString("0.0") + Common.TempUnit;
                             lvd.MinTemp = Common.GetTemp(obj.Tempobj.MinTemp).ToString("0.0") + Common.TempUnit;
                             break;
                         case IRObjType.PointToPointObj:
-                            IRPointToPointObj ir4 = (object)obj as IRPointToPointObj;
-                            float emis14 = lvd.Emis;
-                            float offset14 = ir4.Tempobj.Offset;
-                            float Reflec14 = Common.SetTemp(lvd.RefTemp);
-                            float Dist14 = Common.GetLength(float.Parse((lvd.DistNum + 0.0001f).ToString("F2")), Common.LengthUnit, "m");
-                            float Humid14 = lvd.HumNum;
-                            float Env14 = ir4.Tempobj.Env;
-                            irPic.setObjParameter(obj, lvd.Emis, Dist14, offset14, Env14, Humid14, Reflec14);
+                            IRPointToPointObj diffObj = obj as IRPointToPointObj;
+                            float diffOffset = diffObj.Tempobj.Offset;
+                            float diffReflec = Common.SetTemp(lvd.RefTemp);
+                            float diffDist = Common.GetLength(float.Parse((lvd.DistNum + 0.0001f).ToString("F2")), Common.LengthUnit, "m");
+                            float diffHumid = lvd.HumNum;
+                            float diffEnv = diffObj.Tempobj.Env;
+                            irPic.setObjParameter(obj, lvd.Emis, diffDist, diffOffset, diffEnv, diffHumid, diffReflec);
                             lvd.AvgTemp = Common.GetTemp(obj.Tempobj.AvgTemp).ToString("0.0") + Common.TempUnit;
                             lvd.MaxTemp = Common.GetTemp(obj.Tempobj.MaxTemp).ToString("0.0") + Common.TempUnit;
                             lvd.MinTemp = Common.GetTemp(obj.Tempobj.MinTemp).ToString("0.0") + Common.TempUnit;
@@ -1990,14 +1981,13 @@ namespace ThermviewPro
             {
                 if (lvd != null)
                 {
-                    float emis11 = lvd.Emis;
-                    float offset11 = obj.Tempobj.Offset;
-                    float Reflec11 = Common.SetTemp(lvd.RefTemp);
-                    float Dist11 = Common.GetLength(float.Parse((lvd.DistNum+0.0001f).ToString("F2")), Common.LengthUnit, "m");
-                    float Env11 = obj.Tempobj.Env;
+                    float offset = obj.Tempobj.Offset;
+                    float reflec = Common.SetTemp(lvd.RefTemp);
+                    float dist = Common.GetLength(float.Parse((lvd.DistNum+0.0001f).ToString("F2")), Common.LengthUnit, "m");
+                    float env = obj.Tempobj.Env;
                     float humid=lvd.HumNum;
                     float emiss=lvd.Emis;
-                    irPic.setObjParameter(obj, emiss, Dist11, offset11, Env11, humid, Reflec11);
+                    irPic.setObjParameter(obj, emiss, dist, offset, env, humid, reflec);
                     lvd.AvgTemp = Common.GetTemp(obj.Tempobj.AvgTemp).ToString("0.0") + Common.TempUnit;
                     lvd.MaxTemp = Common.GetTemp(obj.Tempobj.MaxTemp).ToString("0.0") + Common.TempUnit;
                     lvd.MinTemp = Common.GetTemp(obj.Tempobj.MinTemp).ToString("0.0") + Common.TempUnit;
@@ -2021,14 +2011,14 @@ namespace ThermviewPro
 
         private void rangeSlider_ValueRouted(object sender, RoutedEventArgs e)
         {
-            RangeSlider k = sender as RangeSlider;
+            RangeSlider range = sender as RangeSlider;
             // The slider positions are percentages of the span saved in bakMin/bakMaxLevenSpan.
             // For example, with a saved span of 20 to 40 and sliders at 25 and 75, the new
             // level/span is 25 to 35. If the saved span is 0, both ends fall on the same
             // temperature.
             double tempSpan = (bakMaxLevenSpan - bakMinLevenSpan);
-            double tempMin = bakMinLevenSpan + tempSpan * k.LowerValue / 100;
-            double tempMax = bakMinLevenSpan + tempSpan * k.UpperValue / 100;
+            double tempMin = bakMinLevenSpan + tempSpan * range.LowerValue / 100;
+            double tempMax = bakMinLevenSpan + tempSpan * range.UpperValue / 100;
             // When both handles meet, the range would have zero width, so the upper bound is
             // nudged up by 0.1 to keep the span non-empty.
             if (tempMin == tempMax)
@@ -2126,9 +2116,9 @@ namespace ThermviewPro
             // line.
             if (listView1.SelectedItem != null && e.Button != System.Windows.Forms.MouseButtons.Left)
             {
-                ListViewData ic1 = (ListViewData)listView1.SelectedItem;
-                IRDrawBaseObj IrObj1 = ic1.IrDrawObj as IRDrawBaseObj;
-                if (IrObj1.Type == IRObjType.LineObj)
+                ListViewData lvd = (ListViewData)listView1.SelectedItem;
+                IRDrawBaseObj irObj = lvd.IrDrawObj as IRDrawBaseObj;
+                if (irObj.Type == IRObjType.LineObj)
                 {
                     // These lines map a mouse position on the control to image pixel coordinates
                     // when the image is letterboxed. The smaller of the two scale factors is used
@@ -2139,53 +2129,53 @@ namespace ThermviewPro
                     double zoomWidth = irPic.Width * 1.0 / irPic.IRImageLibrary.FilePara.IR_Width;
                     double zoomHeight = irPic.Height * 1.0 / irPic.IRImageLibrary.FilePara.IR_Height;
 
-                    double hight = 0;
-                    double width = 0;
+                    double marginY = 0;
+                    double marginX = 0;
                     if (zoomWidth > zoomHeight)
                     {
-                        width = (irPic.Width - irPic.IRImageLibrary.FilePara.IR_Width * zoomHeight) / 2;
+                        marginX = (irPic.Width - irPic.IRImageLibrary.FilePara.IR_Width * zoomHeight) / 2;
                         zoomWidth = zoomHeight;
                     }
                     else
                     {
-                        hight = (irPic.Height - irPic.IRImageLibrary.FilePara.IR_Height * zoomWidth) / 2;
+                        marginY = (irPic.Height - irPic.IRImageLibrary.FilePara.IR_Height * zoomWidth) / 2;
                         zoomHeight = zoomWidth;
                     }
 
-                    double csX = ((e.X - width) / zoomWidth);
-                    double csY = ((e.Y - hight) / zoomHeight);
+                    double imgX = ((e.X - marginX) / zoomWidth);
+                    double imgY = ((e.Y - marginY) / zoomHeight);
 
-                    if (IrObj1.isContainsPoint((float)csX, (float)csY))
+                    if (irObj.isContainsPoint((float)imgX, (float)imgY))
                     {
-                        List<System.Drawing.PointF> points = IrObj1.getAllPoint();
+                        List<System.Drawing.PointF> points = irObj.getAllPoint();
                         int minIndex = -1;
                         // 65535 acts as "no point found yet". Any real distance inside the image
                         // is smaller than that, so the first point always replaces it.
-                        double Hypotenuse = 65535.0;
+                        double minDistance = 65535.0;
 
                         for (int i = 0; i < points.Count; i++)
                         {
                             // This finds the line sample nearest the cursor. Its index is the
                             // position on the profile curve shown in the chart.
-                            double newH = Math.Sqrt(Math.Pow(points[i].X - csX, 2) + Math.Pow(points[i].Y - csY, 2));
-                            if (newH < Hypotenuse)
+                            double sampleDistance = Math.Sqrt(Math.Pow(points[i].X - imgX, 2) + Math.Pow(points[i].Y - imgY, 2));
+                            if (sampleDistance < minDistance)
                             {
                                 minIndex = i;
-                                Hypotenuse = newH;
+                                minDistance = sampleDistance;
                             }
                         }
 
-                        System.Drawing.Color color = System.Drawing.Color.Red;
+                        System.Drawing.Color markerColor = System.Drawing.Color.Red;
                         // The chart's x values start at 1 (see list.Add(i + 1)), so the marker is
                         // placed at minIndex + 1. It is a 0.001-wide box spanning the full y-axis
                         // range, which makes it look like a vertical cursor line.
-                        BoxObj box1 = new BoxObj(minIndex+1, zedGraphControl.GraphPane.YAxis.Scale.Max,1e-3, zedGraphControl.GraphPane.YAxis.Scale.Max - zedGraphControl.GraphPane.YAxis.Scale.Min, color, color);
-                        box1.Fill = new Fill(color);
-                        box1.ZOrder = ZOrder.F_BehindGrid;
+                        BoxObj cursorBox = new BoxObj(minIndex+1, zedGraphControl.GraphPane.YAxis.Scale.Max,1e-3, zedGraphControl.GraphPane.YAxis.Scale.Max - zedGraphControl.GraphPane.YAxis.Scale.Min, markerColor, markerColor);
+                        cursorBox.Fill = new Fill(markerColor);
+                        cursorBox.ZOrder = ZOrder.F_BehindGrid;
                         // Clearing GraphObjList first keeps only one cursor marker visible at a
                         // time.
                         zedGraphControl.GraphPane.GraphObjList.Clear();
-                        zedGraphControl.GraphPane.GraphObjList.Add(box1);
+                        zedGraphControl.GraphPane.GraphObjList.Add(cursorBox);
                         zedGraphControl.Refresh();
                     }
 
