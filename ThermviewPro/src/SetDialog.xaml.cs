@@ -31,8 +31,8 @@ namespace ThermviewPro
         /// </summary>
         private void Window_Loaded_1(object sender, System.Windows.RoutedEventArgs e)
         {
-            xmlConfig xmlConfig = new xmlConfig();
-            switch (xmlConfig.ReadConfig("Language"))
+            xmlConfig config = new xmlConfig();
+            switch (config.ReadConfig("Language"))
             {
                 case "en-US":
                     cboLanguage.SelectedIndex = 0;
@@ -60,7 +60,7 @@ namespace ThermviewPro
                     break;
             }
 
-            switch (xmlConfig.ReadConfig("TempUnit"))
+            switch (config.ReadConfig("TempUnit"))
             {
                 case "°C":
                     cboTempUnit.SelectedIndex = 0;
@@ -73,7 +73,7 @@ namespace ThermviewPro
                     break;
             }
 
-            switch (xmlConfig.ReadConfig("LengthUnit"))
+            switch (config.ReadConfig("LengthUnit"))
             {
                 case "m":
                     cboLengthUnit.SelectedIndex = 0;
@@ -83,7 +83,7 @@ namespace ThermviewPro
                     break;
             }
 
-            switch (xmlConfig.ReadConfig("BrushWidth"))
+            switch (config.ReadConfig("BrushWidth"))
             {
                 case "1":
                     cboPenWidth.SelectedIndex = 0;
@@ -102,27 +102,27 @@ namespace ThermviewPro
             // Each colour button's background is bound to its picker's SelectedColor, so setting
             // the picker also paints the button. A string ColorConverter cannot parse throws here,
             // and the settings below are then not loaded.
-            string configStr = xmlConfig.ReadConfig("BorderColor");
+            string configStr = config.ReadConfig("BorderColor");
             this.ColorPicker5.SelectedColor = (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(configStr);
 
-            configStr = xmlConfig.ReadConfig("MaxTempColor");
+            configStr = config.ReadConfig("MaxTempColor");
             this.ColorPicker3.SelectedColor = (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(configStr);
 
-            configStr = xmlConfig.ReadConfig("MinTempColor");
+            configStr = config.ReadConfig("MinTempColor");
             this.ColorPicker4.SelectedColor = (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(configStr);
 
-            configStr = xmlConfig.ReadConfig("SelectColor");
+            configStr = config.ReadConfig("SelectColor");
             this.ColorPicker1.SelectedColor = (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(configStr);
 
-            configStr = xmlConfig.ReadConfig("UnSelColor");
+            configStr = config.ReadConfig("UnSelColor");
             this.ColorPicker2.SelectedColor = (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(configStr);
 
             // Convert.ToBoolean accepts "True" or "False" in any case, which is what btnOK_Click
             // writes; a null string gives false.
-            chkLock.IsChecked = System.Convert.ToBoolean(xmlConfig.ReadConfig("Lock"));
-            chkShowTemp.IsChecked = System.Convert.ToBoolean(xmlConfig.ReadConfig("ShowTemp"));
-            chkShowMaxTemp.IsChecked = System.Convert.ToBoolean(xmlConfig.ReadConfig("ShowMaxTemp"));
-            chkShowMinTemp.IsChecked = System.Convert.ToBoolean(xmlConfig.ReadConfig("ShowMinTemp"));
+            chkLock.IsChecked = System.Convert.ToBoolean(config.ReadConfig("Lock"));
+            chkShowTemp.IsChecked = System.Convert.ToBoolean(config.ReadConfig("ShowTemp"));
+            chkShowMaxTemp.IsChecked = System.Convert.ToBoolean(config.ReadConfig("ShowMaxTemp"));
+            chkShowMinTemp.IsChecked = System.Convert.ToBoolean(config.ReadConfig("ShowMinTemp"));
         }
 
         private void cboLanguage_SelectionChanged_1(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
@@ -144,49 +144,49 @@ namespace ThermviewPro
         /// </summary>
         private void btnOK_Click(object sender, System.Windows.RoutedEventArgs e)
         {
-            xmlConfig xmlConfig = new xmlConfig();
+            xmlConfig config = new xmlConfig();
 
             // The indices follow the item order in the XAML, and the culture strings must match
             // the ones Window_Loaded_1 looks for.
             switch (cboLanguage.SelectedIndex)
             {
                 case 0:
-                    xmlConfig.WriteConfig("Language", "en-US");
+                    config.WriteConfig("Language", "en-US");
                     Languages.Type = "en-US";
                     Languages.UpdateCulture("en-US");
                     break;
                 case 1:
-                    xmlConfig.WriteConfig("Language", "zh-CN");
+                    config.WriteConfig("Language", "zh-CN");
                     Languages.Type = "zh-CN";
                     Languages.UpdateCulture("zh-CN");
                     break;
                 case 2:
-                    xmlConfig.WriteConfig("Language", "zh-TW");
+                    config.WriteConfig("Language", "zh-TW");
                     Languages.Type = "zh-TW";
                     Languages.UpdateCulture("zh-TW");
                     break;
                 case 3:
-                    xmlConfig.WriteConfig("Language", "de-DE");
+                    config.WriteConfig("Language", "de-DE");
                     Languages.Type = "de-DE";
                     Languages.UpdateCulture("de-DE");
                     break;
                 case 4:
-                    xmlConfig.WriteConfig("Language", "es-ES");
+                    config.WriteConfig("Language", "es-ES");
                     Languages.Type = "es-ES";
                     Languages.UpdateCulture("es-ES");
                     break;
                 case 5:
-                    xmlConfig.WriteConfig("Language", "fr-FR");
+                    config.WriteConfig("Language", "fr-FR");
                     Languages.Type = "fr-FR";
                     Languages.UpdateCulture("fr-FR");
                     break;
                 case 6:
-                    xmlConfig.WriteConfig("Language", "it-IT");
+                    config.WriteConfig("Language", "it-IT");
                     Languages.Type = "it-IT";
                     Languages.UpdateCulture("it-IT");
                     break;
                 case 7:
-                    xmlConfig.WriteConfig("Language", "pt-PT");
+                    config.WriteConfig("Language", "pt-PT");
                     Languages.Type = "pt-PT";
                     Languages.UpdateCulture("pt-PT");
                     break;
@@ -195,15 +195,15 @@ namespace ThermviewPro
             switch (cboTempUnit.SelectedIndex)
             {
                 case 0:
-                    xmlConfig.WriteConfig("TempUnit", "°C");
+                    config.WriteConfig("TempUnit", "°C");
                     Common.TempUnit = "°C";
                     break;
                 case 1:
-                    xmlConfig.WriteConfig("TempUnit", "°F");
+                    config.WriteConfig("TempUnit", "°F");
                     Common.TempUnit = "°F";
                     break;
                 case 2:
-                    xmlConfig.WriteConfig("TempUnit", "K");
+                    config.WriteConfig("TempUnit", "K");
                     Common.TempUnit = "K";
                     break;
             }
@@ -211,11 +211,11 @@ namespace ThermviewPro
             switch (cboLengthUnit.SelectedIndex)
             {
                 case 0:
-                    xmlConfig.WriteConfig("LengthUnit", "m");
+                    config.WriteConfig("LengthUnit", "m");
                     Common.LengthUnit = "m";
                     break;
                 case 1:
-                    xmlConfig.WriteConfig("LengthUnit", "ft");
+                    config.WriteConfig("LengthUnit", "ft");
                     Common.LengthUnit = "ft";
                     break;
             }
@@ -225,15 +225,15 @@ namespace ThermviewPro
             switch (cboPenWidth.SelectedIndex)
             {
                 case 0:
-                    xmlConfig.WriteConfig("BrushWidth", "1");
+                    config.WriteConfig("BrushWidth", "1");
                     Common.BrushWidth = 1;
                     break;
                 case 1:
-                    xmlConfig.WriteConfig("BrushWidth", "2");
+                    config.WriteConfig("BrushWidth", "2");
                     Common.BrushWidth = 2;
                     break;
                 case 2:
-                    xmlConfig.WriteConfig("BrushWidth", "3");
+                    config.WriteConfig("BrushWidth", "3");
                     Common.BrushWidth = 3;
                     break;
             }
@@ -241,31 +241,31 @@ namespace ThermviewPro
             // The background is the brush bound to the picker. SolidColorBrush.ToString gives
             // #AARRGGBB text, so opaque red is saved as "#FFFF0000", which ColorConverter parses
             // on the next load.
-            xmlConfig.WriteConfig("BorderColor", btnBorderColor.Background.ToString());
+            config.WriteConfig("BorderColor", btnBorderColor.Background.ToString());
             Common.BorderColor = btnBorderColor.Background.ToString();
 
-            xmlConfig.WriteConfig("SelectColor", btnSelColor.Background.ToString());
+            config.WriteConfig("SelectColor", btnSelColor.Background.ToString());
             Common.SelectColor = btnSelColor.Background.ToString();
 
-            xmlConfig.WriteConfig("UnSelColor", btnUnSelColor.Background.ToString());
+            config.WriteConfig("UnSelColor", btnUnSelColor.Background.ToString());
             Common.UnSelColor = btnUnSelColor.Background.ToString();
 
-            xmlConfig.WriteConfig("MaxTempColor", btnMaxColor.Background.ToString());
+            config.WriteConfig("MaxTempColor", btnMaxColor.Background.ToString());
             Common.MaxTempColor = btnMaxColor.Background.ToString();
 
-            xmlConfig.WriteConfig("MinTempColor", btnMinColor.Background.ToString());
+            config.WriteConfig("MinTempColor", btnMinColor.Background.ToString());
             Common.MinTempColor = btnMinColor.Background.ToString();
 
             // IsChecked.ToString() writes "True" or "False" for a checked or cleared box.
-            xmlConfig.WriteConfig("Lock", chkLock.IsChecked.ToString());
+            config.WriteConfig("Lock", chkLock.IsChecked.ToString());
 
-            xmlConfig.WriteConfig("ShowTemp", chkShowTemp.IsChecked.ToString());
+            config.WriteConfig("ShowTemp", chkShowTemp.IsChecked.ToString());
             Common.ShowTemp = System.Convert.ToBoolean(chkShowTemp.IsChecked.ToString());
 
-            xmlConfig.WriteConfig("ShowMaxTemp", chkShowMaxTemp.IsChecked.ToString());
+            config.WriteConfig("ShowMaxTemp", chkShowMaxTemp.IsChecked.ToString());
             Common.ShowMaxTemp = System.Convert.ToBoolean(chkShowMaxTemp.IsChecked.ToString());
 
-            xmlConfig.WriteConfig("ShowMinTemp", chkShowMinTemp.IsChecked.ToString());
+            config.WriteConfig("ShowMinTemp", chkShowMinTemp.IsChecked.ToString());
             Common.ShowMinTemp = System.Convert.ToBoolean(chkShowMinTemp.IsChecked.ToString());
 
             this.Close();
